@@ -486,7 +486,10 @@ public class BaseGame : MonoBehaviour {
 		Center,
 		Koloda,
 		Clear,			// просто все дожны исчезнуть
-		LastStake		// исчезают только ставки, карты игроков остаются
+		LastStake,		// исчезают только ставки, карты игроков остаются
+		MyPl = Player_01, rPl = Player_02, pPl = Player_03, pl4 = Player_04,
+		Pl01 = Player_01, Pl02 = Player_02, Pl03 = Player_03, Pl04 = Player_04,
+		CardPoint = Center, ClearPoint = Clear, Pl01Point = Player_01, Pl02Point = Player_02, Pl03Point = Player_03, Pl04Point = Player_04
 	};
 
 	/// <summary>

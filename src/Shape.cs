@@ -10,6 +10,7 @@ public class Shape : MonoBehaviour {
 		No=0,
 		vert=1,
 		hor=2,
+		Vertical = vert, Horiz = hor,
 	}
 	public int ident = -1;
 	public int playerID = -1;

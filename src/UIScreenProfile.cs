@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -302,7 +303,7 @@ public class UIScreenProfile : UIScreen
         StartCoroutine(GetStatistic(_idCurrGame));
     }
 
-    public void ShowMyProfile(bool immediate)
+    public void ShowMyProfile(bool immediate = false)
     {
         this.Show(immediate);
 

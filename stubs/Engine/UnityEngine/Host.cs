@@ -248,7 +248,7 @@ namespace UnityEngine
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) return original is Texture2D tex ? tex.Copy() : original;
-            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject copy = CopyTree(src, map);
             copy.name = src.name + "(Clone)";
             if (parent != null) copy.transform.SetParent(parent, false);
@@ -257,13 +257,13 @@ namespace UnityEngine
                 copy.transform.position = position;
                 copy.transform.rotation = rotation;
             }
-            foreach (KeyValuePair<Object, Object> p in map)
+            foreach (KeyValuePair<object, object> p in map.ToList())
                 if (p.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)p.Value, map);
             Sync(copy, true);
-            return original is Component oc ? map[oc] : copy;
+            return original is Component oc ? (Object)map[oc] : copy;
         }
 
-        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
+        static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
         {
             GameObject go = new GameObject(src.name);
             go._activeSelf = src._activeSelf;
@@ -293,7 +293,7 @@ namespace UnityEngine
             return go;
         }
 
-        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        static void CopyFields(Component from, Component to, Dictionary<object, object> map)
         {
             bool engine = from.GetType().Assembly == _engine;
             for (Type t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
@@ -307,9 +307,22 @@ namespace UnityEngine
                 }
         }
 
-        static object Remap(object v, Dictionary<Object, Object> map)
+        static object Remap(object v, Dictionary<object, object> map)
         {
-            if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+            if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
+            Type t = v?.GetType();
+            if (t != null && t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.FullName.StartsWith("System")
+                && t.Assembly != typeof(object).Assembly)
+            {
+                // Unity copies a serializable class's fields into a new instance.
+                if (map.TryGetValue(v, out object done)) return done;
+                object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                map[v] = copy;
+                for (Type tt = t; tt != null && tt != typeof(object); tt = tt.BaseType)
+                    foreach (FieldInfo f in tt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        f.SetValue(copy, Remap(f.GetValue(v), map));
+                return copy;
+            }
             if (v is Array a && !(v is string))
             {
                 Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

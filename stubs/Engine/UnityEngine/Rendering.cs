@@ -266,6 +266,10 @@ namespace UnityEngine
         {
             return Raycast(new Ray(origin, direction), out hit, float.PositiveInfinity, DefaultRaycastLayers);
         }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
+        {
+            return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
+        }
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
         {
             return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers);
@@ -342,6 +346,7 @@ namespace UnityEngine
             _until = Time.time + clip.length;
             return true;
         }
+        public void CrossFade(string name, float fadeLength) { Play(name); }
         public void Stop() { _until = -1f; }
     }
 

@@ -48,6 +48,9 @@ namespace UnityEngine
             externalEval?.Invoke(script);
         }
         public static AsyncOperation LoadLevelAsync(string name) { return Host.LoadLevelAsync(name); }
+        /// <summary>Ends the player: the start's loop sees it and stops.</summary>
+        public static void Quit() { isQuitting = true; }
+        public static bool isQuitting { get; private set; }
     }
 
     public struct Resolution
@@ -55,8 +58,11 @@ namespace UnityEngine
         public int width, height;
     }
 
+    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+
     public static class Screen
     {
+        public static ScreenOrientation orientation = ScreenOrientation.Portrait;
         public static int width = 1280, height = 720;
         public static bool fullScreen;
         public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height } }; } }

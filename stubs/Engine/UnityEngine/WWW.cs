@@ -60,6 +60,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The bundle that the start registered under the downloaded file's name.</summary>
+        public AssetBundle assetBundle { get { return error == null ? AssetBundle.Load(System.IO.Path.GetFileName(new Uri(url).AbsolutePath)) : null; } }
+
         public void Dispose() { }
     }
 }
