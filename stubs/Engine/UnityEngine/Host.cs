@@ -37,6 +37,16 @@ namespace UnityEngine
             else Debug.LogError("Scene '" + name + "' is not registered");
         }
 
+        /// <summary>Destroys every object, kept and asset ones too, as a new run of the player starts.</summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in _all.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
+            _toDestroy.Clear();
+            _coroutines.Clear();
+            _pendingScene = null;
+            Application.loadedLevelName = "";
+        }
+
         /// <summary>A root object kept out of the scene, as a prefab or an asset bundle's object is.</summary>
         public static GameObject NewAsset(string name)
         {
