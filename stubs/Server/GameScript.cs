@@ -83,6 +83,7 @@ public class GameScript
 
     public int Seat { get { return InitField(0); } }
     public int Gid { get { return InitField(1); } }
+    public int NumPlayers { get { return InitField(2); } }
 
     int InitField(int i)
     {

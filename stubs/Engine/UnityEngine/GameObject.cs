@@ -50,7 +50,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type) { return Host.AddComponent(this, type, true); }
+        public Component AddComponent(Type type) { return Host.AddComponent(this, type); }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type)
@@ -63,6 +63,7 @@ namespace UnityEngine
         {
             return _components.FirstOrDefault(c => c.GetType().Name == type && !c._destroyed);
         }
+        public T[] GetComponents<T>() { return _components.Where(c => !c._destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
         {

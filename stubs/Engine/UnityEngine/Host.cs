@@ -115,6 +115,12 @@ namespace UnityEngine
             return _all.Where(g => !g._destroyed && !IsAsset(g)).ToList();
         }
 
+        /// <summary>The scene's root objects, inactive ones too, in the order they were made.</summary>
+        public static IEnumerable<GameObject> Roots()
+        {
+            return SceneObjects().Where(g => g.transform.parent == null);
+        }
+
         internal static bool IsAsset(GameObject go) { return go.transform.root.gameObject._asset; }
 
         internal static void Register(GameObject go) { _all.Add(go); }
@@ -159,14 +165,13 @@ namespace UnityEngine
 
         // Components and the lifecycle ----------------------------------------
 
-        internal static Component AddComponent(GameObject go, Type type, bool fill)
+        internal static Component AddComponent(GameObject go, Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (go._components.All(x => !r.m_Type0.IsInstanceOfType(x))) AddComponent(go, r.m_Type0, fill);
+                if (go._components.All(x => !r.m_Type0.IsInstanceOfType(x))) AddComponent(go, r.m_Type0);
             Component c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = go;
             go._components.Add(c);
-            if (fill) FillSerialized(c);
             Sync(go, false);
             return c;
         }
@@ -175,6 +180,7 @@ namespace UnityEngine
         internal static void Sync(GameObject go, bool children)
         {
             if (go._destroyed) return;
+            if (children && go.activeInHierarchy) FillTree(go.transform);
             bool active = go.activeInHierarchy && !IsAsset(go);
             foreach (Component c in go._components.ToList())
             {
@@ -182,6 +188,7 @@ namespace UnityEngine
                 if (active && !b._awoken)
                 {
                     b._awoken = true;
+                    FillSerialized(b);
                     Call(b, "Awake");
                 }
                 bool on = active && b.enabled && b._awoken;
@@ -211,7 +218,7 @@ namespace UnityEngine
         {
             if (go._destroyed || type.Assembly != _engine || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)
                 || type == typeof(Transform) || type.GetConstructor(Type.EmptyTypes) == null) return null;
-            return AddComponent(go, type, false);
+            return AddComponent(go, type);
         }
 
         internal static Transform PlaceholderChild(Transform parent, string name)
@@ -221,11 +228,22 @@ namespace UnityEngine
             return go.transform;
         }
 
-        /// <summary>Null serialized fields of the project's components get what loading a scene would leave:
-        /// engine and library objects as blank children, empty lists, arrays and strings.</summary>
-        static void FillSerialized(Component c)
+        /// <summary>As a scene loads, every waking object's fields are set before the first Awake runs.</summary>
+        static void FillTree(Transform t)
         {
-            if (c.GetType().Assembly == _engine) return;
+            if (!t._gameObject._activeSelf || IsAsset(t._gameObject)) return;
+            foreach (Component c in t._gameObject._components)
+                if (c is MonoBehaviour b && !b._awoken) FillSerialized(b);
+            foreach (Transform ch in t._children) FillTree(ch);
+        }
+
+        /// <summary>Null serialized fields of the project's components get what loading a scene would leave:
+        /// engine and library objects as blank children, empty lists, arrays and strings. It is done as the
+        /// component wakes, so that what the start wires first stays.</summary>
+        static void FillSerialized(MonoBehaviour c)
+        {
+            if (c.GetType().Assembly == _engine || ((MonoBehaviour)c)._filled) return;
+            ((MonoBehaviour)c)._filled = true;
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
                 if (f.GetValue(c) != null) continue;

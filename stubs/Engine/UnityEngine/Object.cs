@@ -39,7 +39,9 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject._keepOnLoad = true;
+            // As in Unity, only a root object is kept.
+            if (go != null && go.transform.parent == null) go._keepOnLoad = true;
+            else if (go != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects");
         }
 
         public static Object Instantiate(Object original)
@@ -113,7 +115,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        internal bool _awoken, _started;
+        internal bool _awoken, _started, _filled;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in _coroutines) if (c._root == routine) c._done = true; }

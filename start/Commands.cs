@@ -1,0 +1,161 @@
+// The start's commands, as a person or a script acts and looks:
+//   wait S | click PATH | call PATH Component.Method [args] | type PATH TEXT | dump [PATH] | quit
+// PATH is a '/'-separated path of object names from a scene root, e.g. "UI Root/PreloadGame/btnRandom".
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+    /// <summary>Runs one command line; false once the player should stop.</summary>
+    public static bool Execute(string line, TextWriter output)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return true;
+        string verb = line.Split(' ')[0], rest = line.Substring(verb.Length).Trim();
+        try
+        {
+            switch (verb)
+            {
+                case "wait":
+                    Host.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+                    break;
+                case "click":
+                    Click(Find(rest));
+                    Host.Frame();
+                    break;
+                case "call":
+                    Call(rest);
+                    Host.Frame();
+                    break;
+                case "type":
+                    Type(rest);
+                    Host.Frame();
+                    break;
+                case "dump":
+                    output.Write(Dump(rest.Length == 0 ? null : Find(rest)));
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + verb);
+                    break;
+            }
+        }
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException)
+        {
+            output.WriteLine("error: " + e.Message);
+        }
+        output.Flush();
+        return !Application.isQuitting;
+    }
+
+    /// <summary>The object at a path of names from a scene root (inactive ones too).</summary>
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Trim('/').Split('/');
+        foreach (GameObject root in Host.Roots().Where(r => r.name == parts[0]))
+        {
+            Transform t = root.transform;
+            for (int i = 1; i < parts.Length && t != null; i++)
+                t = t.Cast<Transform>().FirstOrDefault(c => c.name == parts[i]);
+            if (t != null) return t.gameObject;
+        }
+        throw new ArgumentException("no object at " + path);
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    /// <summary>What a click delivers: NGUI's OnClick to the object, or for a 3D object with a collider,
+    /// the pointer over it for one press of the button.</summary>
+    public static void Click(GameObject go)
+    {
+        Collider col = go.GetComponents<Collider>().FirstOrDefault();
+        if (col != null && go.GetComponent<UIWidget>() == null && go.GetComponent<UIButton>() == null)
+        {
+            foreach (Camera cam in Host.Roots().SelectMany(r => r.GetComponentsInChildren<Camera>()).Where(c => c.enabled))
+            {
+                Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
+                if (screen.z > 0 && Physics.Raycast(cam.ScreenPointToRay(screen), out RaycastHit hit, 1000f)
+                    && (hit.transform == go.transform || hit.transform.IsChildOf(go.transform)))
+                {
+                    Input.mousePosition = screen;
+                    Input.Press("Fire1");
+                    go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+                    Host.Frame();
+                    go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+                    return;
+                }
+            }
+        }
+        go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    static void Call(string rest)
+    {
+        // PATH may hold spaces: the component's "Type.Method" is the first word with a dot after it.
+        string[] words = rest.Split(' ');
+        int at = Array.FindIndex(words, 1, w => w.Contains('.'));
+        if (at < 0) throw new ArgumentException("call PATH Component.Method [args]");
+        GameObject go = Find(string.Join(" ", words.Take(at)));
+        string[] cm = words[at].Split('.');
+        Component c = go.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == cm[0])
+                      ?? throw new ArgumentException(PathOf(go.transform) + " has no " + cm[0]);
+        string[] args = words.Skip(at + 1).ToArray();
+        MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .FirstOrDefault(x => x.Name == cm[1] && x.GetParameters().Length == args.Length)
+                        ?? throw new ArgumentException(cm[0] + " has no " + cm[1] + " taking " + args.Length);
+        object[] values = m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+        try
+        {
+            if (m.Invoke(c, values) is System.Collections.IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);
+        }
+        catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+    }
+
+    static void Type(string rest)
+    {
+        // The text follows the path; the path is the longest prefix that names an object.
+        string[] words = rest.Split(' ');
+        for (int n = words.Length; n >= 1; n--)
+        {
+            GameObject go;
+            try { go = Find(string.Join(" ", words.Take(n))); }
+            catch (ArgumentException) { continue; }
+            string text = string.Join(" ", words.Skip(n));
+            UIInput input = go.GetComponents<UIInput>().FirstOrDefault();
+            if (input != null) input.value = text;
+            else go.GetComponent<UnityEngine.UI.InputField>().text = text;
+            return;
+        }
+        throw new ArgumentException("no object at " + rest);
+    }
+
+    /// <summary>The screen: the active hierarchy with each label's text, sprite name and texture size.</summary>
+    public static string Dump(GameObject from)
+    {
+        StringBuilder sb = new StringBuilder();
+        IEnumerable<GameObject> roots = from != null ? new[] { from } : Host.Roots().Where(r => r.activeSelf);
+        foreach (GameObject root in roots) Dump(root.transform, 0, sb);
+        return sb.ToString();
+    }
+
+    static void Dump(Transform t, int depth, StringBuilder sb)
+    {
+        if (!t.gameObject.activeSelf) return;
+        sb.Append(' ', depth * 2).Append(t.name);
+        foreach (Component c in t.gameObject.GetComponents<Component>())
+        {
+            if (c is UILabel l && l.enabled) sb.Append(" \"").Append(l.text.Replace("\n", "\\n")).Append('"');
+            else if (c is UISprite s && s.enabled && !string.IsNullOrEmpty(s.spriteName)) sb.Append(" [").Append(s.spriteName).Append(']');
+            else if (c is UITexture tx && tx.enabled && tx.mainTexture != null) sb.Append(" <").Append(tx.mainTexture.width).Append('x').Append(tx.mainTexture.height).Append('>');
+        }
+        sb.Append('\n');
+        foreach (Transform child in t) Dump(child, depth + 1, sb);
+    }
+}
