@@ -1,5 +1,6 @@
 // The start's commands, as a person or a script acts and looks:
 //   wait S | click PATH | call PATH Component.Method [args] | type PATH TEXT | dump [PATH] | quit
+// (type sets an input's text, or picks a popup list's item by its text)
 // PATH is a '/'-separated path of object names from a scene root, e.g. "UI Root/PreloadGame/btnRandom".
 using System;
 using System.Collections.Generic;
@@ -129,7 +130,9 @@ public static class Commands
             catch (ArgumentException) { continue; }
             string text = string.Join(" ", words.Skip(n));
             UIInput input = go.GetComponents<UIInput>().FirstOrDefault();
+            UIPopupList list = go.GetComponents<UIPopupList>().FirstOrDefault();
             if (input != null) input.value = text;
+            else if (list != null) list.value = text;
             else go.GetComponent<UnityEngine.UI.InputField>().text = text;
             return;
         }

@@ -4,7 +4,7 @@
 using System;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
     /// <summary>The scene that the player loads first on the mobile build.</summary>
     public const string MobileMenu = "MobileMenu";
@@ -30,6 +30,32 @@ public static class Scenes
     static T Add<T>(Transform parent, string name, string tag = null) where T : Component
     {
         return Node(parent, name, tag).AddComponent<T>();
+    }
+
+    /// <summary>A slider of pages named and set up in order, each linked to its neighbours.</summary>
+    static VerticalSlider Slider<T>(Transform parent, string name, params Action<T>[] pages) where T : VerticalSliderItem
+    {
+        VerticalSlider slider = Add<VerticalSlider>(parent, name);
+        slider.items = new System.Collections.Generic.List<VerticalSliderItem>();
+        foreach (Action<T> setUp in pages)
+        {
+            T item = Add<T>(slider.transform, "page" + slider.items.Count);
+            setUp(item);
+            if (slider.items.Count > 0)
+            {
+                item.leftItem = slider.items[slider.items.Count - 1];
+                item.leftItem.rightItem = item;
+            }
+            slider.items.Add(item);
+        }
+        slider.currentItem = slider.items[0];
+        return slider;
+    }
+
+    /// <summary>A prefab: an object kept out of the scene with one component of the project's.</summary>
+    static T Prefab<T>(string name) where T : Component
+    {
+        return Host.NewAsset(name).AddComponent<T>();
     }
 
     /// <summary>Builds a root inactive, lets build wire it, then wakes it as a loaded scene wakes.</summary>
@@ -77,24 +103,71 @@ public static class Scenes
         });
     }
 
+    /// <summary>The menu scene of the web build, its roots wired before any of them wakes.</summary>
+    public class WebScene
+    {
+        public GameObject UIRoot, Panels, Gui, Menu;
+        public MainMenuPage MainMenu;
+        public UpPage Up;
+        public ChatPage Chat;
+        public MessagerPage Messager;
+    }
+
+    /// <summary>The menu scene of the mobile build: the screens under one root kept across scene loads.</summary>
+    public class MobileScene
+    {
+        public GameObject UIRoot;
+        public UIScreenManager Screens;
+        public UIScreenLoader Loader;
+        public UIScreenMain Main;
+        public UIScreenProfile Profile;
+        public UIScreenChat Chat;
+        public UIScreenGameInfo GameInfo;
+        public UIScreenShop Shop;
+        public UIScreenStatistics Statistics;
+        public UIScreenMessages Messages;
+        public UIScreenPrivateChat PrivateChat;
+        public UIScreenContacts Contacts;
+        public UIScreenBonus Bonus;
+    }
+
+    // Each part of the program wires what its jobs need (Scenes.*.cs).
+    static partial void WebLobby(WebScene scene);
+    static partial void WebSocial(WebScene scene);
+    static partial void WebProfile(WebScene scene);
+    static partial void MobileLobby(MobileScene scene);
+    static partial void MobileSocial(MobileScene scene);
+    static partial void MobileProfile(MobileScene scene);
+
+    static GameObject Inactive(string name, string tag)
+    {
+        GameObject go = Node(null, name, tag);
+        go.SetActive(false);
+        return go;
+    }
+
     static void WebMenu()
     {
         SoundManagerRoot();
-        MessagerPage messager = null;
-        Root("GuiMenuController", "GuiMenuController", go =>
+        WebScene scene = new WebScene
         {
-            Add<ChatPage>(go.transform, "ChatPage");
-            messager = Add<MessagerPage>(go.transform, "MessagerPage", "Messager");
-            UpPage up = Add<UpPage>(go.transform, "UpPanel");
-            up._messPages = messager;
-            up._sound = SoundManager.Instance._sounds;
-        });
-        Root("MainMenu", null, go =>
-        {
-            MainMenuPage menu = go.AddComponent<MainMenuPage>();
-            menu.mainManagerPrefab = MainManagerPrefab();
-            menu.PrefabNetworkManager = NetworkManagerPrefab();
-        });
+            UIRoot = Inactive("UI Root", "UI Root"),
+            Panels = Inactive("UI_RootPanels", "UI_RootPanels"),
+            Gui = Inactive("GuiMenuController", "GuiMenuController"),
+            Menu = Inactive("MainMenu", null),
+        };
+        scene.Chat = Add<ChatPage>(scene.Gui.transform, "ChatPage");
+        scene.Messager = Add<MessagerPage>(scene.Gui.transform, "MessagerPage", "Messager");
+        scene.Up = Add<UpPage>(scene.Gui.transform, "UpPanel");
+        scene.Up._messPages = scene.Messager;
+        scene.Up._sound = SoundManager.Instance._sounds;
+        scene.MainMenu = scene.Menu.AddComponent<MainMenuPage>();
+        scene.MainMenu.mainManagerPrefab = MainManagerPrefab();
+        scene.MainMenu.PrefabNetworkManager = NetworkManagerPrefab();
+        WebLobby(scene);
+        WebSocial(scene);
+        WebProfile(scene);
+        foreach (GameObject root in new[] { scene.Menu, scene.UIRoot, scene.Panels, scene.Gui }) root.SetActive(true);
     }
 
     static void MobileMenuScene()
@@ -107,34 +180,51 @@ public static class Scenes
             go.AddComponent<PlayerConf>();
         });
         Root("NetworkManager", "NetworkManager", go => go.AddComponent<NetworkManager>());
-        Root("UI Root", null, go =>
+        MobileScene scene = new MobileScene { UIRoot = Inactive("UI Root", null) };
+        GameObject go = scene.UIRoot;
+        go.AddComponent<DontDestroyObject>();
+        scene.Screens = go.AddComponent<UIScreenManager>();
+        scene.Screens._Messager = go.AddComponent<Messager>();
+        scene.Screens._GooglePlayMarket = go.AddComponent<GooglePlayMarket>();
+
+        scene.Loader = Add<UIScreenLoader>(go.transform, "Loader");
+        // The "don't save my login" mark is off until the player sets it.
+        scene.Loader.btnSaveData = Node(scene.Loader.transform, "btnSaveData");
+        scene.Loader.btnSaveData.SetActive(false);
+        scene.Loader._vkRegit = Add<VkRegistration>(scene.Loader.transform, "vkRegistration");
+
+        UIScreenMain main = scene.Main = Add<UIScreenMain>(go.transform, "Main");
+        main.screenName = "Main";
+        main.roulette = Add<GameRoulette>(main.transform, "roulette");
+        main.roulette.prefab_RouletteItem = Prefab<GameRouletteItem>("RouletteItem").gameObject;
+        main.gameTypesBtns = new System.Collections.Generic.List<GameRow_TypeButton>();
+        foreach (GameRow_TypeButton.GameType type in new[] { GameRow_TypeButton.GameType.Card, GameRow_TypeButton.GameType.Table })
         {
-            go.AddComponent<DontDestroyObject>();
-            UIScreenManager screens = go.AddComponent<UIScreenManager>();
-            screens._Messager = go.AddComponent<Messager>();
-            screens._GooglePlayMarket = go.AddComponent<GooglePlayMarket>();
-            Add<UIScreenLoader>(go.transform, "Loader");
-            UIScreenMain main = Add<UIScreenMain>(go.transform, "Main");
-            main.screenName = "Main";
-            main.roulette = Add<GameRoulette>(main.transform, "roulette");
-            main.roulette.prefab_RouletteItem = Host.NewAsset("RouletteItem");
-            main.roulette.prefab_RouletteItem.AddComponent<GameRouletteItem>();
-            main.gameTypesBtns = new System.Collections.Generic.List<GameRow_TypeButton>();
-            foreach (GameRow_TypeButton.GameType type in new[] { GameRow_TypeButton.GameType.Card, GameRow_TypeButton.GameType.Table })
-            {
-                GameRow_TypeButton btn = Add<GameRow_TypeButton>(main.transform, "btn" + type);
-                btn.type = type;
-                main.gameTypesBtns.Add(btn);
-            }
-            Add<UIScreenProfile>(go.transform, "Profile").screenName = "Profile";
-            Add<UIScreenChat>(go.transform, "Chat");
-            Add<UIScreenGameInfo>(go.transform, "GameInfo");
-            Add<UIScreenShop>(go.transform, "Shop");
-            Add<UIScreenStatistics>(go.transform, "Statistics");
-            Add<UIScreenMessages>(go.transform, "Messages");
-            Add<UIScreenPrivateChat>(go.transform, "PrivateChat");
-            Add<UIScreenContacts>(go.transform, "Contacts");
-            main.BonusPage = Add<UIScreenBonus>(go.transform, "Bonus");
-        });
+            GameRow_TypeButton btn = Add<GameRow_TypeButton>(main.transform, "btn" + type);
+            btn.type = type;
+            main.gameTypesBtns.Add(btn);
+        }
+
+        UIScreenProfile profile = scene.Profile = Add<UIScreenProfile>(go.transform, "Profile");
+        profile.screenName = "Profile";
+        profile.popup_profile_actions = Add<UIPopupList>(profile.transform, "popup_profile_actions");
+        profile.popup_profile_actions.onChange.Add(new EventDelegate(profile, "HandleDropdownAction"));
+        profile.GameInfoSlider = Slider<Profile_SliderItem>(profile.transform, "GameInfoSlider",
+            p => p.type = Profile_SliderItem.Type.Stats, p => p.type = Profile_SliderItem.Type.Achievements,
+            p => p.type = Profile_SliderItem.Type.History);
+        profile.prefab_gamesListItem = Prefab<Profile_GamesListItem>("GamesListItem").gameObject;
+
+        scene.Chat = Add<UIScreenChat>(go.transform, "Chat");
+        scene.GameInfo = Add<UIScreenGameInfo>(go.transform, "GameInfo");
+        scene.Shop = Add<UIScreenShop>(go.transform, "Shop");
+        scene.Statistics = Add<UIScreenStatistics>(go.transform, "Statistics");
+        scene.Messages = Add<UIScreenMessages>(go.transform, "Messages");
+        scene.PrivateChat = Add<UIScreenPrivateChat>(go.transform, "PrivateChat");
+        scene.Contacts = Add<UIScreenContacts>(go.transform, "Contacts");
+        main.BonusPage = scene.Bonus = Add<UIScreenBonus>(go.transform, "Bonus");
+        MobileLobby(scene);
+        MobileSocial(scene);
+        MobileProfile(scene);
+        go.SetActive(true);
     }
 }

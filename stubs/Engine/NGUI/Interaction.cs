@@ -212,12 +212,6 @@ public class UIPopupList : MonoBehaviour
         _open = false;
     }
 
-    // With nothing chosen, the first item is, as in NGUI.
-    void Start()
-    {
-        if (string.IsNullOrEmpty(_value) && items.Count > 0) value = items[0];
-    }
-
     // A click opens the list, a second click closes it.
     void OnClick()
     {

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>Starts the player as the start does, against a server stand-in of its own on a free
+/// loopback port, with saved settings in a file of its own.</summary>
+public abstract class PlayerTest : IDisposable
+{
+    protected readonly GameServer Server;
+    protected readonly StringWriter Log = new StringWriter();
+    readonly string _prefs = Path.GetTempFileName();
+    readonly TextWriter _stderr = Console.Error;
+
+    protected PlayerTest()
+    {
+        Host.Reset();
+        Debug.Out = Log;
+        Console.SetError(Log);
+        Environment.SetEnvironmentVariable("UNITY_PREFS", _prefs);
+        PlayerPrefs.Reload();
+        GlobalData.isOnLine = false;
+        Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "data"));
+        Server.Start(0);
+    }
+
+    protected void Boot(bool mobile, string webHash = "test_android_2")
+    {
+        Program.Boot(mobile, Server.Url, webHash);
+    }
+
+    /// <summary>Runs the start's commands, as a script fed to it would.</summary>
+    protected string Do(params string[] lines)
+    {
+        StringWriter output = new StringWriter();
+        foreach (string line in lines) Commands.Execute(line, output);
+        return output.ToString();
+    }
+
+    protected static string Text(string path) { return Commands.Find(path).GetComponent<UILabel>().text; }
+    protected static bool Shown(string path) { return Commands.Find(path).activeInHierarchy; }
+
+    public void Dispose()
+    {
+        Server.Dispose();
+        Console.SetError(_stderr);
+        Debug.Out = _stderr;
+        File.Delete(_prefs);
+    }
+}
