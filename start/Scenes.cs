@@ -11,10 +11,13 @@ public static partial class Scenes
 
     public static void Register()
     {
+        // Prefabs of an earlier run of the player in this process are gone (Host.Reset).
+        _games = null;
+        _mainManagerPrefab = _networkManagerPrefab = null;
         Host.RegisterScene("MainMenu", WebMenu);
         Host.RegisterScene(MobileMenu, MobileMenuScene);
-        Host.RegisterScene("WebPlaying", () => { });
-        Host.RegisterScene("MobilePlaying", () => { });
+        Host.RegisterScene("WebPlaying", () => PlayingScene(false));
+        Host.RegisterScene("MobilePlaying", () => PlayingScene(true));
         Host.RegisterScene("EmptyScene", () => { });
     }
 
@@ -149,6 +152,7 @@ public static partial class Scenes
     static void WebMenu()
     {
         SoundManagerRoot();
+        BuildGames();
         WebScene scene = new WebScene
         {
             UIRoot = Inactive("UI Root", "UI Root"),
@@ -186,6 +190,7 @@ public static partial class Scenes
         scene.Screens = go.AddComponent<UIScreenManager>();
         scene.Screens._Messager = go.AddComponent<Messager>();
         scene.Screens._GooglePlayMarket = go.AddComponent<GooglePlayMarket>();
+        scene.Screens.PrebabGames = PrebabGames();
 
         scene.Loader = Add<UIScreenLoader>(go.transform, "Loader");
         // The "don't save my login" mark is off until the player sets it.

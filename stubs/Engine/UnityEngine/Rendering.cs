@@ -384,7 +384,7 @@ namespace UnityEngine
         /// <summary>The bundle that a download of that name brings, or null where none is registered.</summary>
         public static AssetBundle Load(string bundleName)
         {
-            return _registered.TryGetValue(bundleName, out List<GameObject> list) ? new AssetBundle(list) : null;
+            return _registered.TryGetValue(bundleName, out List<GameObject> list) ? new AssetBundle(list.Where(o => o != null).ToList()) : null;
         }
 
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
