@@ -12,20 +12,16 @@ public class UIGrid : MonoBehaviour
     public bool repositionNow;
 
     /// <summary>The active children in sibling order, as a new list.</summary>
-    public List<Transform> GetChildList()
-    {
-        List<Transform> list = new List<Transform>();
-        foreach (Transform child in transform)
-            if (child.gameObject.activeSelf) list.Add(child);
-        return list;
-    }
+    public List<Transform> GetChildList() { return Children(transform, false); }
 
     /// <summary>All children, inactive ones too, in sibling order, as a new list.</summary>
-    public List<Transform> GetAllChildList()
+    public List<Transform> GetAllChildList() { return Children(transform, true); }
+
+    internal static List<Transform> Children(Transform parent, bool inactiveToo)
     {
         List<Transform> list = new List<Transform>();
-        foreach (Transform child in transform)
-            list.Add(child);
+        foreach (Transform child in parent)
+            if (inactiveToo || child.gameObject.activeSelf) list.Add(child);
         return list;
     }
 
@@ -61,22 +57,10 @@ public class UITable : MonoBehaviour
     public bool repositionNow;
 
     /// <summary>The active children in sibling order, as a new list.</summary>
-    public List<Transform> GetChildList()
-    {
-        List<Transform> list = new List<Transform>();
-        foreach (Transform child in transform)
-            if (child.gameObject.activeSelf) list.Add(child);
-        return list;
-    }
+    public List<Transform> GetChildList() { return UIGrid.Children(transform, false); }
 
     /// <summary>All children, inactive ones too, in sibling order, as a new list.</summary>
-    public List<Transform> GetChildFullList()
-    {
-        List<Transform> list = new List<Transform>();
-        foreach (Transform child in transform)
-            list.Add(child);
-        return list;
-    }
+    public List<Transform> GetChildFullList() { return UIGrid.Children(transform, true); }
 
     /// <summary>One column: each active child's widgets go below the previous child's, left edges at 0.</summary>
     public void Reposition()

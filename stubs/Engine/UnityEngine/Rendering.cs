@@ -94,8 +94,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c;
         }
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length)); }
         public void Apply() { }
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -324,7 +322,6 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public bool legacy;
         internal float _length;
         public float length { get { return _length; } }
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
@@ -359,12 +356,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop, mute;
-        public float volume = 1f;
+        public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { }
     }
 
     /// <summary>An asset bundle: the start registers each bundle's prefabs by the bundle's file name.</summary>
@@ -391,7 +386,6 @@ namespace UnityEngine
         {
             return new AssetBundleRequest { asset = _objects.FirstOrDefault(o => o.name == name && type.IsInstanceOfType(o)), isDone = true, progress = 1f };
         }
-        public Object[] LoadAllAssets() { return _objects.ToArray(); }
     }
 
     public class AssetBundleRequest : AsyncOperation

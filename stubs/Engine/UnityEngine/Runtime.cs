@@ -33,9 +33,8 @@ namespace UnityEngine
         public static int targetFrameRate;
         public static string loadedLevelName { get; internal set; } = "";
 
-        /// <summary>The web page's side of ExternalCall and ExternalEval (the start answers it).</summary>
+        /// <summary>The web page's side of ExternalCall (the start answers it).</summary>
         public static Action<string, object[]> externalCall;
-        public static Action<string> externalEval;
 
         public static void ExternalCall(string functionName, params object[] args)
         {
@@ -45,7 +44,6 @@ namespace UnityEngine
         public static void ExternalEval(string script)
         {
             Debug.Log("ExternalEval " + (script.Length > 80 ? script.Substring(0, 80) + "..." : script));
-            externalEval?.Invoke(script);
         }
         public static AsyncOperation LoadLevelAsync(string name) { return Host.LoadLevelAsync(name); }
         /// <summary>Ends the player: the start's loop sees it and stops.</summary>
@@ -64,13 +62,11 @@ namespace UnityEngine
     {
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
         public static int width = 1280, height = 720;
-        public static bool fullScreen;
         public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height } }; } }
         public static void SetResolution(int w, int h, bool full)
         {
             width = w;
             height = h;
-            fullScreen = full;
         }
     }
 
@@ -150,7 +146,6 @@ namespace UnityEngine
         public static string GetString(string key, string def = "") { return Values.TryGetValue(key, out string v) ? v : def; }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void Save()
         {
             File.WriteAllLines(FilePath, Values.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value)));
