@@ -263,6 +263,9 @@ public class BridgeManager :  BaseGame
 				int pl = nextPl == 1?4:nextPl-1;
                 MarkState(strInfo[1], pl);
 			}
+			// A restored seat whose turn it is to bid gets the panel (ReloadGame set myGoing).
+			if(myGoing)
+				StartCoroutine(ShowStakes(0f, true));
 		}
 		else if(strInfo[0] == "2") //throw cards
 		{
@@ -685,10 +688,10 @@ public class BridgeManager :  BaseGame
 				// A card this client played itself is already animated locally, so only other
 				// seats' cards are replayed. A dummy card is skipped once a declarer is known,
 				// because the declarer plays it from this client. The exception is when this
-				// client sits in the dummy's seat.
+				// client sits in the dummy's seat. A replay (isPlayer) shows every card.
 				bool cansel = bolvanPl == numPlayer && numPlControl != -1?false:true;
 				bool hodBolvan = bolvanPl == numPlayer && currPlayer == numPlayer?true:false;
-				if((numPlayer != currPlayer && cansel) || hodBolvan)
+				if((numPlayer != currPlayer && cansel) || hodBolvan || isPlayer)
 				{
 					// Waits for the previous card animation to finish before moving the next card
 					// to the centre.
@@ -703,8 +706,8 @@ public class BridgeManager :  BaseGame
                     Transform tr = GetTr(numPlayer);
                     // Other hands hold face-down placeholder cards. The last placeholder in the
                     // hand takes the real card's face and identity, and it becomes the card that
-                    // is played.
-                    Card bolvanka = GetBolvanka(tr);
+                    // is played. A card already shown in that hand (the dummy's) is played itself.
+                    Card bolvanka = needCard.tr.parent == tr ? needCard : GetBolvanka(tr);
 
 				    SwappingCards(bolvanka, needCard);
 			        bolvanka.bBolvanka = false;
@@ -1243,7 +1246,7 @@ public class BridgeManager :  BaseGame
 		    }
             else if(enterStatus == ENTER_STATUS.Guest)
 		    {
-                StartCoroutine(LoadState(_strStartState));
+                RunGuest();
 		    }
 		    else if(enterStatus == ENTER_STATUS.History)
 		    {

@@ -766,17 +766,18 @@ public class DominoManager : BaseGame
 							GlobalData.DOMINO_TYPE needType = StringToDomino(strHod[i]);
 
 							// The local player's own placement was already animated by DoMyHod
-							// after "ok", so only other players' tiles are moved here.
+							// after "ok", so only other players' tiles are moved here; a replay
+							// (History) lays every seat's tiles.
 							if(typeHod == 1)
 							{
-								if(numPlayer == currPlayer)
+								if(numPlayer == currPlayer && !isPlayer)
 								{
 									//put
 									waitingStep = false; 
 								}
 								else
 								{
-									if(numPlayer != currPlayer)
+									if(numPlayer != currPlayer || isPlayer)
 									{
 										// An opponent's tiles are face-down placeholders. SwapDice
 										// gives the first one the identity of the tile that was

@@ -505,7 +505,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
         numPlayers = int.Parse(pls[0]);
         _gGUI.SetNumPlayers(numPlayers);
 
-        for (int i = 1; i < pls.Length - 1; i++)
+        for (int i = 1; i < pls.Length - 2; i++)
         {
             if (_mManager._myId == int.Parse(pls[i]))
             {
@@ -519,7 +519,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
 
         _gGUI.SetNumPlayers(numPlayers);
         _gGUI.SetMySelf(currPlayer, numPlayers);
-        for (int i = 1; i < pls.Length - 1; i++)
+        for (int i = 1; i < pls.Length - 2; i++)
         {
             _gGUI.GetUserInfo(i);
         }
@@ -1029,7 +1029,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
                         {
                             case WhoFistStep.Me:
                             case WhoFistStep.NoCards:
-                                _plOnAttack = currPlayer + 1 > numPlayers ? 1 : _nextPl + 1;
+                                _plOnAttack = currPlayer + 1 > numPlayers ? 1 : currPlayer + 1;
                                 break;
                             case WhoFistStep.NoMe:
                             case WhoFistStep.OnAttack:

@@ -86,9 +86,29 @@ public abstract class GameGuiBase : MonoBehaviour
     {
     }
 
-    /// <summary>Final score ("a,b,...") on the end panel.</summary>
+    /// <summary>
+    /// Final score ("a,b,...", in seat order) on the end panel: prizes/countItemN/chet_1..N, and the
+    /// first word of each seat's nick under its slot prizes/N_seat.
+    /// </summary>
     public virtual void GameStatusCounts(string counts)
     {
+        string[] scores = counts.Split(',');
+        Transform prizes = _panelEnd != null ? _panelEnd.FindChild("prizes") : null;
+        if (prizes == null)
+        {
+            return;
+        }
+        Transform item = prizes.FindChild("countItem" + scores.Length);
+        item.gameObject.SetActive(true);
+        for (int i = 1; i <= scores.Length; i++)
+        {
+            item.FindChild("chet_" + i).GetComponent<UILabel>().text = scores[i - 1];
+            PlayerInfo info = _plsInfo.Find(pl => pl.posPl == i);
+            if (info != null)
+            {
+                prizes.FindChild(scores.Length + "_" + i).FindChild("txtName").GetComponent<UILabel>().text = info.nick.Split(' ')[0];
+            }
+        }
     }
 
     /// <summary>

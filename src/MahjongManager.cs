@@ -386,6 +386,9 @@ public class MahjongManager : BaseGame
 
                         // проигрываем
                         StartCoroutine(ReadHod(item));
+                        // start_game has stopped play: this loop ends, RestartGame polls anew.
+                        if (!_playing)
+                            yield break;
                         while (_deck == null || waitingStep)
                             yield return new WaitForSeconds(0.25f);
                     }
@@ -1360,8 +1363,8 @@ public class MahjongManager : BaseGame
             StartCoroutine(CanGoing(4, true));
         }
 
-        // A seated player's poll loop is not restarted here. Spectators and replays need a fresh
-        // WaitAnswer, since start_game set _playing to false.
+        // The poll loop that read start_game has ended, so a new one is started; a replay
+        // (History, isPlayer) reads its steps without one.
         if (!isPlayer)
         {
             StartCoroutine(WaitAnswer(1f));

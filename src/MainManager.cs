@@ -22,6 +22,7 @@ public class MainManager : MonoBehaviour
     bool _IsAdmin;
     LogsPage _logs;
     bool _loopOnLine;
+    int _loopNumber;
 
     readonly List<UserData> _users = new List<UserData>();
     readonly List<AvaData> _avas = new List<AvaData>();
@@ -307,6 +308,8 @@ public class MainManager : MonoBehaviour
             yield break;
 
         _loopOnLine = true;
+        // A loop stopped by PlayGame ends after its wait even when a newer loop has set the flag again.
+        int loop = ++_loopNumber;
 
         // Without a hash the server cannot identify the player, so the loop flag is reset and a
         // later call may start over.
@@ -322,7 +325,7 @@ public class MainManager : MonoBehaviour
         // to 15 s.
         var startWaitTimer = waitTime;
 
-        while (_loopOnLine)
+        while (_loopOnLine && loop == _loopNumber)
         {
             var formUpdate = new WWWForm();
             formUpdate.AddField("api", "user");

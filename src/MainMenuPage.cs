@@ -126,6 +126,9 @@ public class MainMenuPage : MonoBehaviour {
 		StartCoroutine( NumPlayersInGames( 2.0f ) );
 		
 		StartCoroutine( UserInfo( 10.0f ) );
+
+		// The users list names the players in the table list and the tournament brackets.
+		_mManager.ReadAllIds();
 	}
 
     public void set_hash(string hsh)

@@ -866,7 +866,7 @@ public class MessagerPage : MonoBehaviour
 
         int id = _mManager.GetIdByLogin(str);
         Color col;
-        if (id == -1)
+        if (id == 0)
         {
             col = Color.gray;
             _selId = -1;

@@ -29,6 +29,10 @@ public class NetworkManager : MonoBehaviour
     /// </summary>
     private bool _checkGame;
     /// <summary>
+    /// Number of the newest GameChecking loop; an older one ends at its next check.
+    /// </summary>
+    private int _checkNumber;
+    /// <summary>
     /// Id of the last chat message received, sent as "lid" with each chat read.
     /// </summary>
     private int _lid;
@@ -740,20 +744,21 @@ public class NetworkManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the shared _checkGame flag on entry. A second GameCheck started while one is running
-    /// shares that flag, so both loops poll until something clears it.
+    /// Sets the shared _checkGame flag on entry. A second GameCheck takes over from one already
+    /// running, which ends after its wait.
     /// </summary>
     private IEnumerator GameChecking(NewRequestEventHandler funcAction, int tid, float waitTime)
     {
         _checkGame = true;
+        int check = ++_checkNumber;
         Debug.Log("run GameCheckStart");
 
-        while (_checkGame)
+        while (_checkGame && check == _checkNumber)
         {
             yield return new WaitForSeconds(waitTime);
             // The flag is checked again after the wait. A cancel or exit that lands during the
             // wait then sends no further games_check request.
-            if (!_checkGame)
+            if (!_checkGame || check != _checkNumber)
                 yield break;
 
             var form = new WWWForm();
@@ -1506,8 +1511,8 @@ public class NetworkManager : MonoBehaviour
                     yield break;
                 }
 
-                var mLastMsg = mMsgs[1].Split(';');
-                // The first ';' field of the second segment becomes the new _lid. If it is not an
+                var mLastMsg = mMsgs[Math.Max(1, mMsgs.Length - 2)].Split(';');
+                // The first ';' field of the last record becomes the new _lid. If it is not an
                 // integer, TryParse sets _lid to 0, so the next read starts from 0.
                 int.TryParse(mLastMsg[0], out _lid);
                 if (funcAction != null)

@@ -196,7 +196,7 @@ public class QuestPage : MonoBehaviour
 		}
 		else // has a quest for today
 		{
-			if( _bOpenClose ) {
+			if( !_trQuest.gameObject.activeSelf ) {
 				// Badge and icon are updated only while the panel is closed; index 2 is read
 				// without a length check, so any reply other than "na" must be at least three
 				// characters.

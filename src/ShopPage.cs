@@ -491,9 +491,9 @@ public class ShopPage : MonoBehaviour
         yield return w;
         if (w.error == null)
         {         
-            // Any non-empty body counts as success; an empty body is shown as a failed purchase. A
+            // An empty body or "nm" (not enough dolphins) is shown as a failed purchase. A
             // transport error is only logged, with no message to the player.
-            if (w.text != string.Empty)
+            if (w.text != string.Empty && w.text != "nm")
             {
                 _txtError.text = "Покупка прошла успешно!";
                 SoundManager.Instance.Buy();
@@ -528,7 +528,7 @@ public class ShopPage : MonoBehaviour
         yield return w;
         if (w.error == null)
         {         
-            if (w.text != string.Empty)
+            if (w.text != string.Empty && w.text != "nm")
             {
                 _txtError.text = "Покупка прошла успешно!";
                 SoundManager.Instance.Buy();

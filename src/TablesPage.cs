@@ -587,7 +587,7 @@ public class TablesPage : MonoBehaviour {
         if (GlobalData.game_ss_type == 13 || GlobalData.game_ss_type == 15)  //bridge, king = 4 players
             return;
 
-        Transform tr = tabNewGame.FindChild(str);
+        Transform tr = randomGame.FindChild(str);
         Transform trNumGame = tr.FindChild("select");
         // Toggling a seat's "select" marker moves the count by one, keeping _numPlRandom equal to
         // the number of selected seats.

@@ -260,7 +260,7 @@ public class TournamentPage : MonoBehaviour{
 		}
 		if(_itemTour==null){return;}
 		_itemTour.SetActive(true);
-		int isWin = int.Parse(strData[2].ToString());
+		int isWin = int.Parse(tourIF[1]);
 		// The modal is shown only while it is closed, so repeated polls do not reopen it.
 		if(isWin == _mManager._myId && !modalWinLoss.activeSelf){
 			ShowWinLoss(isWin, 0, 0);

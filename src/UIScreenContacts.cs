@@ -137,9 +137,6 @@ public class UIScreenContacts : UIScreen
                 }
             }
 		}
-		// Equal counts are taken to mean no friend was dropped, which holds only while the answer
-		// has no duplicate ids and every old id is still in it.
-		if (loadedsUser.Count != children.Count) {
 			for (int i = 0; i < children.Count; i++) {
 				int currId = int.Parse(children[i].name);
 				bool isHave = loadedsUser.Any(idNeed => currId == idNeed);
@@ -147,7 +144,6 @@ public class UIScreenContacts : UIScreen
 					RemoveFriendItem(children[i].GetComponent<FriendsTableItem>());
 				}
 			}
-		}
         friendsItems_grid.Reposition();
         friendsItems_scroll.SetDragAmount(0, 0, true);
 

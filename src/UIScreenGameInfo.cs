@@ -325,8 +325,9 @@ public class UIScreenGameInfo : UIScreen
 	}
 	
 	/// <summary>
-	/// Reply format "players;level;progress;max". Shorter replies are ignored; a max of 0 divides
-	/// float by zero and gives an infinite or NaN fill amount instead of throwing.
+	/// Reply format "level;players;progress;max", as the web page and the profile read it. Shorter
+	/// replies are ignored; a max of 0 divides float by zero and gives an infinite or NaN fill
+	/// amount instead of throwing.
 	/// </summary>
 	private void GameInfo (object sender, AnswerWebParams sendparams) 
 	{
@@ -335,8 +336,8 @@ public class UIScreenGameInfo : UIScreen
 		string[] result = sendparams.text.Split(';');
 		if (result.Length < 4) {return;}
 		
-		PlayersNum.text = result[0];
-		LevelNum.text = result[1];
+		PlayersNum.text = result[1];
+		LevelNum.text = result[0];
 		LevelGamePercent.text = result[2] + "/" + result[3];
 		LevelGame.fillAmount = (System.Single.Parse(result[2]) / System.Single.Parse(result[3]));
 	}

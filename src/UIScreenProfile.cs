@@ -968,7 +968,7 @@ public class UIScreenProfile : UIScreen
     {
         string[] para = wwwGet.text.Split(new char[] { ';' });
 
-        if (para.Length < 2)
+        if (wwwGet.text.Length == 0)
         {
             return;
         }
@@ -1056,9 +1056,8 @@ public class UIScreenProfile : UIScreen
     {
         string[] c2Array = wwwGet.text.Split(new char[] { ';' });
 
-        // A reply with no ';' is treated as no history. A single record is indistinguishable from
-        // this and is not shown.
-        if (c2Array.Length <= 1)
+        // An empty reply is treated as no history.
+        if (wwwGet.text.Length == 0)
         {
             return;
         }

@@ -1031,6 +1031,7 @@ public class UIScreenShop : UIScreen
 			if (_timeStarting<0)
 			{
 				_isTimersFishkaFree = false;				
+				_timeStarting = 0;
 				_txtFishkaFree.text = "Готовы";
 				
 				yield break;

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 /// prefabShotDown2DList in 2D). Pawns take the pawn places in order; kings, and pawns once those
 /// are full, take the figure places, stacking on the last one (or on the tray itself when it has
 /// none). A piece in the tray has its colliders off, so the board's raycasts and clicks miss it.
+/// Given the "core" of a 3D piece (what the raycasts meet), the whole piece moves.
 /// </summary>
 public class shotDownList : MonoBehaviour
 {
@@ -41,9 +42,12 @@ public class shotDownList : MonoBehaviour
 
     void Put(GameObject go, Transform place)
     {
-        foreach (BoxCollider col in go.GetComponentsInChildren<BoxCollider>())
+        Transform piece = go.transform;
+        if (piece.parent != null && piece.parent.GetComponent<Shape>() != null)
+            piece = piece.parent;
+        foreach (BoxCollider col in piece.GetComponentsInChildren<BoxCollider>())
             col.enabled = false;
-        go.transform.parent = transform;
-        go.transform.position = place.position;
+        piece.parent = transform;
+        piece.position = place.position;
     }
 }

@@ -77,7 +77,7 @@ public static class Commands
     public static void Click(GameObject go)
     {
         Collider col = go.GetComponents<Collider>().FirstOrDefault();
-        if (col != null && go.GetComponent<UIWidget>() == null && go.GetComponent<UIButton>() == null)
+        if (col != null && go.GetComponents<UIWidget>().Length == 0 && go.GetComponents<UIButton>().Length == 0)
         {
             foreach (Camera cam in Host.Roots().SelectMany(r => r.GetComponentsInChildren<Camera>()).Where(c => c.enabled))
             {

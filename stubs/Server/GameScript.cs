@@ -81,7 +81,8 @@ public class GameScript
         return script;
     }
 
-    public int Seat { get { return InitField(0); } }
+    /// <summary>The player's seat: the init reply's first field, a number or backgammon's "white"/"black".</summary>
+    public int Seat { get { string s = Init.Split(';')[0]; return s == "white" ? 1 : s == "black" ? 2 : InitField(0); } }
     public int Gid { get { return InitField(1); } }
     public int NumPlayers { get { return InitField(2); } }
 

@@ -273,14 +273,18 @@ public class GameServer : IDisposable
             case "friends_add":
                 if (guid == null || guid == me)
                     return "error";
+                // Friendship goes both ways, as in the seed: each sees the other in his list.
                 if (!me.Friends.Contains(guid.Id))
                     me.Friends.Add(guid.Id);
+                if (!guid.Friends.Contains(me.Id))
+                    guid.Friends.Add(me.Id);
                 QuestDone(me, 1);
                 return "ok";
             case "friends_del":
                 if (guid == null)
                     return "error";
                 me.Friends.Remove(guid.Id);
+                guid.Friends.Remove(me.Id);
                 return "ok";
             case "friends_isset":
                 return guid != null && me.Friends.Contains(guid.Id) ? "yes" : "no";
@@ -547,7 +551,12 @@ public class GameServer : IDisposable
                     _guests[gid].Add(me.Id);
                 return Mine(script.Guest, me);
             case "init_history":
-                return script == null ? "" : Mine(script.History, me);
+                if (script == null)
+                    return "";
+                // Another player's game is replayed for PRO accounts and admins only.
+                if (me.Pro < 0 && !me.Admin && !(Lookup(me.History, type.ToString()) ?? "").Split(';').Any(g => g.Split(',')[0] == gid.ToString()))
+                    return "no_pro";
+                return Mine(script.History, me);
             case "init_restart":
                 if (script == null)
                     return "";
@@ -707,7 +716,8 @@ public class GameServer : IDisposable
                 }
                 return "ok";
             case "check":
-                if (t == null || t.Done.Contains(me.Id))
+                // Over for him: played out, or the tournament has its winner.
+                if (t == null || t.Done.Contains(me.Id) || t.Winner != 0)
                     return "not";
                 if (t.Ready.Remove(me.Id))
                 {

@@ -339,7 +339,7 @@ namespace UnityEngine
         {
             if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
             Type t = v?.GetType();
-            if (t != null && t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.FullName.StartsWith("System")
+            if (t != null && t.IsClass && !t.IsArray && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.FullName.StartsWith("System")
                 && t.Assembly != typeof(object).Assembly)
             {
                 // Unity copies a serializable class's fields into a new instance.

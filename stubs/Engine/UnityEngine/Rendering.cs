@@ -242,7 +242,8 @@ namespace UnityEngine
                 t0 = Math.Max(t0, Math.Min(a, b));
                 t1 = Math.Min(t1, Math.Max(a, b));
             }
-            if (t1 < Math.Max(t0, 0f)) return false;
+            // As in Unity, a ray that starts inside the box does not meet it.
+            if (t0 < 0f || t1 < t0) return false;
             distance = Vector3.Distance(r.origin, transform.TransformPoint(o + d * Math.Max(t0, 0f)));
             return true;
         }

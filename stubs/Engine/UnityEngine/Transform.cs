@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
+        // The code has moved children in here from elsewhere (a stock, a hand, a pile): what it looks up
+        // here by name is its own state, not missing scene content, so Find answers null as in Unity.
+        bool _holdsMoved;
         Vector3 _localPosition, _localScale = Vector3.one;
         Quaternion _localRotation = Quaternion.identity;
 
@@ -81,6 +84,7 @@ namespace UnityEngine
             Quaternion rot = rotation;
             bool wasActive = gameObject.activeInHierarchy;
             if (_parent != null) _parent._children.Remove(this);
+            if (_parent != null && p != null) p._holdsMoved = true;
             _parent = p;
             if (p != null) p._children.Add(this);
             if (worldPositionStays)
@@ -106,7 +110,7 @@ namespace UnityEngine
                     if (c.name == part && !c._gameObject._destroyed) { next = c; break; }
                 if (next == null)
                 {
-                    if (!placeholder) return null;
+                    if (!placeholder || t._holdsMoved) return null;
                     next = Host.PlaceholderChild(t, part);
                 }
                 t = next;

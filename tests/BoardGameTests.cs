@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BoardGameTests : PlayerTest
+{
+    void Run(int id, BaseGame.ENTER_STATUS status, string data = "")
+    {
+        Commands.Find("MainManager").GetComponent<MainManager>().RunGame(id, data, status);
+    }
+
+    static void ClickAt(BaseGame game, GameObject target, string button = "Fire1", int hold = 6)
+    {
+        Camera cam = game._camera2d.gameObject.activeInHierarchy ? game._camera2d : game._camera;
+        Input.mousePosition = cam.WorldToScreenPoint(target.transform.position);
+        Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f);
+        if (hit.collider != null) hit.collider.gameObject.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+        for (int i = 0; i < hold; i++) { Input.Press(button); Host.Frame(); }
+        if (hit.collider != null) hit.collider.gameObject.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+        Host.Frame();
+    }
+
+    [Fact]
+    public void Scratch()
+    {
+        string[] script = File.ReadAllLines("/tmp/boards/scratch.txt");
+        bool mobile = script[0] == "mobile";
+        Boot(mobile);
+        using StreamWriter w = new StreamWriter("/tmp/boards/out.txt");
+        foreach (string line in script[1..])
+        try
+        {
+            if (line.StartsWith("run "))
+            {
+                string[] a = line.Split(' ');
+                Run(int.Parse(a[1]), Enum.Parse<BaseGame.ENTER_STATUS>(a[2]), a.Length > 3 ? a[3] : "");
+                Host.Frame();
+            }
+            else if (line == "3d") GlobalData.showAs2D = false;
+            else if (line.StartsWith("peek "))
+            {
+                string[] a = line.Split(' ');
+                Component c = Commands.Find(a[1]).GetComponents<Component>().First(x => x.GetType().Name == a[2]);
+                foreach (string f in a[3..])
+                {
+                    object v = c.GetType().GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(c);
+                    w.WriteLine("peek " + f + " = " + (v is Component cc ? cc.name : v));
+                }
+                w.WriteLine("mouse " + Input.mousePosition);
+            }
+            else if (line.StartsWith("gid ")) { string[] g = line.Split(' '); GlobalData.game_ss_idnt = int.Parse(g[1]); GlobalData.game_ss_type = int.Parse(g[2]); GlobalData.playerId = 1; }
+            else if (line == "clips")
+            {
+                for (int i = 0; i < 500 && !Host.Roots().Any(r => r.name == "GUI"); i++) Host.Frame();
+                GameGuiBase gui = Commands.Find("GUI/GameGUI").GetComponent<GameGuiBase>();
+                Transform pg = Commands.Find("panelGames").transform;
+                GameObject nc = pg.Find("NardsClaim").gameObject;
+                if (nc.GetComponent<ControlElement>() == null)
+                {
+                    ControlElement ce = nc.AddComponent<ControlElement>(); ce._timerView = 2f;
+                    GameObject t = new GameObject("txt"); t.transform.SetParent(nc.transform, false); ce._txt = t.AddComponent<UILabel>();
+                    GameObject b = new GameObject("back"); b.transform.SetParent(nc.transform, false); ce._back = b.AddComponent<UISprite>();
+                }
+                if (gui.clips.Length < 17) { gui.clips = new AudioClip[17]; for (int i = 0; i < 17; i++) gui.clips[i] = new AudioClip(); }
+            }
+            else if (line.StartsWith("at "))
+            {
+                // at MANAGER TARGET: a click at TARGET through the game's own active camera
+                string[] a = line.Substring(3).Split(' ', 2);
+                ClickAt(Commands.Find(a[0]).GetComponent<BaseGame>(), Commands.Find(a[1]));
+            }
+            else if (line.StartsWith("tap "))
+            {
+                string[] a = line.Substring(4).Split(' ', 2);
+                ClickAt(Commands.Find(a[0]).GetComponent<BaseGame>(), Commands.Find(a[1]), "Fire1", 1);
+            }
+            else if (line.StartsWith("rat "))
+            {
+                string[] a = line.Substring(4).Split(' ', 2);
+                ClickAt(Commands.Find(a[0]).GetComponent<BaseGame>(), Commands.Find(a[1]), "Fire2", 1);
+            }
+            else
+            {
+                w.WriteLine("> " + line);
+                w.Write(Do(line));
+            }
+        }
+        catch (Exception e) { w.WriteLine("! " + line + ": " + e.Message); }
+        w.WriteLine("----- log");
+        w.Write(Log.ToString());
+    }
+}
