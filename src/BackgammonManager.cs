@@ -768,7 +768,7 @@ public class BackgammonManager : BaseGame
                 else if (colTo == 26)
                 {
                     // кладем на бар
-                    _selFigure = FindShape(colFrom, numPlayer == _currPlayer ? _myColor : _myColor == GlobalData.FIGURE_COLOR.White ? GlobalData.FIGURE_COLOR.Black : GlobalData.FIGURE_COLOR.White);
+                    _selFigure = FindShape(colFrom, isGuest ? (numPlayer == 1 ? GlobalData.FIGURE_COLOR.White : GlobalData.FIGURE_COLOR.Black) : numPlayer == _currPlayer ? _myColor : _myColor == GlobalData.FIGURE_COLOR.White ? GlobalData.FIGURE_COLOR.Black : GlobalData.FIGURE_COLOR.White);
                 }
                 else
                 {
@@ -778,6 +778,7 @@ public class BackgammonManager : BaseGame
             // The colour passed to PutShapeToCell is always the mover's own colour. The first cell
             // that is empty or held by the other colour becomes the target.
             color = numPlayer == _currPlayer ? _myColor : _myColor == GlobalData.FIGURE_COLOR.White ? GlobalData.FIGURE_COLOR.Black : GlobalData.FIGURE_COLOR.White;
+            if (isGuest) color = numPlayer == 1 ? GlobalData.FIGURE_COLOR.White : GlobalData.FIGURE_COLOR.Black;
             _newStep.cellTo = PutShapeToCell(_newStep.cellFrom, colTo, color);
 
             if (_selFigure != null)
@@ -1199,6 +1200,7 @@ public class BackgammonManager : BaseGame
                 {
                     Transform _trCh2 = _trC2.FindChild(j.ToString());
                     Cell _cl2 = _trCh2.gameObject.GetComponent<Cell>();
+                    foreach (Shape sh in _cl2._shapes) Destroy(sh.gameObject);
                     _cl2._shapes.Clear();
                 }
             }
@@ -1213,6 +1215,7 @@ public class BackgammonManager : BaseGame
                 {
                     Transform _trCh = _trC.FindChild(j.ToString());
                     Cell _cl = _trCh.gameObject.GetComponent<Cell>();
+                    foreach (Shape sh in _cl._shapes) Destroy(sh.gameObject);
                     _cl._shapes.Clear();
                 }
             }

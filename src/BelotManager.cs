@@ -365,7 +365,7 @@ public class BelotManager : BaseGame {
 				StartCoroutine(ShowTrump(1.1f));
 			}
 			trumpTable = stakesList[3];
-			ShowTrumpInGui(strTrump);
+			ShowTrumpInGui(trumpTable);
 		}
 	}
 	

@@ -466,6 +466,7 @@ public partial class CheckersManager : BaseGame {
 			if(strHod[0] == "start_game")
 			{
 				_playing = false;
+				_waitingStep = true;
 
 				// The first game and replays restart at once. Later games wait 4 s so the result
 				// stays on screen.

@@ -163,6 +163,8 @@ public partial class CheckersManager : BaseGame {
 		CancelHints();
 		ClearSteps();
 		ClearGameDataEndExit(false);
+		foreach(GameObject go in _allObjects)
+			Destroy(go);
 
 		StartGame();
 		SetViewCamera();

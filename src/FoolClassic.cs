@@ -299,7 +299,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
             if (cardsPl[0].Length > 0)
             {
                 var tr = GetTr(1);
-                var cards = _posCenter.GetComponentsInChildren<Card>();
+                var cards = _posCenter.GetComponentsInChildren<Card>().Where(_ => _.bBolvanka).ToArray();
                 for (int i = 0; i < cardsPl.Length; i++)
                 {
                     cards[i].tr.parent = tr;
@@ -323,7 +323,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
             if (cardsPl[0].Length > 0)
             {
                 var tr = GetTr(2);
-                var cards = _posCenter.GetComponentsInChildren<Card>();
+                var cards = _posCenter.GetComponentsInChildren<Card>().Where(_ => _.bBolvanka).ToArray();
                 for (int i = 0; i < cardsPl.Length; i++)
                 {
                     cards[i].tr.parent = tr;
@@ -347,7 +347,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
             if (cardsPl[0].Length > 0)
             {
                 var tr = GetTr(3);
-                var cards = _posCenter.GetComponentsInChildren<Card>();
+                var cards = _posCenter.GetComponentsInChildren<Card>().Where(_ => _.bBolvanka).ToArray();
                 for (int i = 0; i < cardsPl.Length; i++)
                 {
                     cards[i].tr.parent = tr;
@@ -371,7 +371,7 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
             if (cardsPl[0].Length > 0)
             {
                 var tr = GetTr(4);
-                var cards = _posCenter.GetComponentsInChildren<Card>();
+                var cards = _posCenter.GetComponentsInChildren<Card>().Where(_ => _.bBolvanka).ToArray();
                 for (int i = 0; i < cardsPl.Length; i++)
                 {
                     cards[i].tr.parent = tr;

@@ -262,6 +262,14 @@ public class FriendListPage : MonoBehaviour
 			}	
 			
 		}
+		else
+		if(www.text == string.Empty)
+		{
+			// No friends left: the old rows and count go.
+			foreach(Transform tr in _grideFriend.GetChildList())
+				Destroy(tr.gameObject);
+			txtNumFriends.text = "0";
+		}
 	}	
 	
 	IEnumerator LoadAva(string path,int idUser,string login,GameObject item)

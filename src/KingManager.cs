@@ -256,14 +256,13 @@ public class KingManager : BaseGame
         }
 
         Card[] cardsPls = goLeft.transform.GetComponentsInChildren<Card>();
-        int fromPl = 0;
-        // Table cards are given to seats in order, skipping the local seat. With currPlayer 2 and
-        // three cards, they come from seats 1, 3 and 4.
+        // Table cards were played in order by the seats before the one to move (the last number of
+        // field 0). With seat 3 to move and two cards, they come from seats 1 and 2.
+        string[] strPlaers = arraySt[0].Split(',');
+        int fromPl = int.Parse(strPlaers[strPlaers.Length - 1]) - cardsPls.Length - 1 + numPlayers;
         for (int i = 0; i < cardsPls.Length; i++)
         {
-            fromPl++;
-            if (fromPl == currPlayer)
-                fromPl++;
+            fromPl = fromPl % numPlayers + 1;
             DoStep(cardsPls[i], fromPl);
         }
         Destroy(goLeft);
@@ -1129,8 +1128,6 @@ public class KingManager : BaseGame
             myGoing = true;
         if (isGuest || isPlayer)
             waitingStep = false;
-        if (isPlayer)
-            currPlayer = -1;
     }
 
     private void HandingOutMobileCorrectins()

@@ -198,6 +198,10 @@ public class MahjongManager : BaseGame
         // hands, in seat order.
         _lid = int.Parse(arraySt[2]);
         var strCheckers = arraySt[4].Split(';');
+        // The lines that follow wait for this deal, as after a start_game; and the round on the
+        // table counts, so the next start_game leaves it (and its melds) on screen for 3 s.
+        _startPause = true;
+        numGames++;
 
         yield return new WaitForSeconds(0.2f);
         float delay = 0;
@@ -211,12 +215,18 @@ public class MahjongManager : BaseGame
             StartCoroutine(TakeDicesPlayer(delay, i - 1, numDices));
             delay += 0.5f;
         }
+        // A restored player's own hand is the named tiles, face up, as after a deal.
+        if (!isGuest)
+        {
+            StartCoroutine(SetMyChips(delay, strCheckers[currPlayer + 1].Split(',')));
+            StartCoroutine(ShowMyChips(delay + 1, currPlayer));
+        }
 
         // вывод сброшенных костей
         if (strCheckers[1].Length > 0)
         {
-            // Discards are laid out only after every deal has started, so player 1's hand has
-            // tiles to swap out. Each discarded tile is routed through player 1's first tile.
+            // Discards are laid out only after every deal has started. Each discarded tile was
+            // drawn from the wall: it takes the place of the wall's next tile.
             yield return new WaitForSeconds(delay);
             var fishki = strCheckers[1].Split(',');
             foreach (var str in fishki)
@@ -224,7 +234,7 @@ public class MahjongManager : BaseGame
                 var needChip = FindChip(str);
                 Transform trNFPl = GetTr(1);
                 Shape[] myChips = trNFPl.GetComponentsInChildren<Shape>();
-                var chip = myChips[0];
+                var chip = _wallList[0];
                 Swapping(chip, needChip, true);
                 PutChipOnTable(needChip, 1);
             }
@@ -273,6 +283,9 @@ public class MahjongManager : BaseGame
 
         var nextPl = int.Parse(arrPlayerData[arrPlayerData.Length - 1]);
         SendNextPlToGUI(nextPl);
+        // The turn resumes as a step line naming this player next would start it.
+        myGoing = nextPl == currPlayer;
+        _uState = myGoing ? UserState.Get : UserState.No;
 
         StartGame();
         SetViewCamera();
@@ -383,6 +396,10 @@ public class MahjongManager : BaseGame
                             yield return new WaitForSeconds(3.5f);
                             _startPause = false;
                         }
+
+                        // A line still waiting for an animation would be overtaken by the next one.
+                        while (waitingStep)
+                            yield return new WaitForSeconds(0.25f);
 
                         // проигрываем
                         StartCoroutine(ReadHod(item));
@@ -574,16 +591,16 @@ public class MahjongManager : BaseGame
                 }
                 else if (strHod[1] == "2") // бросок камня
                 {
-                    if (numPlayer != currPlayer)
+                    if (numPlayer != currPlayer || isPlayer)
                     {
                         // An opponent's hand holds placeholder tiles. Their first tile is swapped
                         // with the named tile, so the discard shown is the one the server reports.
                         // The local player's own discard was already placed on click, so it is
-                        // skipped here.
+                        // skipped here; a replay (History) gives up the named tile of that hand.
                         var needChip = FindChip(strHod[2]);
                         Transform trMyPl = GetTr(numPlayer);
                         Shape[] myChips = trMyPl.GetComponentsInChildren<Shape>();
-                        var chip = myChips[0];
+                        var chip = Array.Find(myChips, c => c.name == strHod[2]) ?? myChips[0];
                         Swapping(chip, needChip, true);
                         PutChipOnTable(needChip, numPlayer); 
                     }
@@ -1118,6 +1135,9 @@ public class MahjongManager : BaseGame
 
     public override void ClearGameDataEndExit(bool bGoToMenu)
     {
+        // The wall's tiles are the deck's pooled shapes, built again by the next round: only
+        // leaving the game destroys them.
+        if (bGoToMenu)
         foreach (var item in _allObjects)
         {
             Destroy(item);

@@ -484,6 +484,13 @@ public class Preference : BaseGame
             DropCardsFrom(goClear);
         }
 
+        // Our own hand gets its faces: group i+1 in play (phase 4), group i before.
+        if (currPlayer > 0)
+        {
+            SetMyCards(strCards[strInfo[0] == "4" ? currPlayer + 1 : currPlayer].Split(new char[] { ',' }), currPlayer);
+            StartCoroutine(ShowMyCards(0f, currPlayer));
+        }
+
         yield return null;
     }
 
@@ -512,7 +519,7 @@ public class Preference : BaseGame
         GlobalData.game_numPls = numPlayers;
 
         _gGUI.SetNumPlayers(numPlayers);
-        _gGUI.SetMySelf(currPlayer, 2);
+        _gGUI.SetMySelf(currPlayer, numPlayers);
 
         for (int i = 1; i < usersIdStr.Length - 1; i++)
             _gGUI.LoadUserInfo(int.Parse(usersIdStr[i]), i);
@@ -530,6 +537,7 @@ public class Preference : BaseGame
 
         int idNextPl = int.Parse(usersIdStr[usersIdStr.Length - 1]);
         SendNextPlToGUI(idNextPl);
+        myGoing = currPlayer == idNextPl;
 
         StartGame();
         SetViewCamera();
@@ -794,7 +802,7 @@ public class Preference : BaseGame
             // discarded.
             if (strHod[0] == "not_cards")
             {
-                if (numPlayer == currPlayer)
+                if (numPlayer == currPlayer && !isPlayer)
                 {
                     DroptwoCards(_dropCard01, _dropCard02, numPlayer);
                 }
@@ -892,8 +900,9 @@ public class Preference : BaseGame
                     Card needCard = FindCard(strHod[2], ref from);
                     Transform tr = GetTr(numPlayer);
                     // The seat's last placeholder card takes the played card's face, so hand
-                    // counts stay right even for hidden hands.
-                    Card bolvanka = GetBolvanka(tr);
+                    // counts stay right even for hidden hands. A card already shown in that hand
+                    // (our own in a replay) is played itself.
+                    Card bolvanka = needCard.tr.parent == tr ? needCard : GetBolvanka(tr);
                     SwappingCards(bolvanka, needCard);
                     bolvanka.bBolvanka = false;
                     DoStep(bolvanka, numPlayer);

@@ -1,7 +1,8 @@
 // The start's commands, as a person or a script acts and looks:
 //   wait S | click PATH | call PATH Component.Method [args] | type PATH TEXT | dump [PATH] | quit
 // (type sets an input's text, or picks a popup list's item by its text)
-// PATH is a '/'-separated path of object names from a scene root, e.g. "UI Root/PreloadGame/btnRandom".
+// PATH is a '/'-separated path of object names from a scene root, e.g. "UI Root/PreloadGame/btnRandom";
+// "name[N]" picks the Nth (from 0) of several siblings of one name. A call's argument may be "quoted".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,7 +57,8 @@ public static class Commands
         return !Application.isQuitting;
     }
 
-    /// <summary>The object at a path of names from a scene root (inactive ones too).</summary>
+    /// <summary>The object at a path of names from a scene root (inactive ones too); "name[N]" is the
+    /// Nth (from 0) of the siblings of that name.</summary>
     public static GameObject Find(string path)
     {
         string[] parts = path.Trim('/').Split('/');
@@ -64,7 +66,13 @@ public static class Commands
         {
             Transform t = root.transform;
             for (int i = 1; i < parts.Length && t != null; i++)
-                t = t.Cast<Transform>().FirstOrDefault(c => c.name == parts[i]);
+            {
+                string name = parts[i];
+                int n = 0, at = name.LastIndexOf('[');
+                if (at > 0 && name.EndsWith("]") && int.TryParse(name.Substring(at + 1, name.Length - at - 2), out n))
+                    name = name.Substring(0, at);
+                t = t.Cast<Transform>().Where(c => c.name == name).Skip(n).FirstOrDefault();
+            }
             if (t != null) return t.gameObject;
         }
         throw new ArgumentException("no object at " + path);
@@ -107,11 +115,14 @@ public static class Commands
         string[] cm = words[at].Split('.');
         Component c = go.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == cm[0])
                       ?? throw new ArgumentException(PathOf(go.transform) + " has no " + cm[0]);
-        string[] args = words.Skip(at + 1).ToArray();
+        // An argument in double quotes may hold spaces.
+        string[] args = System.Text.RegularExpressions.Regex.Matches(string.Join(" ", words.Skip(at + 1)), "\"[^\"]*\"|\\S+")
+                        .Select(x => x.Value.Trim('"')).ToArray();
         MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                         .FirstOrDefault(x => x.Name == cm[1] && x.GetParameters().Length == args.Length)
                         ?? throw new ArgumentException(cm[0] + " has no " + cm[1] + " taking " + args.Length);
-        object[] values = m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+        object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
+                          : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         try
         {
             if (m.Invoke(c, values) is System.Collections.IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);

@@ -97,6 +97,8 @@ public static partial class Scenes
         games[GlobalData.GAME_TYPE.FoolClassic] = Fool("FoolClassic", 9);
         games[GlobalData.GAME_TYPE.FoolTransfer] = Fool("FoolTransfer", 10);
         games[GlobalData.GAME_TYPE.Thousand] = Thousand();
+        games[GlobalData.GAME_TYPE.Deberch] = Deberch();
+        games[GlobalData.GAME_TYPE.Belot] = Belot();
         GameSceneParts["CardGames"] = CardPanels;
     }
 
@@ -155,14 +157,14 @@ public static partial class Scenes
 
         // Deberch and Belot: pass or play, the suit of the second round, Bella and combinations, the seven
         // exchange, the redeal, and the text of a claim.
-        Menu(panel, "PasOrPlay" + mob, null, "btnPass", "PassInDeberch", "btnPlay", "PlayInDeberch", "btnExchange", "PlayInDeberchExchange");
+        Menu(panel, "PasOrPlay" + mob, null, "btnPass", "PassInDeberch", "btnPlay", "PlayInDeberch");
         Menu(panel, "MenuSelectShuit" + mob, null, "btn_01", "PlayInDeberch", "btn_02", "PlayInDeberch", "btn_03", "PlayInDeberch",
             "btnPass", "PassInDeberch");
-        Menu(panel, "ClaimBella", "", "btnYes", "BellaYes", "btnNo", "BellaNo");
+        Menu(panel, "ClaimBella", "Объявить Беллу?", "btnYes", "BellaYes", "btnNo", "BellaNo");
         Menu(panel, "PasOrPlayToBelot", null, "btnPass", "PassInBelot", "btnPlay", "PlayInBelot");
         Menu(panel, "ShuitsNoAndAll" + mob, null, "btn_01", "PlayInBelot", "btn_02", "PlayInBelot", "btn_03", "PlayInBelot",
             "btnAll", "PlayInBelot", "btnNo", "PlayInBelot", "btnPass", "PlayInBelot");
-        Menu(panel, "ClaimBellaBelot", "", "btnYes", "BellaYesBelot", "btnNo", "BellaNonBelot");
+        Menu(panel, "ClaimBellaBelot", "Объявить Беллу?", "btnYes", "BellaYesBelot", "btnNo", "BellaNonBelot");
         Menu(panel, "Exchange7", "Поменять семёрку на козырь?", "btnYes", "BelotChange7Yes", "btnNo", "BelotChange7No");
         Menu(panel, "ReSetAgain", "Пересдать карты?", "btnYes", "BelotReSetCards", "btnNo", "BelotCanselReSetCards");
         Menu(panel, "ClaimText", "");
@@ -206,6 +208,42 @@ public static partial class Scenes
         ThousandManager game = Prefab<ThousandManager>("Thousand");
         game.gameObject.tag = "Thousand";
         CardTable t = Table("9", 24);
+        game._prefabPos01Player = t.Pl1;
+        game._prefabPos02Player = t.Pl2;
+        game._prefabPos03Player = t.Pl3;
+        game._prefabPos04Player = t.Pl4;
+        game._prefabPosCenter = t.Center;
+        game._prefabPosCenter2 = t.Center2;
+        game._prefabPosKoloda = t.Koloda;
+        game._prefabSortCards = t.Sort;
+        game._prefabDeck = t.Deck;
+        return game.gameObject;
+    }
+
+    /// <summary>Deberch (32 cards, 7 to ace).</summary>
+    static GameObject Deberch()
+    {
+        DeberchManager game = Prefab<DeberchManager>("Deberch");
+        game.gameObject.tag = "Deberch";
+        CardTable t = Table("7", 32);
+        game._prefabPos01Player = t.Pl1;
+        game._prefabPos02Player = t.Pl2;
+        game._prefabPos03Player = t.Pl3;
+        game._prefabPos04Player = t.Pl4;
+        game._prefabPosCenter = t.Center;
+        game._prefabPosCenter2 = t.Center2;
+        game._prefabPosKoloda = t.Koloda;
+        game._prefabSortCards = t.Sort;
+        game._prefabDeck = t.Deck;
+        return game.gameObject;
+    }
+
+    /// <summary>Belot (32 cards, 7 to ace).</summary>
+    static GameObject Belot()
+    {
+        BelotManager game = Prefab<BelotManager>("Belot");
+        game.gameObject.tag = "Belot";
+        CardTable t = Table("7", 32);
         game._prefabPos01Player = t.Pl1;
         game._prefabPos02Player = t.Pl2;
         game._prefabPos03Player = t.Pl3;

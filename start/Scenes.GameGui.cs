@@ -127,6 +127,14 @@ public static partial class Scenes
         }
     }
 
+    /// <summary>The game sounds the managers play by index (deal, card, trick, combination ... up to 16).</summary>
+    static AudioClip[] GameClips()
+    {
+        AudioClip[] clips = new AudioClip[17];
+        for (int i = 0; i < clips.Length; i++) clips[i] = new AudioClip { name = "clip" + i, length = 0.5f };
+        return clips;
+    }
+
     /// <summary>The cameras the managers find by tag: the table (MainCamera, looking down on the card
     /// table), the game's 2D camera, the NGUI camera of the UI Root (Camera2D), and the background picture.</summary>
     static void Cameras(GameScene scene)
@@ -158,6 +166,7 @@ public static partial class Scenes
     {
         GameGUI gui = scene.WebGui;
         Transform t = gui.transform;
+        gui.clips = GameClips();
         gui.trAva_01 = WebAva(gui, "ava_1");
         gui.trAva_02 = WebAva(gui, "ava_2");
         gui.trAva_03 = WebAva(gui, "ava_3");
@@ -261,6 +270,7 @@ public static partial class Scenes
     {
         GameGuiMobile gui = scene.MobileGui;
         Transform t = gui.transform;
+        gui.clips = GameClips();
         gui.trAva_01 = MobileAva(gui, "ava_1");
         gui.trAva_02 = MobileAva(gui, "ava_2");
         gui.trAva_03 = MobileAva(gui, "ava_3");

@@ -80,9 +80,11 @@ public static partial class Scenes
         {
             Gui = Inactive("GUI", "GUI"),
             PanelGames = Inactive("panelGames", "panelGames"),
-            UIRoot = Inactive("UI Root", "UI Root"),
+            // The web build's menu UI Root stays through the game (the menu comes back after it); the
+            // mobile menu's root is not tagged, so the playing scene brings its own.
+            UIRoot = GameObject.FindWithTag("UI Root") ?? Inactive("UI Root", "UI Root"),
         };
-        scene.UIRoot.AddComponent<UIRoot>();
+        if (scene.UIRoot.GetComponents<UIRoot>().Length == 0) scene.UIRoot.AddComponent<UIRoot>();
         GameObject gameGui = Node(scene.Gui.transform, "GameGUI", "GameGUI");
         if (mobile)
         {

@@ -13,9 +13,8 @@ public static partial class Scenes
     /// <summary>The builders of this part (nested, so that their names stay apart from the other parts').</summary>
     static class ProfilePart
     {
-
         /// <summary>An object that the code shows later.</summary>
-        public static GameObject Off(Transform parent, string name)
+        static GameObject Off(Transform parent, string name)
         {
             GameObject go = Node(parent, name);
             go.SetActive(false);
@@ -23,7 +22,7 @@ public static partial class Scenes
         }
 
         /// <summary>A tween that waits to be played and calls target.method when it ends.</summary>
-        public static T Tween<T>(GameObject go, MonoBehaviour target, string method) where T : UITweener
+        static T Tween<T>(GameObject go, MonoBehaviour target, string method) where T : UITweener
         {
             T tween = go.AddComponent<T>();
             tween.enabled = false;
@@ -32,15 +31,24 @@ public static partial class Scenes
         }
 
         /// <summary>A prefab with a widget and the project's component T.</summary>
-        public static T Item<T>(string name) where T : Component
+        static T Item<T>(string name) where T : Component
         {
             T item = Prefab<T>(name);
             item.gameObject.AddComponent<UIWidget>();
             return item;
         }
 
+        /// <summary>A panel that the code shows, with the button that closes it (Events.OnClosePanelUp).</summary>
+        static GameObject Closable(Transform parent, string name)
+        {
+            GameObject panel = Off(parent, name);
+            Events close = Add<Events>(panel.transform, "btnClose");
+            close.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(close, "OnClosePanelUp"));
+            return panel;
+        }
+
         /// <summary>Names the pages of a slider as the code reads them.</summary>
-        public static void Name(VerticalSlider slider, params string[] names)
+        static void Name(VerticalSlider slider, params string[] names)
         {
             for (int i = 0; i < names.Length; i++) slider.items[i].name = names[i];
         }
@@ -63,15 +71,13 @@ public static partial class Scenes
             bonus.BackDark = Off(bonus.transform, "BackDark");
             bonus.ItemPrefab = Host.NewAsset("BonusItem");
             // The super bonus shows over the lobby (after the daily bonus, or in its place), closed by its button.
-            GameObject super = bonus.superBonuses = scene.Statistics.superBonuses = Off(scene.UIRoot.transform, "superBonuses");
-            Events close = Add<Events>(super.transform, "btnClose");
-            close.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(close, "OnClosePanelUp"));
+            bonus.superBonuses = scene.Statistics.superBonuses = Closable(scene.UIRoot.transform, "superBonuses");
         }
 
         static void MobileProfileScreen(UIScreenProfile profile)
         {
             Name(profile.GameInfoSlider, "stats", "achievements", "history");
-            profile.InfoAccPro = Off(profile.transform, "InfoAccPro");
+            profile.InfoAccPro = Closable(profile.transform, "InfoAccPro");
 
             Transform actions = Node(profile.transform, "actions").transform;
             GameObject contacts = Node(actions, "BtnContacts"), messages = Node(actions, "BtnMessages");
@@ -140,7 +146,7 @@ public static partial class Scenes
                 p => p.type = Shop_SliderItem.Type.ProAcc, p => p.type = Shop_SliderItem.Type.Gifts);
             Name(shop.sliderPage, "coins", "energy", "proAcc", "gifts");
             shop.IconsHelp = new List<GameObject> { Node(normal, "IconHelp_coins"), Node(normal, "IconHelp_energy"), Off(normal, "IconHelp_proAcc") };
-            shop.panelProAccInfo = Off(shop.transform, "panelProAccInfo");
+            shop.panelProAccInfo = Closable(shop.transform, "panelProAccInfo");
 
             Transform coins = shop.sliderPage.items[0].transform;
             shop.coinsScroll = Add<UIScrollView>(coins, "coinsScroll");
@@ -271,13 +277,12 @@ public static partial class Scenes
             page._grideHistory = Add<UISmartGrid>(page._viewGameInfo.transform, "_grideHistory");
             page._scrollGameInfo = Add<UIScrollBar>(page._goContent_4.transform, "_scrollGameInfo");
 
-            // A history row (named by its game id), and the details that open under it.
+            // A history row (named by its game id), and the details that open under it (TweenScale).
             page._itemGameInfoPrefab = Prefab<UISprite>("GameInfoItem").gameObject;
             foreach (string label in new[] { "txtId", "txtDate", "txtCount", "txtGameStatus" })
                 Add<UILabel>(page._itemGameInfoPrefab.transform, label);
             Off(page._itemGameInfoPrefab.transform, "selection");
             page._itemGameInfoFull = Prefab<TweenScale>("GameInfoFull").gameObject;
-            Node(page._itemGameInfoFull.transform, "btnLook");
 
             // A badge: the dimmed picture, the lit one shown when earned, and its tooltip.
             page._itemAchievPrefab = Host.NewAsset("AchievItem");

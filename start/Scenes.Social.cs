@@ -168,14 +168,6 @@ public static partial class Scenes
         friend.texture_ava = Add<UITexture>(content, "texture_ava");
         friend.panel_deleteBtn = Add<UIPanel>(friend.transform, "panel_deleteBtn");
         contacts.prefab_FriendsItem = friend.gameObject;
-        contacts.requestsItems_grid = Add<UIGrid>(contacts.transform, "requestsItems_grid");
-        contacts.requestsItems_parent = contacts.requestsItems_grid.transform;
-        contacts.lbl_requestsCount = BadgeLabel(contacts.transform, "requests", "lbl_requestsCount");
-        contacts.lbl_requestsCount.transform.parent.gameObject.SetActive(false);
-        RequestsTableItem request = Prefab<RequestsTableItem>("RequestsItem");
-        request.gameObject.AddComponent<UIWidget>();
-        request.lbl_name = Add<UILabel>(request.transform, "lbl_name");
-        contacts.prefab_RequestsItem = request.gameObject;
     }
 
     /// <summary>A private chat line: nick, text and time over a background sized to the text.</summary>

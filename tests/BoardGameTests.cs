@@ -15,6 +15,7 @@ public class BoardGameTests : PlayerTest
     {
         Camera cam = game._camera2d.gameObject.activeInHierarchy ? game._camera2d : game._camera;
         Input.mousePosition = cam.WorldToScreenPoint(target.transform.position);
+        Host.Run(0.25f);
         Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f);
         if (hit.collider != null) hit.collider.gameObject.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
         for (int i = 0; i < hold; i++) { Input.Press(button); Host.Frame(); }
@@ -26,8 +27,9 @@ public class BoardGameTests : PlayerTest
     public void Scratch()
     {
         string[] script = File.ReadAllLines("/tmp/boards/scratch.txt");
-        bool mobile = script[0] == "mobile";
-        Boot(mobile);
+        string[] first = script[0].Split(' ');
+        bool mobile = first[0] == "mobile";
+        if (first.Length > 1) Boot(mobile, first[1]); else Boot(mobile);
         using StreamWriter w = new StreamWriter("/tmp/boards/out.txt");
         foreach (string line in script[1..])
         try
@@ -39,6 +41,16 @@ public class BoardGameTests : PlayerTest
                 Host.Frame();
             }
             else if (line == "3d") GlobalData.showAs2D = false;
+            else if (line.StartsWith("ray "))
+            {
+                foreach (string cellPath in line.Substring(4).Split(' '))
+                {
+                    Transform c = Commands.Find(cellPath).transform;
+                    bool hit = Physics.Raycast(c.position, Vector3.up, out RaycastHit h);
+                    Shape sh = hit ? h.collider.GetComponent<Shape>() : null;
+                    w.WriteLine("ray " + cellPath + " -> " + (hit ? h.collider.name + " " + (sh != null ? sh._colorType + " " + sh._figure : "") : "none"));
+                }
+            }
             else if (line.StartsWith("peek "))
             {
                 string[] a = line.Split(' ');
@@ -48,7 +60,7 @@ public class BoardGameTests : PlayerTest
                     object v = c.GetType().GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(c);
                     w.WriteLine("peek " + f + " = " + (v is Component cc ? cc.name : v));
                 }
-                w.WriteLine("mouse " + Input.mousePosition);
+                w.WriteLine("mouse " + Input.mousePosition + " 3d_click " + GlobalData.game_3d_click + " t " + Time.time);
             }
             else if (line.StartsWith("gid ")) { string[] g = line.Split(' '); GlobalData.game_ss_idnt = int.Parse(g[1]); GlobalData.game_ss_type = int.Parse(g[2]); GlobalData.playerId = 1; }
             else if (line == "clips")

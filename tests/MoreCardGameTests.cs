@@ -77,6 +77,15 @@ public class MoreCardGameTests : PlayerTest
             else if (w[0] == "#play") Play(w[1]);
             else if (w[0] == "#press") Press(Commands.Find(w[1]));
             else if (w[0] == "#log") _out.WriteLine(Log.ToString());
+            else if (w[0] == "#ava")
+            {
+                GameGuiBase g = Commands.Find("GUI/GameGUI").GetComponent<GameGuiBase>();
+                foreach (Transform a in new[] { g.trAva_01, g.trAva_02, g.trAva_03, g.trAva_04 })
+                    _out.WriteLine("  ava " + a.name + " active=" + a.gameObject.activeInHierarchy + " parent=" + a.parent.name + "/" + a.parent.parent.name + " login=" + (a.Find("txtLogin")?.GetComponent<UILabel>().text ?? a.Find("loginTXT")?.GetComponent<UILabel>().text) + " trump=" + a.Find("trump/txt").GetComponent<UILabel>().text);
+            }
+            else if (w[0] == "#cards")
+                foreach (Card c in Commands.Find(w[1]).GetComponentsInChildren<Card>())
+                    _out.WriteLine("  " + c._type + " show=" + c.bShow + " bolv=" + c.bBolvanka + " local=" + c.transform.localPosition + " parent=" + c.transform.parent.name);
             else
             {
                 string o = Do(line);

@@ -35,9 +35,20 @@ public class ProfileShopTests : PlayerTest
         return labels.Select(l => Text(path + "/" + l)).ToArray();
     }
 
-    static Color Color(string path) { return Commands.Find(path).GetComponent<UISprite>().color; }
+    static Color SpriteColor(string path) { return Commands.Find(path).GetComponent<UISprite>().color; }
 
     // ------------------------------------------------------------------ mobile profile
+
+    /// <summary>Opens the index-th game of the profile's list and the history page.</summary>
+    void ProfileHistory(int game)
+    {
+        Tap(Profile + "/gamesListGrid", game);
+        Do("wait 1", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1");
+    }
+
+    const string History = Pages + "/history/historyScroll/historyTable";
+
+    static bool GameRuns() { return Host.Roots().Any(r => r.name == "_FoolClassic"); }
 
     [Fact]
     public void MobileOwnProfileShowsStatisticsAchievementsAndHistoryOfTheChosenGame()
@@ -56,27 +67,15 @@ public class ProfileShopTests : PlayerTest
         Assert.Equal(0.4f, Commands.Find(Profile + "/slider_stats_playerExp").GetComponent<UISlider>().value, 3);
 
         Do("call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1");
-        Transform rows = Commands.Find(Pages + "/history/historyScroll/historyTable").transform;
-        Assert.Equal(new[] { "1071", "1070" }, rows.Cast<Transform>().Select(r => r.name).ToArray());
-        Assert.Equal("win", Text(Pages + "/history/historyScroll/historyTable/1071/info/lbl_status"));
+        Assert.Equal(new[] { "1071", "1070" }, Commands.Find(History).transform.Cast<Transform>().Select(r => r.name).ToArray());
+        Assert.Equal("win", Text(History + "/1071/info/lbl_status"));
 
-        string row = Pages + "/history/historyScroll/historyTable/1071";
+        string row = History + "/1071";
         Do("call " + row + " Profile_HistoryTableItem.SelectMessage", "wait 0.5");
         Assert.Equal(new object[] { true, 120 }, new object[] { Shown(row + "/state_selected"), Commands.Find(row).GetComponent<UIWidget>().height });
         Do("call " + row + " Profile_HistoryTableItem.SelectMessage", "wait 0.5");
         Assert.Equal(new object[] { false, 67 }, new object[] { Shown(row + "/state_selected"), Commands.Find(row).GetComponent<UIWidget>().height });
     }
-
-    /// <summary>Opens the index-th game of the profile's list and the history page.</summary>
-    void ProfileHistory(int game)
-    {
-        Tap(Profile + "/gamesListGrid", game);
-        Do("wait 1", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1");
-    }
-
-    const string History = Pages + "/history/historyScroll/historyTable";
-
-    static bool GameRuns() { return Host.Roots().Any(r => r.name == "_FoolClassic"); }
 
     [Fact]
     public void MobileReplayIsForOnesOwnGamesUnlessThePlayerIsPro()
@@ -87,6 +86,8 @@ public class ProfileShopTests : PlayerTest
         Do("call " + History + "/1081 Profile_HistoryTableItem.WatchBtnClicked", "wait 2");
         Assert.True(Shown(Profile + "/InfoAccPro"));
         Assert.False(GameRuns());
+        Do("click " + Profile + "/InfoAccPro/btnClose");
+        Assert.False(Shown(Profile + "/InfoAccPro"));
 
         Do("call UI Root/Main UIScreenMain.BtnMale_Clicked", "wait 2");
         ProfileHistory(1);
@@ -159,9 +160,9 @@ public class ProfileShopTests : PlayerTest
         Do("call UI Root/Main UIScreenMain.BtnMale_Clicked", "wait 2", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1");
         string grid = Pages + "/achievements/achievementsGrid/";
         string[] lit = Commands.Find(Pages + "/achievements/achievementsGrid").transform.Cast<Transform>()
-            .Where(s => s.GetComponent<UISprite>().color == UnityEngine.Color.white).Select(s => s.name).ToArray();
+            .Where(s => s.GetComponent<UISprite>().color == Color.white).Select(s => s.name).ToArray();
         Assert.Equal(new[] { "6,6m", "1,1000", "2,100", "3,8" }, lit);
-        Assert.Equal(UnityEngine.Color.black, Color(grid + "1,10"));
+        Assert.Equal(Color.black, SpriteColor(grid + "1,10"));
     }
 
     [Fact]
@@ -169,7 +170,7 @@ public class ProfileShopTests : PlayerTest
     {
         SignIn("tester@example.com", "tester123");
         Do("call " + Profile + " UIScreenProfile.ShowPlayerProfile 4", "wait 2", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1");
-        Assert.Equal(UnityEngine.Color.white, Color(Pages + "/achievements/achievementsGrid/6,5d"));
+        Assert.Equal(Color.white, SpriteColor(Pages + "/achievements/achievementsGrid/6,5d"));
         ProfileHistory(1);
         Assert.Equal(new[] { "1081" }, Commands.Find(History).transform.Cast<Transform>().Select(r => r.name).ToArray());
     }

@@ -230,7 +230,7 @@ public class SocialTests : PlayerTest
     }
 
     [Fact]
-    public void FriendListCountsFriendsRemovesOneAndHandsOneToTheGiftShop()
+    public void FriendListCountsFriendsRemovesThemAndHandsOneToTheGiftShop()
     {
         WebBoot();
         Do("call GuiMenuController/FriendListPage FriendListPage.OnShow", "wait 2");
@@ -244,6 +244,9 @@ public class SocialTests : PlayerTest
 
         Do("call GuiMenuController/FriendListPage FriendListPage.GiftFromFriend 3", "wait 2");
         Assert.True(Shown("GuiMenuController/ShopPage/_trShop"));
+        Do("call GuiMenuController/FriendListPage FriendListPage.RemoveFriend 3", "wait 2");
+        Assert.Empty(Names(Friends + "/_grideFriend"));
+        Assert.Equal("0", Text(Friends + "/txtNumFriends"));
         Do("call GuiMenuController/FriendListPage FriendListPage.OnClose", "wait 2");
         Assert.False(Shown(Friends));
     }
@@ -422,6 +425,8 @@ public class SocialTests : PlayerTest
 
         Do("call " + Contacts + "/friendsItems_grid/1 FriendsTableItem.BtnMessageClicked", "wait 2");
         Assert.Equal("Tester", Text(Talk + "/lbl_playerInfo_name"));
+        Do("call " + Contacts + "/friendsItems_grid/1 FriendsTableItem.BtnShowProfile", "wait 2");
+        Assert.Equal("Tester", Text("UI Root/Profile/lbl_playerInfo_name"));
         Do("call " + Contacts + "/friendsItems_grid/1 FriendsTableItem.BtnPresentClicked", "wait 1");
         Assert.True(Shown("UI Root/Shop"));
     }

@@ -1,6 +1,7 @@
 // Stand-in for the game server's game play: no rules, a game plays a script written by the tester.
 //
-// Script file: data/games/<game type id>.txt (9 = Fool classic, 18 = Domino, ...). One entry a line, "key: value";
+// Script file: data/games/<game type id>.txt (9 = Fool classic, 18 = Domino, ...), and variants for a number of
+// players, <type>-<players>.txt (taken by their game id, or for a new game of that many players). One entry a line, "key: value";
 // blank lines and lines starting with '#' are skipped.
 //   init: 1;500;2                  the init reply "seat;gameId;numPlayers"; gameId names the session
 //   players: 1,3                   user id per seat (for games/dop/info); the playing user takes his own seat
@@ -39,10 +40,24 @@ public class GameScript
     public string Restore = "";
     public int[] Players = new int[0];
 
-    /// <summary>The script of a game type, or null when there is none.</summary>
-    public static GameScript Load(string dataDir, int type)
+    /// <summary>The script for a game id, or (gid 0) for a new game of that many players: the type's variant
+    /// for a number of players (<type>-<players>.txt, e.g. 19-4.txt) that names that game or has that many
+    /// players, else the type's own script.</summary>
+    public static GameScript Load(string dataDir, int type, int gid, int players)
     {
-        string path = Path.Combine(dataDir, "games", type + ".txt");
+        for (int n = 2; n <= 4; n++)
+        {
+            GameScript variant = Load(dataDir, type, "-" + n);
+            if (variant != null && (gid != 0 ? variant.Gid == gid : n == players))
+                return variant;
+        }
+        return Load(dataDir, type);
+    }
+
+    /// <summary>The script of a game type (or of its variant), or null when there is none.</summary>
+    public static GameScript Load(string dataDir, int type, string variant = "")
+    {
+        string path = Path.Combine(dataDir, "games", type + variant + ".txt");
         if (!File.Exists(path))
             return null;
         var script = new GameScript();

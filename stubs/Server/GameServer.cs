@@ -25,6 +25,8 @@ public class GameServer : IDisposable
     readonly Dictionary<(int, int), GameSession> _sessions = new Dictionary<(int, int), GameSession>();
     /// <summary>Random-game searches: user → game type.</summary>
     readonly Dictionary<int, int> _searches = new Dictionary<int, int>();
+    /// <summary>user -> the players of the game he searched last (games_go cp), which picks a script variant.</summary>
+    readonly Dictionary<int, int> _searchPlayers = new Dictionary<int, int>();
     /// <summary>Games ready to start (a full table): (user, game type).</summary>
     readonly HashSet<(int, int)> _ready = new HashSet<(int, int)>();
     /// <summary>The tournament whose game a user was told to start.</summary>
@@ -451,6 +453,7 @@ public class GameServer : IDisposable
                 if (me.Energy < BetChips(Get(f, "chips")))
                     return "energy_low";
                 _searches[me.Id] = tid;
+                _searchPlayers[me.Id] = Int(f, "cp");
                 return "ok";
             case "games_check":
                 if (_ready.Remove((me.Id, tid)))
@@ -488,7 +491,7 @@ public class GameServer : IDisposable
                 int seat = Int(f, "u");
                 GameSession s;
                 _sessions.TryGetValue((me.Id, gid), out s);
-                GameScript script = s != null ? s.Script : GameScript.Load(_dataDir, Int(f, "tid"));
+                GameScript script = s != null ? s.Script : GameScript.Load(_dataDir, Int(f, "tid"), gid, 0);
                 if (script == null || seat < 1 || seat > script.NumPlayers)
                     return "";
                 UserRecord u = s != null && s.Seat == seat ? me
@@ -514,7 +517,9 @@ public class GameServer : IDisposable
         int gid = Int(f, "gid");
         GameSession session;
         _sessions.TryGetValue((me.Id, gid), out session);
-        GameScript script = session != null ? session.Script : GameScript.Load(_dataDir, type);
+        int players;
+        _searchPlayers.TryGetValue(me.Id, out players);
+        GameScript script = session != null ? session.Script : GameScript.Load(_dataDir, type, gid, players);
         switch (func)
         {
             case "init":

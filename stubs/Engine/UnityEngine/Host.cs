@@ -278,6 +278,8 @@ namespace UnityEngine
             if (src == null) return original is Texture2D tex ? tex.Copy() : original;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject copy = CopyTree(src, map);
+            foreach (KeyValuePair<object, object> p in map.ToList())
+                if (p.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)p.Value, map);
             copy.name = src.name + "(Clone)";
             if (parent != null) copy.transform.SetParent(parent, false);
             if (place)
@@ -285,8 +287,6 @@ namespace UnityEngine
                 copy.transform.position = position;
                 copy.transform.rotation = rotation;
             }
-            foreach (KeyValuePair<object, object> p in map.ToList())
-                if (p.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)p.Value, map);
             Sync(copy, true);
             return original is Component oc ? (Object)map[oc] : copy;
         }
@@ -307,7 +307,7 @@ namespace UnityEngine
                 if (c is Transform || c._destroyed) continue;
                 Component nc = (Component)Activator.CreateInstance(c.GetType(), true);
                 nc._gameObject = go;
-                if (nc is Behaviour nb) nb.enabled = ((Behaviour)c).enabled;
+                if (nc is Behaviour nb) nb._enabled = ((Behaviour)c)._enabled;
                 go._components.Add(nc);
                 map[c] = nc;
             }
@@ -338,8 +338,20 @@ namespace UnityEngine
         static object Remap(object v, Dictionary<object, object> map)
         {
             if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
+            if (v is Array a)
+            {
+                Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                for (int i = 0; i < a.Length; i++) na.SetValue(Remap(a.GetValue(i), map), i);
+                return na;
+            }
             Type t = v?.GetType();
-            if (t != null && t.IsClass && !t.IsArray && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.FullName.StartsWith("System")
+            if (v is IList l && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList nl = (IList)Activator.CreateInstance(t);
+                foreach (object e in l) nl.Add(Remap(e, map));
+                return nl;
+            }
+            if (t != null && t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.Assembly.FullName.StartsWith("System")
                 && t.Assembly != typeof(object).Assembly)
             {
                 // Unity copies a serializable class's fields into a new instance.
@@ -350,18 +362,6 @@ namespace UnityEngine
                     foreach (FieldInfo f in tt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         f.SetValue(copy, Remap(f.GetValue(v), map));
                 return copy;
-            }
-            if (v is Array a && !(v is string))
-            {
-                Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) na.SetValue(Remap(a.GetValue(i), map), i);
-                return na;
-            }
-            if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-            {
-                IList nl = (IList)Activator.CreateInstance(v.GetType());
-                foreach (object e in l) nl.Add(Remap(e, map));
-                return nl;
             }
             return v;
         }

@@ -86,7 +86,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool _enabled = true;
+        internal bool _enabled = true;
         internal bool _enabledCalled;
 
         public bool enabled
