@@ -591,7 +591,6 @@ public partial class CheckersManager : BaseGame {
 			strCount += counts[i];
 			strCount += i < counts.Length - 1 ? "," : string.Empty;
 		}
-		_gGUI.InitCounts(numPls, strCount);
 
 		// desc
 		_playing = true;

@@ -101,6 +101,8 @@ public class DeckOfShapes : MonoBehaviour
             {
                 Shape form = Shapes[i];
                 form.ResetState();
+                // ResetState clears ident, which MahjongManager finds wall tiles by.
+                form.ident = i;
                 form.transform.parent = transform;
             }
         }

@@ -154,8 +154,9 @@ public class MainManager : MonoBehaviour
 
     public void AddAvaItem(int id, string path, string login, Texture2D texture)
     {
-        // Only the first avatar for an id is kept. Later downloads for the same id are dropped.
-        var avaFind = _avas.Any(avaF => avaF.id == id);
+        // Only the first avatar for an id is kept. Later downloads for the same id are dropped, and so
+        // is id 0 (no user: the own avatar loads before the own id is known).
+        var avaFind = id == 0 || _avas.Any(avaF => avaF.id == id);
         if (avaFind)
             return;
         var data = new AvaData

@@ -530,8 +530,8 @@ public class PineappleManager : BaseGame
 			if(strHod[0] == "cards")
 			{
 				// New cards for one player clear the opponent's hand area back into the deck
-				// first.
-				ResetCards(CurrPlayer == 1 ? 2 : 1);
+				// first (a spectator's or replay's opponent is the other one than the receiver).
+				ResetCards((enterStatus == ENTER_STATUS.Player ? CurrPlayer : numPlayer) == 1 ? 2 : 1);
 				string[] cards = new string[strHod.Length-1];
 				for(int i=0; i<strHod.Length-1; i++)
 				{
@@ -543,7 +543,7 @@ public class PineappleManager : BaseGame
 				BonusesCalculate (numPlayer == 1 ? 2 : 1);
 				SetActiveUser(nextPl);
 			}
-			else if(strHod[0] == "hod" && numPlayer != CurrPlayer)
+			else if(strHod[0] == "hod" && (numPlayer != CurrPlayer || isPlayer))
 			{
 				string strPl = strHod[2];
 				
@@ -1018,8 +1018,8 @@ public class PineappleManager : BaseGame
 				(comboType == GlobalData.CardCombo.Flush) ? 4 :
 				(comboType == GlobalData.CardCombo.Straight) ? 2 : 0;
 			num *= 2;
-			// In row 2, Set333 is worth a flat 2.
-			if(comboType == GlobalData.CardCombo.Set333)
+			// In row 2, three of a kind is worth a flat 2.
+			if(comboType >= GlobalData.CardCombo.Set222 && comboType <= GlobalData.CardCombo.SetAAA)
 				num = 2;
 		} else if (lineNum == 3) {
 				num = (comboType == GlobalData.CardCombo.Pair66) ? 1 : 

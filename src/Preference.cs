@@ -1689,6 +1689,8 @@ public class Preference : BaseGame
 
         yield return new WaitForSeconds(2f);
         _bRestarting = false;
+        // The deal is over; the queue goes on even if no card of ours turns (our seat sits out).
+        EndChain();
     }
 
     /// <summary>
@@ -1787,7 +1789,7 @@ public class Preference : BaseGame
         yield return new WaitForSeconds(startDelay);
         bEndChain = false;
 
-        Transform[] trs = new Transform[numPlayers - plExept];
+        Transform[] trs = new Transform[numPlayers - 1];
         if (plExept == 1)
         {
             trs[0] = GetTr(2);

@@ -104,9 +104,9 @@ public static partial class Scenes
 
     /// <summary>A button with its Events handler, as the panels' buttons are wired; a handler that takes a string
     /// gets the button's sprite name (a suit icon, "btnPlay" ...).</summary>
-    static GameObject EventButton(Transform parent, string name, string handler, string sprite = null)
+    static GameObject EventButton(Transform parent, string name, string handler)
     {
-        UISprite picture = Sprite(parent, name, sprite ?? name);
+        UISprite picture = Sprite(parent, name, name);
         GameObject go = picture.gameObject;
         Events events = go.AddComponent<Events>();
         events.trShow = go.transform;

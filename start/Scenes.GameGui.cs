@@ -5,6 +5,7 @@
 // by the games hooks through GameSceneParts; what nobody adds is left to the engine's blank children.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -116,15 +117,24 @@ public static partial class Scenes
         }
     }
 
-    /// <summary>The seat anchors that BaseGame.SetAvasPos moves the avatars under, per table size.</summary>
-    static void AvaPoses(Transform uiRoot)
+    /// <summary>The UI Root's parts: the seat anchors that BaseGame.SetAvasPos moves the avatars and bubbles under,
+    /// per table size, and the NGUI camera (Camera2D). On the web build the UI Root is the menu's, kept through
+    /// every game, so they are made once.</summary>
+    static void UIRootParts(Transform uiRoot)
     {
+        if (uiRoot.Cast<Transform>().Any(c => c.name == "avaPoses")) return;
         GameObject poses = Node(uiRoot, "avaPoses");
         for (int n = 2; n <= 4; n++)
         {
             GameObject table = Node(poses.transform, n.ToString());
             for (int i = 1; i <= (n == 2 ? 2 : 4); i++) Add<UISprite>(table.transform, i.ToString());
         }
+        GameObject gui = Node(uiRoot, "Camera", "Camera2D");
+        gui.transform.localPosition = new Vector3(0f, 0f, -10f);
+        Camera guiCam = gui.AddComponent<Camera>();
+        guiCam.orthographic = true;
+        guiCam.orthographicSize = Screen.height / 2f;
+        gui.AddComponent<UICamera>();
     }
 
     /// <summary>The game sounds the managers play by index (deal, card, trick, combination ... up to 16).</summary>
@@ -135,9 +145,9 @@ public static partial class Scenes
         return clips;
     }
 
-    /// <summary>The cameras the managers find by tag: the table (MainCamera, looking down on the card
-    /// table), the game's 2D camera, the NGUI camera of the UI Root (Camera2D), and the background picture.</summary>
-    static void Cameras(GameScene scene)
+    /// <summary>The scene's cameras the managers find by tag: the table (MainCamera, looking down on the card
+    /// table), the game's 2D camera, and the background picture.</summary>
+    static void Cameras()
     {
         GameObject main = Node(null, "Main Camera", "MainCamera");
         main.transform.position = new Vector3(693.65f, 184f, -891.35f);
@@ -146,13 +156,6 @@ public static partial class Scenes
         cam.orthographic = true;
         cam.orthographicSize = 20f;
         Node(null, "GameCamera2D", "GameCamera2D").AddComponent<Camera>().orthographic = true;
-
-        GameObject gui = Node(scene.UIRoot.transform, "Camera", "Camera2D");
-        gui.transform.localPosition = new Vector3(0f, 0f, -10f);
-        Camera guiCam = gui.AddComponent<Camera>();
-        guiCam.orthographic = true;
-        guiCam.orthographicSize = Screen.height / 2f;
-        gui.AddComponent<UICamera>();
 
         GameObject back = Node(null, "BackgroundCamera", "BackgroundCamera");
         back.AddComponent<Camera>().enabled = false;
@@ -220,8 +223,8 @@ public static partial class Scenes
 
         gui._panelEnd = EndPanel(t, gui);
         Thinks(scene.PanelGames.transform);
-        AvaPoses(scene.UIRoot.transform);
-        Cameras(scene);
+        UIRootParts(scene.UIRoot.transform);
+        Cameras();
         foreach (Action<GameScene, bool> part in GameSceneParts.Values) part(scene, false);
     }
 
@@ -310,8 +313,8 @@ public static partial class Scenes
             cards.opponents.Add(visual);
         }
         Thinks(scene.PanelGames.transform);
-        AvaPoses(scene.UIRoot.transform);
-        Cameras(scene);
+        UIRootParts(scene.UIRoot.transform);
+        Cameras();
         foreach (Action<GameScene, bool> part in GameSceneParts.Values) part(scene, true);
     }
 

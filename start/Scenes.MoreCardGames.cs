@@ -239,10 +239,16 @@ public static partial class Scenes
         MoreCardButton(pasOrVist, "vist", "Вист", "", "PrefPassOrVist", pasOrVist);
         MoreCardButton(MoreCardPanel(prefUi.transform, "btnDropCards").transform, null, "Сбросить", "", "PrefDropCards", prefUi.transform);
 
-        // Pineapple finds "UI Root" by name: the deal counter, its send buttons and the royalty label
-        // that it copies for each row.
-        Add<UILabel>(scene.UIRoot.transform, "gameCount");
-        GameObject pineUi = MoreCardPanel(Node(scene.UIRoot.transform, "panelGames").transform, "PineappleUI");
+        // Pineapple finds "UI Root" by name (on both builds the menu's, which lives on from one game to
+        // the next): the deal counter, its send buttons and the royalty label it copies for each row.
+        Transform uiRoot = (GameObject.Find("UI Root") ?? scene.UIRoot).transform, uiPanels = null;
+        foreach (Transform child in uiRoot)
+        {
+            if (child.name == "gameCount") return;
+            if (child.name == "panelGames") uiPanels = child;
+        }
+        Add<UILabel>(uiRoot, "gameCount");
+        GameObject pineUi = MoreCardPanel(uiPanels ?? Node(uiRoot, "panelGames").transform, "PineappleUI");
         MoreCardButton(MoreCardPanel(pineUi.transform, "btnSend1").transform, null, "Отправить", "", "PineappleSend1", pineUi.transform);
         MoreCardButton(MoreCardPanel(pineUi.transform, "btnSend2").transform, null, "Отправить", "", "PineappleSend2", pineUi.transform);
         Add<UILabel>(MoreCardPanel(pineUi.transform, "imgText").transform, "txt");

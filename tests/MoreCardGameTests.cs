@@ -1,116 +1,114 @@
-using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>Bridge, King, Preference and Pineapple played from the start against their scripts
+/// (stubs/Server/data/games/13, 15, 19, 19-4, 20), and the rules the clients decide themselves.</summary>
 public class MoreCardGameTests : PlayerTest
 {
-    readonly ITestOutputHelper _out;
-    public MoreCardGameTests(ITestOutputHelper o) { _out = o; }
+    const string BridgeBids = "panelGames/BridgeStakesMob/Stakes/", Pref = "panelGames/PreferenceUI/",
+        PineUi = "UI Root/panelGames/PineappleUI/";
 
-    void SignIn(string mail, string pass)
+    void SignIn(string mail, string password, string wait = "wait 4")
     {
-        Do("call UI Root/Loader UIScreenLoader.EnterMail " + mail, "call UI Root/Loader UIScreenLoader.EnterPass " + pass,
-           "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4");
+        Boot(true);
+        Do("call UI Root/Loader UIScreenLoader.EnterMail " + mail, "call UI Root/Loader UIScreenLoader.EnterPass " + password,
+           "call UI Root/Loader UIScreenLoader.TryEnter", wait);
     }
 
-    void Run(int type, BaseGame.ENTER_STATUS status = BaseGame.ENTER_STATUS.Player, string state = "")
-    {
-        Commands.Find("MainManager").GetComponent<MainManager>().RunGame(type, state, status);
-    }
-
-    /// <summary>Clicks the card showing face twice (lift, play).</summary>
-    void Play(string face)
-    {
-        Card card = Host.Roots().SelectMany(r => r.GetComponentsInChildren<Card>()).First(c => c._type.ToString() == face && c.transform.parent != null && c.transform.parent.name == "all");
-        string path = card.transform.parent.parent.name + "/all/" + card.name;
-        Press(card.gameObject); Do("wait 1"); Press(card.gameObject); Do("wait 1");
-    }
-
-    /// <summary>What click does for a 3D object (Commands.Click adds a blank UIWidget first, and misses).</summary>
-    static void Press(GameObject go)
-    {
-        Camera cam = Camera.main;
-        Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
-        Input.Press("Fire1");
-        Host.Frame();
-        Host.Frame();
-    }
-
-    string Api(string fields)
-    {
-        using (var http = new System.Net.Http.HttpClient())
-        {
-            var form = new System.Collections.Generic.Dictionary<string, string>();
-            foreach (string kv in fields.Split('&')) form[kv.Split('=')[0]] = kv.Substring(kv.IndexOf('=') + 1);
-            return http.PostAsync(Server.Url.TrimEnd('/') + "/api.php", new System.Net.Http.FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-        }
-    }
-
-    [Fact]
-    public void ScratchScript()
-    {
-        string file = Environment.GetEnvironmentVariable("C2_SCRIPT");
-        if (file == null) return;
-        string[] lines = System.IO.File.ReadAllLines(file);
-        Boot(lines[0].StartsWith("mobile"), lines[0].Contains(" ") ? lines[0].Split(' ')[1] : "test_android_2");
-        foreach (string raw in lines.Skip(1))
-        {
-            string line = raw.Trim();
-            string[] w = line.Split(' ');
-            if (w[0] == "#signin") SignIn(w[1], w[2]);
-            else if (w[0] == "#run")
-            {
-                var status = (BaseGame.ENTER_STATUS)Enum.Parse(typeof(BaseGame.ENTER_STATUS), w[2]);
-                string state = "";
-                if (w.Length > 3)
-                {
-                    GlobalData.game_ss_type = int.Parse(w[1]);
-                    GlobalData.game_ss_idnt = int.Parse(w[3]);
-                    string func = status == BaseGame.ENTER_STATUS.Guest ? "init_guest" : status == BaseGame.ENTER_STATUS.History ? "init_history" : "init_restart";
-                    state = Api("api=games&api_2=" + w[1] + "&func=" + func + "&hash=" + w[4] + "&gid=" + w[3]);
-                    _out.WriteLine("state " + state);
-                }
-                Run(int.Parse(w[1]), status, state);
-            }
-            else if (w[0] == "#play") Play(w[1]);
-            else if (w[0] == "#press") Press(Commands.Find(w[1]));
-            else if (w[0] == "#log") _out.WriteLine(Log.ToString());
-            else if (w[0] == "#ava")
-            {
-                GameGuiBase g = Commands.Find("GUI/GameGUI").GetComponent<GameGuiBase>();
-                foreach (Transform a in new[] { g.trAva_01, g.trAva_02, g.trAva_03, g.trAva_04 })
-                    _out.WriteLine("  ava " + a.name + " active=" + a.gameObject.activeInHierarchy + " parent=" + a.parent.name + "/" + a.parent.parent.name + " login=" + (a.Find("txtLogin")?.GetComponent<UILabel>().text ?? a.Find("loginTXT")?.GetComponent<UILabel>().text) + " trump=" + a.Find("trump/txt").GetComponent<UILabel>().text);
-            }
-            else if (w[0] == "#cards")
-                foreach (Card c in Commands.Find(w[1]).GetComponentsInChildren<Card>())
-                    _out.WriteLine("  " + c._type + " show=" + c.bShow + " bolv=" + c.bBolvanka + " local=" + c.transform.localPosition + " parent=" + c.transform.parent.name);
-            else
-            {
-                string o = Do(line);
-                if (o.Length > 0) _out.WriteLine("> " + line + "\n" + o);
-            }
-        }
-    }
-
-    [Fact]
-    public void Scratch()
+    /// <summary>The web build's random game of a type, from the games list.</summary>
+    void WebRandomGame(int type, string wait)
     {
         Boot(false);
-        Do("wait 2", "call MainMenu MainMenuPage.OnClickGame 13", "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab", "wait 1",
-           "call UI Root/TablesPage TablesPage.RunRandomGame", "wait 14", "click panelGames/BridgeStakes/Stakes/1_n", "wait 8",
-           "click panelGames/BridgeStakes/Stakes/2_n", "wait 14");
-        GameObject go = Commands.Find("pl03/all/h_2");
-        _out.WriteLine("pos " + go.transform.position + " rot " + go.transform.eulerAngles);
-        foreach (Camera cam in Host.Roots().SelectMany(r => r.GetComponentsInChildren<Camera>()).Where(c => c.enabled))
-        {
-            Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
-            bool hit = Physics.Raycast(cam.ScreenPointToRay(screen), out RaycastHit h, 1000f);
-            _out.WriteLine(cam.name + " " + cam.transform.position + " screen " + screen + " hit " + (hit ? h.transform.name + " " + h.transform.parent?.name + "/" + h.transform.parent?.parent?.name : "none"));
-        }
-        BridgeManager b = GameObject.FindWithTag("Bridge").GetComponent<BridgeManager>();
-        _out.WriteLine("numPlControl " + b.numPlControl + " bolvan " + b.bolvanPl + " playing " + b._playing + " click " + GlobalData.game_3d_click + " cam " + b._camera.name);
-        _out.WriteLine(Log.ToString().Substring(Math.Max(0, Log.ToString().Length - 3000)));
+        Do("wait 2", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+           "wait 1", "call UI Root/TablesPage TablesPage.RunRandomGame", wait);
+    }
+
+    /// <summary>The scene's cards, by the card each shows.</summary>
+    static Card Face(string face)
+    {
+        return Host.Roots().SelectMany(r => r.GetComponentsInChildren<Card>()).First(c => c._type.ToString() == face);
+    }
+
+    static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+    /// <summary>A card played as a user plays it: a click lifts it, a second click plays it.</summary>
+    void PlayCard(string face)
+    {
+        string path = PathOf(Face(face).transform);
+        Do("click " + path, "wait 1", "click " + path, "wait 1");
+    }
+
+    /// <summary>The faces in a place ("pl01/all", "pl01/stake", "posClear"...), sorted.</summary>
+    static string[] Faces(string path)
+    {
+        return Commands.Find(path).GetComponentsInChildren<Card>().Select(c => c._type.ToString()).OrderBy(s => s).ToArray();
+    }
+
+    static T Manager<T>(string name) where T : Component { return Commands.Find(name).GetComponent<T>(); }
+
+    static object Invoke(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+    }
+
+    static bool ButtonOn(string path) { return Commands.Find(path).GetComponent<UIButton>().enabled; }
+
+    static void AssertWon(string score)
+    {
+        Assert.Equal("Победа!", Text("GUI/GameGUI/panelEnd/gs_stat/txt"));
+        Assert.Equal(score, string.Join(",", Commands.Find("GUI/GameGUI/panelCount/grid").GetComponentsInChildren<UILabel>()
+            .Skip(Commands.Find("GUI/GameGUI/panelCount/grid").GetComponentsInChildren<UILabel>().Length - score.Split(',').Length).Select(l => l.text)));
+    }
+
+    // ------------------------------------------------------------------ Bridge
+
+    [Fact]
+    public void BridgeAuctionMarksThePanelAndTheDeclarerPlaysTheDummy()
+    {
+        SignIn("tester@example.com", "tester123");
+        Do("call MainManager MainManager.RunGame 13 \"\" Player", "wait 14", "click " + BridgeBids + "1_n", "wait 8");
+        // 1NT (seat 1), 2C, pass, pass: every bid up to 2C is off, the calls stand in each seat's column.
+        Assert.False(ButtonOn(BridgeBids + "2_c"));
+        Assert.True(ButtonOn(BridgeBids + "2_d") && ButtonOn(BridgeBids + "n_a"));
+        Assert.Equal(new[] { "1БК", "2", "Пас", "Пас" }, Enumerable.Range(1, 4).Select(i => Text("panelGames/BridgeStakesMob/txt_" + i + "/1/txt")));
+        Assert.Equal("iconClubs", Commands.Find("panelGames/BridgeStakesMob/txt_2/1/Sprite").GetComponent<UISprite>().spriteName);
+
+        // A refused bid brings the panel back.
+        Do("click " + BridgeBids + "3_n", "wait 3");
+        Assert.True(Shown("panelGames/BridgeStakesMob"));
+        Do("click " + BridgeBids + "2_n", "wait 14");
+        Assert.False(Shown("panelGames/BridgeStakesMob"));
+        Assert.All(Commands.Find("pl03/all").GetComponentsInChildren<Card>(), c => Assert.True(c.bShow));
+
+        PlayCard("h_2");
+        Do("wait 6");
+        PlayCard("h_a");
+        Do("wait 8");
+        PlayCard("s_6");
+        Do("wait 3");
+        Assert.Equal("all", Face("s_6").transform.parent.name);
+        PlayCard("s_a");
+        Do("wait 6");
+        PlayCard("s_2");
+        Do("wait 14");
+
+        Assert.Equal(new[] { "c_2", "c_5", "c_9", "c_k", "d_3", "d_7", "d_q", "h_10", "h_4", "s_6", "s_j" }, Faces("pl01/all"));
+        Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k", "s_2", "s_7", "s_8", "s_a" }, Faces("pl01/stake"));
+        Assert.Equal(11, Faces("pl03/all").Length);
+        AssertWon("120,0,120,0");
+    }
+
+    [Fact]
+    public void BridgeSpectatorSeesTheTricksToTheEnd()
+    {
+        Boot(false, "test1");
+        Do("wait 2", "call MainMenu MainMenuPage.OnClickGame 13", "call UI Root/TablesPage TablesPage.OpenTables", "wait 2.5",
+           "call UI_RootPanels/panelTables/tab02/tables/grid/1,15,105/btn Events.TableBtn Смотреть", "wait 30");
+        foreach (string seat in new[] { "pl01", "pl02", "pl03", "pl04" })
+            Assert.Equal(11, Faces(seat + "/all").Length);
+        Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k", "s_2", "s_7", "s_8", "s_a" }, Faces("pl01/stake"));
+        AssertWon("120,0,120,0");
     }
 }
