@@ -1298,8 +1298,8 @@ public class Preference : BaseGame
 
     /// <summary>
     /// Shows a seat's call by its avatar. For a bid like "7_s" the label is the rank, 1 or 2
-    /// digits, and the icon is taken from the third character, here spades. A 4-character value
-    /// adds "БП".
+    /// digits, and the icon is taken from the suit letter after '_', here spades (none for "n").
+    /// A no-talon bid ("-n" added) adds "БП".
     /// </summary>
     private void MarkPlState(string strState, int toPl)
     {
@@ -1327,23 +1327,23 @@ public class Preference : BaseGame
             else
                 tr.FindChild("txt").GetComponent<UILabel>().text = strState[0].ToString();
 
-            if (strState.Length == 4) tr.FindChild("txt").GetComponent<UILabel>().text += "БП";
+            if (strState.EndsWith("-n")) tr.FindChild("txt").GetComponent<UILabel>().text += "БП";
 
-            tr.FindChild("icon").gameObject.SetActive(true);
+            tr.FindChild("icon").gameObject.SetActive(strState[strState.IndexOf('_') + 1] != 'n');
 
-            if (strState[2] == 'c')
+            if (strState[strState.IndexOf('_') + 1] == 'c')
             {
                 tr.FindChild("icon").GetComponent<UISprite>().spriteName = "iconClubs";
             }
-            else if (strState[2] == 'd')
+            else if (strState[strState.IndexOf('_') + 1] == 'd')
             {
                 tr.FindChild("icon").GetComponent<UISprite>().spriteName = "iconDiamonds";
             }
-            else if (strState[2] == 'h')
+            else if (strState[strState.IndexOf('_') + 1] == 'h')
             {
                 tr.FindChild("icon").GetComponent<UISprite>().spriteName = "iconHearts";
             }
-            else if (strState[2] == 's')
+            else if (strState[strState.IndexOf('_') + 1] == 's')
             {
                 tr.FindChild("icon").GetComponent<UISprite>().spriteName = "iconPeaks";
             }

@@ -1,7 +1,7 @@
 // The board games' prefabs (issue 9): Checkers with its giveaway and two-step variants (one CheckersManager,
 // told apart by its game id), Reversi, and Backgammon long and short. Each manager has its inspector settings
 // and the boards (3D and 2D), cells, pieces, captured-piece trays and dice that the code reads.
-// Colliders sit where the code's ray casts look: a cell's box lies just under the cell, a piece's above it.
+// A cell's collider lies just under the cell, so that a ray cast up from the cell meets only the piece on it.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -55,8 +55,7 @@ public static partial class Scenes
         games[GlobalData.GAME_TYPE.Pineapple] = pine.gameObject;
 
         // The panels live in the playing scenes: each scene gets them as it is built.
-        foreach (bool mobile in new[] { false, true })
-            Host.RegisterScene(mobile ? "MobilePlaying" : "WebPlaying", () => MoreCardPanels(PlayingScene(mobile), mobile));
+        GameSceneParts["MoreCardGames"] = MoreCardPanels;
     }
 
     /// <summary>A manager prefab tagged as Events.cs finds it, with the camera over the table.</summary>
@@ -126,8 +125,8 @@ public static partial class Scenes
     }
 
     /// <summary>A Pineapple board: rows line1 (bottom, 5 slots), line2 (5) and line3 (top, 3), each slot a
-    /// Place with a collider, turned over so a card put on it (at its local down) lies above it. The tweens
-    /// shrink the board of the player who is not to move.</summary>
+    /// Place with a collider below the card put on it (at its local down). The tweens shrink the board of
+    /// the player who is not to move.</summary>
     static GameObject PineappleBoard(string name, Vector3 offset)
     {
         GameObject board = Host.NewAsset(name);
@@ -144,8 +143,9 @@ public static partial class Scenes
                 place._box = boxes[row - 1];
                 place._index = i;
                 place.transform.localPosition = new Vector3((i - (slots + 1) / 2f) * 2.8f, 0f, 0f);
-                place.transform.localRotation = Quaternion.Euler(180f, 0f, 0f);
-                place.gameObject.AddComponent<BoxCollider>().size = new Vector3(2.4f, 0.1f, 3.4f);
+                BoxCollider box = place.gameObject.AddComponent<BoxCollider>();
+                box.size = new Vector3(2.4f, 0.1f, 3.4f);
+                box.center = new Vector3(0f, -2f, 0f);
             }
         }
         TweenPosition move = board.AddComponent<TweenPosition>();
@@ -184,11 +184,6 @@ public static partial class Scenes
     static void MoreCardPanels(GameScene scene, bool mobile)
     {
         Transform panels = scene.PanelGames.transform;
-
-        // King plays the GUI's sounds 0 (deal), 1 (card) and 2 (trick).
-        GameGuiBase gui = mobile ? (GameGuiBase)scene.MobileGui : scene.WebGui;
-        if (gui.clips.Length < 3)
-            gui.clips = new[] { new AudioClip { name = "deal" }, new AudioClip { name = "card" }, new AudioClip { name = "trick" } };
 
         // Bridge: the bid buttons in rank order (a bid disables itself and every button before it),
         // then pass, double, redouble; and each seat's column of calls (rows 1..7).

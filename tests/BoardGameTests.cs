@@ -82,9 +82,9 @@ public class BoardGameTests : PlayerTest
 
     /// <summary>The backgammon board's points that hold checkers, e.g. "6b2" for two black checkers on point 6
     /// (26 is the bar), and the places they take on their points must run from 0 without a gap.</summary>
-    static string Points(string desc = "Desc2d")
+    static string Points()
     {
-        Transform columns = Commands.Find(desc + "/Colliders").transform;
+        Transform columns = Commands.Find("Desc2d/Colliders").transform;
         return string.Join(" ", Enumerable.Range(0, 27).Select(n =>
         {
             Shape[] shapes = columns.Find(n.ToString()).GetComponentsInChildren<Shape>();
@@ -186,6 +186,9 @@ public class BoardGameTests : PlayerTest
 
         Assert.Equal(new[] { "White Pawn", "", "", "White Pawn", "" }, new[] { "desc/b5", "desc/c4", "desc/d3", "desc/c2", "desc/d1" }.Select(Piece));
         Assert.Equal(new[] { 0, 1 }, Taken("ShotDownList2d(Clone)"));
+        // The score table: the players' names once, the restored score, the game's.
+        Assert.Equal(new[] { "Zlata Ivan", "0 0", "1 0" }, Commands.Find("GUI/GameGUI/panelCount/grid").transform.Cast<Transform>()
+            .Select(r => r.Find("chet_1").GetComponent<UILabel>().text + " " + r.Find("chet_2").GetComponent<UILabel>().text));
         Assert.Equal("Победа!", Text(End));
     }
 

@@ -71,6 +71,8 @@ public class TileGameTests : PlayerTest
            "call UI Root/TablesPage TablesPage.RunRandomGame", "wait 12");
         Assert.Equal("b_1,b_2,b_3,b_4,b_5,b_6,b_7,b_8,b_9,c_1,c_1,c_2,c_3", Sorted("pl01"));
         Assert.Equal(136 - 26, Wall());
+        // One poll a second while the player thinks: the loop that read the deal has handed over to one new loop.
+        Assert.InRange(Log.ToString().Split('\n').Count(l => l.Contains("games/16/do_wait") && l.Contains("lid=1 ")), 5, 10);
         ClickTheWall();
         Do("wait 5", "click pl01/c_3", "wait 0.5", "click pl01/c_3", "wait 10", "click posCenter(Clone)/reset/d_5", "wait 3");
         Assert.Equal("Комбо!", Text("panelGames/thinks_1/txt"));
@@ -91,6 +93,69 @@ public class TileGameTests : PlayerTest
         Assert.Equal(136 - 28, Wall());
         Assert.Equal("Tester|Ivan 10|0 0|5", Rows());
         Assert.Equal("Победа!", Text("GUI/GameGUI/panelEnd/gs_stat/txt"));
+    }
+
+    [Fact]
+    public void DominoReplayFromTheProfileLaysThePlayersOwnTilesToo()
+    {
+        Boot(false);
+        const string page = "GuiMenuController/ProfilePage";
+        Do("wait 3", "call " + page + " ProfilePage.onClickAva 1", "wait 2", "type " + page + "/_modalProfile/_popupGameType Домино",
+           "call " + page + " ProfilePage.OnClickTab Tab_4", "wait 1", "call " + page + " ProfilePage.OnSelectGameFromHistory 777", "wait 2",
+           "call " + page + " ProfilePage.OnLookGameFromHistory", "wait 45");
+        Assert.Equal("33", Commands.Find("posCenter").transform.Cast<Transform>().Last().name);
+        Assert.Equal("35,45,44", Names("posCenter/Left"));
+        Assert.Equal("23,24,04", Names("posCenter/Right"));
+        Assert.Equal("last,01,16,22,56", Names("pl01"));
+        Assert.Equal(6, Commands.Find("pl02").transform.childCount);
+        Assert.DoesNotContain("do_hod", Log.ToString());
+    }
+
+    [Fact]
+    public void MahjongReplayFromTheProfileShowsEveryDiscardOfBothRounds()
+    {
+        Boot(true);
+        Do("call UI Root/Loader UIScreenLoader.EnterMail tester@example.com", "call UI Root/Loader UIScreenLoader.EnterPass tester123",
+           "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4", "call UI Root/Main UIScreenMain.BtnMale_Clicked", "wait 2");
+        Commands.Click(Commands.Find("UI Root/Profile/gamesListGrid").transform.GetChild(19).gameObject);
+        Do("wait 1", "call UI Root/Profile UIScreenProfile.SlideToLeft", "wait 1", "call UI Root/Profile UIScreenProfile.SlideToLeft", "wait 1",
+           "call UI Root/Profile/GameInfoSlider/history/historyScroll/historyTable/888 Profile_HistoryTableItem.WatchBtnClicked", "wait 17");
+        Assert.Equal("b_4,b_5,b_6,b_7,b_8,b_9,c_1,c_2,c_4,d_5", Sorted("pl01"));
+        Assert.Equal("c_3,c_1", Names("posCenter(Clone)/reset"));
+        Do("wait 20");
+        Assert.Equal("d_1,d_2,d_3,d_4,d_5,d_6,d_7,d_8,d_9,r_2,r_3,w_1,w_1", Sorted("pl01"));
+        Assert.Equal(13, Commands.Find("pl02").transform.childCount);
+        Assert.Equal("r_1,b_9", Names("posCenter(Clone)/reset"));
+        Assert.Equal(136 - 28, Wall());
+    }
+
+    [Fact]
+    public void MahjongSpectatorSeesTheSavedPileAndHandsThenTheNextRound()
+    {
+        Boot(false);
+        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame 16", "wait 2.5", "call UI Root/TablesPage TablesPage.OpenTables", "wait 2.5",
+           "call UI_RootPanels/panelTables/tab02/tables/grid/1,20,888/btn Events.TableBtn Смотреть", "wait 3");
+        Assert.Equal(new[] { 13, 13 }, new[] { "pl01", "pl02" }.Select(p => Commands.Find(p).transform.childCount).ToArray());
+        Assert.Equal("c_3,d_5", Names("posCenter(Clone)/reset"));
+        Do("wait 2");
+        Assert.Equal(new[] { 10, 13 }, new[] { "pl01", "pl02" }.Select(p => Commands.Find(p).transform.childCount).ToArray());
+        Assert.Equal("c_3,c_1", Names("posCenter(Clone)/reset"));
+        Do("wait 20");
+        Assert.Equal(new[] { 13, 13 }, new[] { "pl01", "pl02" }.Select(p => Commands.Find(p).transform.childCount).ToArray());
+        Assert.Equal("r_1,b_9", Names("posCenter(Clone)/reset"));
+        Assert.Equal(136 - 28, Wall());
+    }
+
+    [Fact]
+    public void MahjongRestoredPlayerHoldsTheSavedHandAndTakesTheDiscard()
+    {
+        Boot(false, "hash_marina");
+        Do("wait 20");
+        Assert.Equal("b_1,b_2,b_3,b_4,b_5,b_6,b_7,b_8,b_9,c_1,c_1,c_2,c_4", Sorted("pl01"));
+        Assert.Equal("c_3,d_5", Names("posCenter(Clone)/reset"));
+        Do("click posCenter(Clone)/reset/d_5", "wait 5");
+        Assert.Equal("b_4,b_5,b_6,b_7,b_8,b_9,c_1,c_1,c_2,c_4,d_5", Sorted("pl01"));
+        Assert.Equal("c_3", Names("posCenter(Clone)/reset"));
     }
 
     [Fact]
