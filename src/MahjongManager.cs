@@ -591,7 +591,7 @@ public class MahjongManager : BaseGame
                 }
                 else if (strHod[1] == "2") // бросок камня
                 {
-                    if (numPlayer != currPlayer)
+                    if (numPlayer != currPlayer || isPlayer)
                     {
                         // An opponent's hand holds placeholder tiles. Their first tile is swapped
                         // with the named tile, so the discard shown is the one the server reports.

@@ -127,7 +127,8 @@ public static partial class Scenes
         for (int n = 2; n <= 4; n++)
         {
             GameObject table = Node(poses.transform, n.ToString());
-            for (int i = 1; i <= (n == 2 ? 2 : 4); i++) Add<UISprite>(table.transform, i.ToString());
+            for (int i = 1; i <= (n == 2 ? 2 : 4); i++)
+                Add<UISprite>(table.transform, i.ToString()).transform.localPosition = AvaPos(n, i);
         }
         GameObject gui = Node(uiRoot, "Camera", "Camera2D");
         gui.transform.localPosition = new Vector3(0f, 0f, -10f);
@@ -135,6 +136,16 @@ public static partial class Scenes
         guiCam.orthographic = true;
         guiCam.orthographicSize = Screen.height / 2f;
         gui.AddComponent<UICamera>();
+    }
+
+    /// <summary>Where seat slot i of an n-player table sits on the screen: the own seat at the bottom, the
+    /// others round the table clockwise.</summary>
+    static Vector3 AvaPos(int n, int i)
+    {
+        Vector3[] round = n == 2 ? new[] { new Vector3(0, -300), new Vector3(0, 300) }
+                        : n == 3 ? new[] { new Vector3(0, -300), new Vector3(-500, 100), new Vector3(500, 100), Vector3.zero }
+                        : new[] { new Vector3(0, -300), new Vector3(-500, 0), new Vector3(0, 300), new Vector3(500, 0) };
+        return round[i - 1];
     }
 
     /// <summary>The game sounds the managers play by index (deal, card, trick, combination ... up to 16).</summary>

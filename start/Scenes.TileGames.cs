@@ -9,23 +9,8 @@ public static partial class Scenes
 {
     static partial void TileGames(Dictionary<GlobalData.GAME_TYPE, GameObject> games)
     {
-        BaseGame domino = DominoPrefab().GetComponent<BaseGame>(), mahjong = MahjongPrefab().GetComponent<BaseGame>();
-        games[GlobalData.GAME_TYPE.Domino] = domino.gameObject;
-        games[GlobalData.GAME_TYPE.Mahjong] = mahjong.gameObject;
-
-        // The managers look down on the table with the scene's cameras, found by tag when their fields
-        // are empty; the engine fills empty camera fields with blank cameras of their own, so each playing
-        // scene hands its cameras to the prefabs as it is built.
-        GameSceneParts["TileGames"] = (scene, mobile) =>
-        {
-            Camera main = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
-            Camera cam2d = GameObject.FindGameObjectWithTag("GameCamera2D").GetComponent<Camera>();
-            foreach (BaseGame game in new[] { domino, mahjong })
-            {
-                game._camera = main;
-                game._camera2d = cam2d;
-            }
-        };
+        games[GlobalData.GAME_TYPE.Domino] = DominoPrefab();
+        games[GlobalData.GAME_TYPE.Mahjong] = MahjongPrefab();
     }
 
     /// <summary>An asset at a world position, with children of the given names.</summary>
@@ -90,7 +75,7 @@ public static partial class Scenes
 
     /// <summary>Mahjong's 34 tile kinds, named as the server's strings name them: bamboo b_1..b_9,
     /// characters c_1..c_9, dots d_1..d_9, winds w_1..w_4, dragons r_1..r_3.</summary>
-    public static IEnumerable<string> MahjongTileNames()
+    static IEnumerable<string> MahjongTileNames()
     {
         foreach (string suit in new[] { "b", "c", "d" })
             for (int i = 1; i <= 9; i++) yield return suit + "_" + i;

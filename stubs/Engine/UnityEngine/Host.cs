@@ -251,7 +251,8 @@ namespace UnityEngine
                 if (t == typeof(string)) f.SetValue(c, "");
                 else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
-                else if (t.Assembly == _engine && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+                // A camera is a scene object that a prefab cannot hold: the code finds it by tag when unset.
+                else if (t.Assembly == _engine && t != typeof(Camera) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
                 {
                     if (t != typeof(GameObject) && t != typeof(Transform) && (t.IsAbstract || t.GetConstructor(Type.EmptyTypes) == null))
                         continue;

@@ -147,6 +147,12 @@ namespace UnityEngine
         }
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        /// <summary>The unit rotation (Unity keeps a transform's rotation normalized).</summary>
+        internal static Quaternion Normalize(Quaternion q)
+        {
+            float n = (float)Math.Sqrt(Dot(q, q));
+            return n < 1e-6f ? identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+        }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
         {
@@ -160,9 +166,7 @@ namespace UnityEngine
                 wa = (float)(Math.Sin((1 - t) * th) / s);
                 wb = (float)(Math.Sin(t * th) / s);
             }
-            Quaternion q = new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-            float n = (float)Math.Sqrt(Dot(q, q));
-            return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
