@@ -17,6 +17,20 @@ public static partial class Scenes
         Boards.BackgammonParts nards = new Boards.BackgammonParts();
         games[GlobalData.GAME_TYPE.Backgammon] = Boards.Backgammon("BackgammonLongManager", BackgammonManager.BackgammonType.Long, nards);
         games[GlobalData.GAME_TYPE.BackgammonShort] = Boards.Backgammon("BackgammonShortManager", BackgammonManager.BackgammonType.Short, nards);
+        GameSceneParts["BoardGames"] = BoardPanels;
+    }
+
+    /// <summary>Backgammon's parts of the game panel: the notice of who moves first, and the buttons that
+    /// throw the dice and take a move back (Events forwards them to the game).</summary>
+    static void BoardPanels(GameScene scene, bool mobile)
+    {
+        Transform panel = scene.PanelGames.transform;
+        ControlElement claim = Node(panel, "NardsClaim").AddComponent<ControlElement>();
+        claim._back = Sprite(claim.transform, "back", "back");
+        claim._txt = Label(claim.transform, "txt");
+        claim._timerView = 2f;
+        EventButton(panel, "btnThrowDice", "OnClickThrowDice").SetActive(false);
+        EventButton(panel, "btnNadrsCansel", "NardsStepCansel").SetActive(false);
     }
 
     /// <summary>The parts of the board games' prefabs.</summary>

@@ -28,7 +28,6 @@ public class BoardGameTests : PlayerTest
         Boot(false);
         Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame");
-        if (type == 7 || type == 8) NardsBanner();
         Do("wait 6");
     }
 
@@ -39,7 +38,6 @@ public class BoardGameTests : PlayerTest
         SignIn("tester@example.com", "tester123");
         Do("click UI Root/Main/btnTable", "wait 1", "click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)[" + game + "]", "wait 2",
            "call " + Info + " UIScreenGameInfo.Btn_RandomGamePlayClicked");
-        if (game == 6 || game == 7) NardsBanner();
         Do("wait 6");
     }
 
@@ -100,21 +98,6 @@ public class BoardGameTests : PlayerTest
         Vector3[] sides = { Vector3.forward, Vector3.down, Vector3.left, Vector3.right, Vector3.up, Vector3.back };
         Transform t = Commands.Find(die).transform;
         return System.Array.FindIndex(sides, side => t.TransformDirection(side).y > 0.99f) + 1;
-    }
-
-    /// <summary>The backgammon parts of panelGames that the playing scene does not hold yet: the banner of the
-    /// opening roll (a ControlElement, which no blank child has).</summary>
-    static void NardsBanner()
-    {
-        for (int i = 0; i < 600 && !Host.Roots().Any(r => r.name == "panelGames" && r.activeSelf); i++) Host.Frame();
-        GameObject banner = Commands.Find("panelGames").transform.Find("NardsClaim").gameObject;
-        if (banner.GetComponent<ControlElement>() != null) return;
-        ControlElement claim = banner.AddComponent<ControlElement>();
-        claim._txt = new GameObject("txt").AddComponent<UILabel>();
-        claim._txt.transform.SetParent(banner.transform, false);
-        claim._back = new GameObject("back").AddComponent<UISprite>();
-        claim._back.transform.SetParent(banner.transform, false);
-        claim._timerView = 2f;
     }
 
     // ------------------------------------------------------------------ checkers
@@ -325,7 +308,6 @@ public class BoardGameTests : PlayerTest
         Do("wait 16", "call " + Page + " ProfilePage.onClickMyAva", "wait 2", "type " + Page + "/_modalProfile/_popupGameType Нарды длинные",
            "wait 1", "call " + Page + " ProfilePage.OnClickTab Tab_4", "wait 1", "call " + Page + " ProfilePage.OnSelectGameFromHistory 3008",
            "wait 1", "call " + Page + " ProfilePage.OnLookGameFromHistory");
-        NardsBanner();
         Do("wait 12");
         // Ivan's own game: the opening roll 5-3 gives the first move to the other side.
         Assert.Equal("Ходит ваш противник!", Text("panelGames/NardsClaim/txt"));
