@@ -80,13 +80,12 @@ namespace UnityEngine
                 if (!b._started && IsLive(b))
                 {
                     b._started = true;
-                    if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e, null);
+                    if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e);
                 }
             foreach (MonoBehaviour b in live) if (IsLive(b)) Call(b, "Update");
             StepCoroutines(false);
             foreach (MonoBehaviour b in LiveBehaviours()) if (b._started) Call(b, "LateUpdate");
             StepCoroutines(true);
-            Input.EndFrame();
             List<KeyValuePair<Object, float>> due = _toDestroy.Where(p => p.Value <= Time.time).ToList();
             foreach (KeyValuePair<Object, float> p in due)
             {
@@ -158,7 +157,7 @@ namespace UnityEngine
                 {
                     found = true;
                     object r = FindMethod(c.GetType(), name, 1) != null ? Call(c, name, value, true) : Call(c, name);
-                    if (r is IEnumerator e) StartCoroutine((MonoBehaviour)c, e, null);
+                    if (r is IEnumerator e) StartCoroutine((MonoBehaviour)c, e);
                 }
             return found;
         }
@@ -400,10 +399,10 @@ namespace UnityEngine
 
         // Coroutines --------------------------------------------------------------
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
-            Coroutine co = new Coroutine { _owner = owner, _methodName = name, _root = routine };
+            Coroutine co = new Coroutine { _owner = owner, _root = routine };
             co._stack.Push(routine);
             if (!owner._gameObject.activeInHierarchy)
             {

@@ -108,7 +108,6 @@ namespace UnityEngine
         internal object _waitFor;
         internal int _frame;
         internal bool _done;
-        internal string _methodName;
         internal IEnumerator _root;
     }
 
@@ -117,10 +116,11 @@ namespace UnityEngine
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
         internal bool _awoken, _started, _filled;
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in _coroutines) if (c._root == routine) c._done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
-        public void StopCoroutine(string methodName) { foreach (Coroutine c in _coroutines) if (c._methodName == methodName) c._done = true; }
+        // As in Unity, a name stops only coroutines started by name, and the scripts start none that way.
+        public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() { foreach (Coroutine c in _coroutines) c._done = true; }
     }
 

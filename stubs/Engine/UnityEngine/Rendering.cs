@@ -202,7 +202,7 @@ namespace UnityEngine
         public int sortingOrder;
         Material _material;
         public Material sharedMaterial { get { return _material ?? (_material = new Material()); } set { _material = value; } }
-        // Unity gives a renderer its own copy of the shared material on first use of .material.
+        // One material serves both names here: what is set through one is read through the other.
         public Material material { get { return sharedMaterial; } set { _material = value; } }
     }
     public class MeshRenderer : Renderer { }

@@ -113,7 +113,6 @@ namespace UnityEngine
                 a();
             }
         }
-        internal static void EndFrame() { }
     }
 
     /// <summary>Saved settings, kept in a file (UNITY_PREFS, else prefs.txt in the working folder).</summary>
