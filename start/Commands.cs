@@ -81,28 +81,40 @@ public static class Commands
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
     /// <summary>What a click delivers: NGUI's OnClick to the object, or for a 3D object with a collider,
-    /// the pointer over it for one press of the button.</summary>
+    /// the pointer over it for one press of the button. In a game the pointer rests there first as the game's
+    /// camera shows it (the games read the button at most every 0.15 s), and the press lands on whatever
+    /// lies on top, as a piece on a board's cell.</summary>
     public static void Click(GameObject go)
     {
         Collider col = go.GetComponents<Collider>().FirstOrDefault();
         if (col != null && go.GetComponents<UIWidget>().Length == 0 && go.GetComponents<UIButton>().Length == 0)
         {
-            foreach (Camera cam in Host.Roots().SelectMany(r => r.GetComponentsInChildren<Camera>()).Where(c => c.enabled))
+            GameObject manager = GameObject.Find("MainManager");
+            BaseGame game = manager != null ? manager.GetComponent<MainManager>()._baseGame : null;
+            Camera cam = game != null ? (game._camera2d != null && game._camera2d.gameObject.activeInHierarchy ? game._camera2d : game._camera)
+                : Host.Roots().SelectMany(r => r.GetComponentsInChildren<Camera>()).FirstOrDefault(c => c.enabled && OnTop(c, go));
+            if (cam != null)
             {
-                Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
-                if (screen.z > 0 && Physics.Raycast(cam.ScreenPointToRay(screen), out RaycastHit hit, 1000f)
-                    && (hit.transform == go.transform || hit.transform.IsChildOf(go.transform)))
-                {
-                    Input.mousePosition = screen;
-                    Input.Press("Fire1");
-                    go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
-                    Host.Frame();
-                    go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
-                    return;
-                }
+                Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
+                if (game != null) Host.Run(0.25f);
+                Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f);
+                GameObject top = OnTop(cam, go) ? go : hit.collider != null ? hit.collider.gameObject : null;
+                Input.Press("Fire1");
+                if (top != null) top.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+                Host.Frame();
+                if (top != null) top.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+                return;
             }
         }
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>Whether the camera's ray through the object first meets the object or a child of it.</summary>
+    static bool OnTop(Camera cam, GameObject go)
+    {
+        Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
+        return screen.z > 0 && Physics.Raycast(cam.ScreenPointToRay(screen), out RaycastHit hit, 1000f)
+            && (hit.transform == go.transform || hit.transform.IsChildOf(go.transform));
     }
 
     static void Call(string rest)

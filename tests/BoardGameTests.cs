@@ -41,23 +41,8 @@ public class BoardGameTests : PlayerTest
         Do("wait 6");
     }
 
-    /// <summary>A click on the board as the player makes it: the pointer rests on the object as the game's own
-    /// camera shows it, then the button goes down and up over whatever lies on top there. (The start's click
-    /// takes the first camera that sees the object, the card table's, and needs the object itself on top.)</summary>
-    static void Press(string path)
-    {
-        BaseGame game = Manager._baseGame;
-        Camera cam = game._camera2d.gameObject.activeInHierarchy ? game._camera2d : game._camera;
-        Input.mousePosition = cam.WorldToScreenPoint(Commands.Find(path).transform.position);
-        Host.Run(0.25f);
-        Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f);
-        GameObject top = hit.collider != null ? hit.collider.gameObject : null;
-        Input.Press("Fire1");
-        if (top != null) top.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
-        Host.Frame();
-        if (top != null) top.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
-        Host.Frame();
-    }
+    /// <summary>A click on the board, as the start makes it.</summary>
+    void Press(string path) { Do("click " + path); }
 
     /// <summary>The piece on a checkers or reversi cell, as the game's ray casts find it.</summary>
     static Shape At(string cell)

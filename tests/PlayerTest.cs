@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>Starts the player as the start does, against a server stand-in of its own on a free
@@ -11,6 +15,16 @@ public abstract class PlayerTest : IDisposable
     readonly string _prefs = Path.GetTempFileName();
     readonly TextWriter _stderr = Console.Error;
 
+    static Dictionary<FieldInfo, object> Launch;
+
+    /// <summary>The game's shared values as they are at launch, taken before any test runs.</summary>
+    [ModuleInitializer]
+    internal static void TakeLaunchValues()
+    {
+        Launch = typeof(GlobalData).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Where(f => !f.IsInitOnly && !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+    }
+
     protected PlayerTest()
     {
         Host.Reset();
@@ -18,7 +32,8 @@ public abstract class PlayerTest : IDisposable
         Console.SetError(Log);
         Environment.SetEnvironmentVariable("UNITY_PREFS", _prefs);
         PlayerPrefs.Reload();
-        GlobalData.isOnLine = false;
+        // Each player starts as a new process would, with the game's shared values as they were at launch.
+        foreach (var field in Launch) field.Key.SetValue(null, field.Value);
         Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "data"));
         Server.Start(0);
     }
