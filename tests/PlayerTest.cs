@@ -17,11 +17,12 @@ public abstract class PlayerTest : IDisposable
 
     static Dictionary<FieldInfo, object> Launch;
 
-    /// <summary>The game's shared values as they are at launch, taken before any test runs.</summary>
+    /// <summary>The game's static values as they are at launch, taken before any test runs.</summary>
     [ModuleInitializer]
     internal static void TakeLaunchValues()
     {
-        Launch = typeof(GlobalData).GetFields(BindingFlags.Public | BindingFlags.Static)
+        Launch = typeof(GlobalData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
             .Where(f => !f.IsInitOnly && !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
     }
 
@@ -32,7 +33,7 @@ public abstract class PlayerTest : IDisposable
         Console.SetError(Log);
         Environment.SetEnvironmentVariable("UNITY_PREFS", _prefs);
         PlayerPrefs.Reload();
-        // Each player starts as a new process would, with the game's shared values as they were at launch.
+        // Each player starts as a new process would, with the game's static values as they were at launch.
         foreach (var field in Launch) field.Key.SetValue(null, field.Value);
         Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "data"));
         Server.Start(0);
