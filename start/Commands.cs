@@ -98,7 +98,7 @@ public static class Commands
                 Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
                 if (game != null) Host.Run(0.25f);
                 Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f);
-                GameObject top = OnTop(cam, go) ? go : hit.collider != null ? hit.collider.gameObject : null;
+                GameObject top = hit.collider == null ? null : hit.transform.IsChildOf(go.transform) ? go : hit.collider.gameObject;
                 Input.Press("Fire1");
                 if (top != null) top.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
                 Host.Frame();
@@ -114,7 +114,7 @@ public static class Commands
     {
         Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
         return screen.z > 0 && Physics.Raycast(cam.ScreenPointToRay(screen), out RaycastHit hit, 1000f)
-            && (hit.transform == go.transform || hit.transform.IsChildOf(go.transform));
+            && hit.transform.IsChildOf(go.transform);
     }
 
     static void Call(string rest)
