@@ -30,7 +30,7 @@ public class LobbyTests : PlayerTest
         return null;
     }
 
-    void WebGame(int id, string webHash = "test_android_2")
+    void WebGame(int id, string webHash = "hash_tester")
     {
         Boot(false, webHash);
         Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + id, "wait 2.5");
@@ -459,7 +459,7 @@ public class LobbyTests : PlayerTest
     }
 
     [Theory]
-    [InlineData("test_android_2", "Готово. Заберите фишки в магазине!")]
+    [InlineData("hash_tester", "Готово. Заберите фишки в магазине!")]
     [InlineData("hash_petr", "Недоступны")]
     public void FreeChipsAreReadyOrUnavailable(string hash, string shown)
     {

@@ -39,7 +39,7 @@ public abstract class PlayerTest : IDisposable
         Server.Start(0);
     }
 
-    protected void Boot(bool mobile, string webHash = "test_android_2")
+    protected void Boot(bool mobile, string webHash = "hash_tester")
     {
         Program.Boot(mobile, Server.Url, webHash);
     }

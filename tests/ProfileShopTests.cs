@@ -411,7 +411,7 @@ public class ProfileShopTests : PlayerTest
     const string Modal = WebPage + "/_modalProfile";
 
     /// <summary>The web build, signed in by the page's hash and online.</summary>
-    void Web(string hash = "test_android_2")
+    void Web(string hash = "hash_tester")
     {
         Boot(false, hash);
         Do("wait 16");
@@ -500,7 +500,7 @@ public class ProfileShopTests : PlayerTest
         Assert.Equal("Добавить\nв друзья", Text(Modal + "/tipFriends/txt"));
         Do("call " + WebPage + " ProfilePage.ProfileAddToFriends", "wait 1");
         Assert.True(Shown(Modal + "/_btnFriends/remove"));
-        Assert.Contains("user/friends_add hash=test_android_2 guid=4 -> ok", Log.ToString());
+        Assert.Contains("user/friends_add hash=hash_tester guid=4 -> ok", Log.ToString());
     }
 
     [Fact]

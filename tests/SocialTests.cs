@@ -19,7 +19,7 @@ public class SocialTests : PlayerTest
            "call UI Root/Loader UIScreenLoader.TryEnter", "wait 12");
     }
 
-    void WebBoot(string hash = "test_android_2")
+    void WebBoot(string hash = "hash_tester")
     {
         Boot(false, hash);
         Do("wait 16");
@@ -225,8 +225,8 @@ public class SocialTests : PlayerTest
            "type " + Short + "/back/backUsers/InputName Ivan Petrov", "type " + Short + "/back/InputTXT Сыграем?",
            "call " + Messager + " MessagerPage.SendShortMessage", "wait 2");
         Assert.False(Shown(Short));
-        Assert.Contains("message/add_item hash=test_android_2 uid=4 text=Ещё партию? -> ok", Log.ToString());
-        Assert.Contains("message/add_item hash=test_android_2 uid=3 text=Сыграем? -> ok", Log.ToString());
+        Assert.Contains("message/add_item hash=hash_tester uid=4 text=Ещё партию? -> ok", Log.ToString());
+        Assert.Contains("message/add_item hash=hash_tester uid=3 text=Сыграем? -> ok", Log.ToString());
     }
 
     [Fact]
