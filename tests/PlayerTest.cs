@@ -42,6 +42,8 @@ public abstract class PlayerTest : IDisposable
     protected void Boot(bool mobile, string webHash = "hash_tester")
     {
         Program.Boot(mobile, Server.Url, webHash);
+        // On the web the player is known once the menu's first UserInfo has run, 10 s after the start.
+        if (!mobile) Host.Run(10.5f);
     }
 
     /// <summary>Runs the start's commands, as a script fed to it would.</summary>
