@@ -74,8 +74,15 @@ public class Messager : MonoBehaviour
                 continue;
             }
             MessagesTableItem item = screen.messagesItems.FirstOrDefault(a => a._idFrom == idFrom);
+            int count = 0;
+            if (part.Length > 7)
+            {
+                int.TryParse(part[7], out count);
+            }
+            // A row with no new message takes only the unread count (0 once it is read).
             if (item != null && item._idMess == idMess)
             {
+                item.msgCount = count;
                 continue;
             }
             if (item == null)
@@ -98,11 +105,6 @@ public class Messager : MonoBehaviour
             item.userName = part[2];
             item.time = part[4];
             item.message = part[5];
-            int count = 0;
-            if (part.Length > 7)
-            {
-                int.TryParse(part[7], out count);
-            }
             item.msgCount = count;
             SoundManager.Instance.NewMessage();
         }

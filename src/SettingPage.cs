@@ -164,20 +164,17 @@ public class SettingPage : MonoBehaviour
 					// 2 - music 
 					_sData.music = strInfos[2] == "0" ? (byte)0 : (byte)1;					
 					GlobalData.stat_music = (strInfos[2] == "0" ? false : true);
-					// Only the on state is applied here, so the off sprite branches below never
-					// run on load.
-					if( GlobalData.stat_music != false ) 
 					{
 						Transform trUpPage = GameObject.FindWithTag("GuiMenuController").transform.FindChild("UpPanel");
 						UpPage upPage = trUpPage.GetComponent<UpPage>();
 						upPage._btnMusic.normalSprite = GlobalData.stat_music ? "btnMusinOn" : "btnMusicOff";
-						SoundManager.Instance._music.play();
+						if( GlobalData.stat_music )
+							SoundManager.Instance._music.play();
 					}
 					
 					// 3 - sound
 					_sData.sound = strInfos[3] == "0" ? (byte)0 : (byte)1;
 					GlobalData.stat_sound =  (strInfos[3] == "0" ? false : true);
-					if( GlobalData.stat_sound != false ) 
 					{
 						Transform trUpPage = GameObject.FindWithTag("GuiMenuController").transform.FindChild("UpPanel");
 						UpPage upPage = trUpPage.GetComponent<UpPage>();

@@ -9,7 +9,14 @@ public class StatisticPlayerItem : MonoBehaviour
         // opens.
         if (int.TryParse(gameObject.name, out id))
         {
-            UIScreenProfile.runtime.ShowPlayerProfile(id);
+            if (id == UIScreenManager.runtime._mManager._myId)
+            {
+                UIScreenProfile.runtime.ShowMyProfile();
+            }
+            else
+            {
+                UIScreenProfile.runtime.ShowPlayerProfile(id);
+            }
         }
     }
 }

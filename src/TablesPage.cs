@@ -421,7 +421,8 @@ public class TablesPage : MonoBehaviour {
 
     private IEnumerator ReadingTables(int typeGame)
     {
-        while(PreLoadGame.Instance.IsOpen())
+        // Ends with its page: when the page closes or opens for another game.
+        while(PreLoadGame.Instance.IsOpen() && typeGame == GlobalData.game_ss_type)
         {
             // Checked before each request, so a stop takes effect within one 2-second wait.
             if (_bStopReadingTable)

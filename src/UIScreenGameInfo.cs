@@ -707,6 +707,9 @@ public class UIScreenGameInfo : UIScreen
 		
 	private void PlayRandomGame(object sender, AnswerWebParams sendparams) 
 	{
+		// A search started from a table has left that table by now.
+		_idMyTable = -1;
+		_txtNewtable.text = "+ Создать стол";
 		if (sendparams.text == "ok")
 		{
 			RandomGameWaitingOn();

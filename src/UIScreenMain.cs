@@ -151,6 +151,8 @@ public class UIScreenMain : UIScreen
 
         lbl_playerName.text = string.Empty;
         lbl_playerName_Pro.text = string.Empty;
+        _proAcc = false;
+        AvaBorder.spriteName = "user_add";
         lbl_playerGold.text = string.Empty;
         lbl_playerEnergy.text = string.Empty;
     }

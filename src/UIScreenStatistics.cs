@@ -239,20 +239,21 @@ public class UIScreenStatistics : UIScreen {
         UIGrid gride = (typeInfo == 1) ? gridTop100 : gridTopMy;
         UIScrollView scrollView = (typeInfo == 1) ? scrollTop100 : scrollTopMy;
         List<Transform> childList = gride.GetAllChildList();
-        // Rows are created only when the grid is empty; later replies reuse existing rows by
-        // index, so a longer reply than the first would run past childList.
-        bool isAdd = (childList.Count == 0) ? true : false;
-        int i = 0;
+        // Each reply fills the grid with rows of its own; an earlier reply's rows are taken out.
+        foreach (Transform child in childList)
+        {
+            gride.RemoveChild(child);
+            Destroy(child.gameObject);
+        }
         foreach (var data in subsInfo)
         {
-            var item = (isAdd) ? AddItemToTops(gride, scrollView).transform : childList[i];
+            var item = AddItemToTops(gride, scrollView).transform;
             // Row fields by ';': rank, player id, name, avatar source, level, progress, progress
             // max.
             string[] info = data.Split(';');
             item.FindChild("tweenWrapper").FindChild("txtNumber").GetComponent<UILabel>().text = info[0];
             // Naming the row by player id is what StatisticPlayerItem parses on click.
             item.name = info[1];
-            i++;
             item.FindChild("tweenWrapper").FindChild("info").FindChild("lbl_name").GetComponent<UILabel>().text = info[2];
             int idPlayer = int.Parse(info[1]);
             if (idPlayer == UIScreenManager.runtime._mManager._myId)

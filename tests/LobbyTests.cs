@@ -440,6 +440,16 @@ public class LobbyTests : PlayerTest
     }
 
     [Fact]
+    public void TablesOfAGameChosenRightAfterAnotherAreItsOwn()
+    {
+        WebGame(9);
+        int polls = Sent("stols/list hash=hash_tester tid=9").Length;
+        Do("call MainMenu MainMenuPage.ShowGamesList", "call MainMenu MainMenuPage.OnClickGame 3", "call " + TablesPage + " TablesPage.OpenTables", "wait 4.5");
+        Assert.Equal(polls, Sent("stols/list hash=hash_tester tid=9").Length);
+        Assert.Equal(new[] { "14", "60" }, Commands.Find(WebGrid).transform.Cast<Transform>().Select(r => r.name.Split(',')[1]).ToArray());
+    }
+
+    [Fact]
     public void AnEmptyTableListShowsNoRows()
     {
         WebGame(12);

@@ -200,6 +200,33 @@ public class ProfileShopTests : PlayerTest
         Assert.Equal("Ivan Petrov", Text(Profile + "/lbl_playerInfo_name"));
     }
 
+    [Fact]
+    public void MobileTopsOfAnotherGameShowOnlyTheRowsOfItsReply()
+    {
+        SignIn("guest@example.com", "guest1234");
+        Do("call UI Root/Main UIScreenMain.BtnGear_Clicked", "wait 2", "call " + Tops + " UIScreenStatistics.TopMy", "wait 1");
+        Transform grid = Commands.Find(Tops + "/_backTopMy/scrollTopMy/gridTopMy").transform;
+        Tap(Tops + "/gamesListGrid", 17);
+        Do("wait 1");
+        Assert.Equal(8, grid.childCount);
+        Tap(Tops + "/gamesListGrid", 0);
+        Do("wait 1");
+        Assert.Equal(new[] { "3", "4", "1", "5", "2", "12", "31", "60", "61", "62" }, grid.Cast<Transform>().Select(r => r.name).ToArray());
+    }
+
+    [Fact]
+    public void MobileTopsOwnRowOpensTheOwnProfile()
+    {
+        SignIn("guest@example.com", "guest1234");
+        Do("call UI Root/Main UIScreenMain.BtnGear_Clicked", "wait 2");
+        Tap(Tops + "/gamesListGrid", 0);
+        string grid = Tops + "/_backTop100/scrollTop100/gridTop100";
+        Do("wait 1", "click " + grid + "/4", "wait 2", "click " + grid + "/2", "wait 2");
+        Assert.Equal("Guest", Text(Profile + "/lbl_playerInfo_name"));
+        Assert.True(Shown(Profile + "/actions/BtnPresent"));
+        Assert.False(Shown(Profile + "/actions/BtnAdd"));
+    }
+
     const string Shop = "UI Root/Shop";
     const string ShopPages = Shop + "/state_normal/sliderPage";
 
