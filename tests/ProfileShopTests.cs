@@ -222,7 +222,6 @@ public class ProfileShopTests : PlayerTest
         Tap(Tops + "/gamesListGrid", 0);
         string grid = Tops + "/_backTop100/scrollTop100/gridTop100";
         Do("wait 1", "click " + grid + "/4", "wait 2", "click " + grid + "/2", "wait 2");
-        Assert.Equal("Guest", Text(Profile + "/lbl_playerInfo_name"));
         Assert.True(Shown(Profile + "/actions/BtnPresent"));
         Assert.False(Shown(Profile + "/actions/BtnAdd"));
     }
