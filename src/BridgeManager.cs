@@ -154,8 +154,8 @@ public class BridgeManager :  BaseGame
 	}
 
 	/// <summary>
-	/// Spectator entry point. currPlayer -1 marks "no seat", so SetMyCards does nothing and every
-	/// hand stays face down.
+	/// Spectator entry point. currPlayer -1 marks "no seat", so no own hand is named and every
+	/// hand stays face down until the dummy's is revealed.
 	/// </summary>
 	private void RunGuest()
 	{
@@ -285,6 +285,8 @@ public class BridgeManager :  BaseGame
                         GameObject go = new GameObject((num + j).ToString());
 						for(int k=0; k < numPlayers; k++)
 						{
+							FindFrom from = FindFrom.No;
+							SwappingCards(cards[k], FindCard(cardsPl[j*numPlayers + k], ref from));
 							cards[k].tr.parent = go.transform;
 						}
                         doStake(i, go);
@@ -1779,12 +1781,12 @@ public class BridgeManager :  BaseGame
 	}
 
 	/// <summary>
-	/// Gives real faces to the listed cards in a seat's hand. It is skipped for spectators (seat
-	/// -1). "n_a" entries are hidden cards and keep their placeholders.
+	/// Gives real faces to the listed cards in a seat's hand (a spectator's too: the dummy's). It is
+	/// skipped for no seat (-1). "n_a" entries are hidden cards and keep their placeholders.
 	/// </summary>
 	private void SetMyCards(string[] cards, int toPl)
 	{
-		if(currPlayer > 0)
+		if(toPl > 0)
 		{
             Transform tr = GetTr(toPl);
 			for(int i=0; i < cards.Length; i++)
