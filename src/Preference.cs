@@ -1188,6 +1188,7 @@ public class Preference : BaseGame
         card.tr.localPosition = new Vector3(xPos, yPos, zPos);
         float yRot = card.tr.localRotation.y + UnityEngine.Random.Range(-1, 1);
         card.tr.localEulerAngles = new Vector3(0f, yRot, 180f);
+        card.bShow = true;
         _numCardsCenter++;
 
         _throwCard = card;
