@@ -265,7 +265,6 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
 
         _playing = true;
         _bEndChain = true;
-        StartCoroutine(WaitAnswer(1));
     }
 
     /// <summary>
@@ -445,6 +444,8 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
                 MyGoing = true;
             }
         }
+        // Polling starts once the hands are dealt, so that later moves find their cards.
+        StartCoroutine(WaitAnswer(1));
     }
 
     private IEnumerator SetCardOnTable(float waitTime, string[] strCards)
@@ -583,7 +584,6 @@ Debug.Log("ReadHod(" + i + ")=" + strList[i]);
 
         GlobalData.game_3d_click = true;
         enterStatus = BaseGame.ENTER_STATUS.Player;
-        StartCoroutine(WaitAnswer(1));
     }
 
     private IEnumerator InitGameData(float waitTime)
