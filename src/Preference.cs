@@ -322,7 +322,6 @@ public class Preference : BaseGame
 
         _playing = true;
         bEndChain = true;
-        StartCoroutine(WaitAnswer(1f));
     }
 
     /// <summary>
@@ -491,6 +490,8 @@ public class Preference : BaseGame
             StartCoroutine(ShowMyCards(0f, currPlayer));
         }
 
+        // Polling starts once the table is rebuilt, so that later moves find their cards.
+        StartCoroutine(WaitAnswer(1f));
         yield return null;
     }
 
@@ -548,7 +549,6 @@ public class Preference : BaseGame
         GlobalData.game_3d_click = true;
         // From here on the match runs as a normal player session.
         enterStatus = ENTER_STATUS.Player;
-        StartCoroutine(WaitAnswer(1f));
     }
 
     /// <summary>
