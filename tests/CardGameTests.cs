@@ -296,7 +296,7 @@ public class CardGameTests : PlayerTest
         Do("call UI_RootPanels/panelTables/tab02/tables/grid/" + row + "/btn Events.TableBtn Смотреть", "wait 12");
         Assert.Equal(new[] { 6, 6, 19, 4 }, new[] { Count(Hand), Count("pl02/all"), Count("posKoloda/all"), Count("posClear") });
         Assert.Equal("h_7", Sorted("posKoloda/trump"));
-        Assert.Equal("Tester|Ivan 1|0", Rows());
+        Assert.Equal("Tester|Ivan 0|0 1|0", Rows());
         Assert.Equal("Выйти", Text(Gui + "/btnExit/tip/txt"));
         Assert.False(GlobalData.game_3d_click);
         Do("wait 6");

@@ -121,6 +121,7 @@ public class MoreCardGameTests : PlayerTest
         WebWatch(13, "15", "wait 30");
         foreach (string seat in new[] { "pl01", "pl02", "pl03", "pl04" })
             Assert.Equal(11, Faces(seat + "/all").Length);
+        Assert.Equal(new[] { "c_3", "c_4", "c_6", "d_2", "d_4", "d_9", "h_3", "h_8", "s_3", "s_4", "s_5" }, Faces("pl03/all"));
         Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k", "s_2", "s_7", "s_8", "s_a" }, Faces("pl01/stake"));
         AssertWon("120,0,120,0");
     }
@@ -148,18 +149,15 @@ public class MoreCardGameTests : PlayerTest
     }
 
     [Fact]
-    public void BridgeRestoredBidderGetsThePanelAndPlaysOn()
+    public void BridgeRestoredAfterATrickKeepsItsPileAndPlaysOn()
     {
-        SignIn("maria@example.com", "mariapass1", "wait 6");
-        Assert.True(Shown("panelGames/BridgeStakesMob"));
-        Assert.Equal("Пас", Text("panelGames/BridgeStakesMob/txt_4/1/txt"));
-        Do("click " + BridgeBids + "2_n", "wait 14");
-        PlayCard("h_2");
-        Do("wait 6");
-        PlayCard("h_a");
-        Do("wait 8", "wait 14");
-        Assert.Equal(12, Faces("pl01/all").Length);
-        Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k" }, Faces("pl01/stake"));
+        SignIn("maria@example.com", "mariapass1", "wait 8");
+        // The restored pile stays hidden until the seat takes a trick live, so its cards are read hidden too.
+        Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k" },
+            Commands.Find("pl01/stake").GetComponentsInChildren<Card>(true).Select(c => c._type.ToString()).OrderBy(s => s));
+        PlayCard("s_a");
+        Do("wait 4");
+        Assert.Equal(new[] { "s_7", "s_a" }, Faces("posCenter"));
     }
 
     [Fact]
@@ -265,13 +263,12 @@ public class MoreCardGameTests : PlayerTest
     }
 
     [Fact]
-    public void PreferenceRestoredPlayerSeesAndPlaysHisHand()
+    public void PreferenceRestoredPlayerSeesHisHandAndTheTableCardTakenInTheTrick()
     {
         SignIn("sergey@example.com", "sergeypass1", "wait 6");
-        Assert.Equal(new[] { "c_10", "c_7", "c_8", "c_9", "c_a", "c_j", "c_k", "c_q", "d_7", "d_8" }, Faces("pl01/all"));
+        Assert.Equal(new[] { "c_10", "c_7", "c_8", "c_9", "c_j", "c_k", "c_q", "d_7", "d_8" }, Faces("pl01/all"));
         Assert.All(Commands.Find("pl01/all").GetComponentsInChildren<Card>(), c => Assert.True(c.bShow && !c.bBolvanka));
-        PlayCard("c_a");
-        Do("wait 12");
+        Do("wait 8");
         Assert.Equal(new[] { "c_a", "d_10", "d_9" }, Faces("pl01/stake"));
     }
 
