@@ -322,7 +322,6 @@ public class Preference : BaseGame
 
         _playing = true;
         bEndChain = true;
-        StartCoroutine(WaitAnswer(1f));
     }
 
     /// <summary>
@@ -491,6 +490,8 @@ public class Preference : BaseGame
             StartCoroutine(ShowMyCards(0f, currPlayer));
         }
 
+        // Polling starts once the table is rebuilt, so that later moves find their cards.
+        StartCoroutine(WaitAnswer(1f));
         yield return null;
     }
 
@@ -548,7 +549,6 @@ public class Preference : BaseGame
         GlobalData.game_3d_click = true;
         // From here on the match runs as a normal player session.
         enterStatus = ENTER_STATUS.Player;
-        StartCoroutine(WaitAnswer(1f));
     }
 
     /// <summary>
@@ -1188,6 +1188,7 @@ public class Preference : BaseGame
         card.tr.localPosition = new Vector3(xPos, yPos, zPos);
         float yRot = card.tr.localRotation.y + UnityEngine.Random.Range(-1, 1);
         card.tr.localEulerAngles = new Vector3(0f, yRot, 180f);
+        card.bShow = true;
         _numCardsCenter++;
 
         _throwCard = card;
