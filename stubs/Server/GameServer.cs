@@ -558,9 +558,6 @@ public class GameServer : IDisposable
             case "init_history":
                 if (script == null)
                     return "";
-                // Another player's game is replayed for PRO accounts and admins only.
-                if (me.Pro < 0 && !me.Admin && !(Lookup(me.History, type.ToString()) ?? "").Split(';').Any(g => g.Split(',')[0] == gid.ToString()))
-                    return "no_pro";
                 return Mine(script.History, me);
             case "init_restart":
                 if (script == null)
