@@ -661,6 +661,7 @@ public class GameGUI : GameGuiBase
         }
         StartCoroutine(isFriend(idUser, pl, trAva));
         pl.idPlayer = idUser;
+        pl.posPl = posPl;
         _plsInfo.Add(pl);
     }
 

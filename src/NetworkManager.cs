@@ -1235,13 +1235,13 @@ public class NetworkManager : MonoBehaviour
         StartCoroutine(LoadingProfileInfo(funcAction, guid, posPl));
     }
     /// <summary>
-    /// In-game profile. Returns at once when offline. The callback gets "posPl;id;reply", e.g.
-    /// "1;15;...".
+    /// In-game profile. Waits while offline (a game starts before its first user/update reply). The
+    /// callback gets "posPl;id;reply", e.g. "1;15;...".
     /// </summary>
     private IEnumerator LoadingProfileInfo(NewRequestEventHandler funcAction, int id, int posPl)
     {
-        if (!GlobalData.isOnLine)
-            yield break;
+        while (!GlobalData.isOnLine)
+            yield return new WaitForSeconds(1);
 
         var form = new WWWForm();
         form.AddField("api", "user");
