@@ -5,7 +5,6 @@
 // by the games hooks through GameSceneParts; what nobody adds is left to the engine's blank children.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -46,13 +45,14 @@ public static partial class Scenes
         return row;
     }
 
-    /// <summary>The score table: the players' pictures by "players_seat" and a grid of rows.</summary>
+    /// <summary>The score table: the players' pictures by "players_seat" and a grid of rows. Its CountPart sits on
+    /// the GUI, which stays active while the panel is hidden, so that a row's coroutine runs (trPanelCount is the panel).</summary>
     static CountPart ScorePanel(Transform parent)
     {
         GameObject panel = Node(parent, "panelCount");
         Sprite(panel.transform, "back", "back");
         foreach (string slot in PrizeSlots) Add<UITexture>(panel.transform, slot);
-        CountPart count = panel.AddComponent<CountPart>();
+        CountPart count = parent.gameObject.AddComponent<CountPart>();
         count.trPanelCount = panel.transform;
         count._tableGride = Add<UIGrid>(panel.transform, "grid");
         count._tableGride.cellHeight = 30f;
@@ -119,10 +119,9 @@ public static partial class Scenes
 
     /// <summary>The UI Root's parts: the seat anchors that BaseGame.SetAvasPos moves the avatars and bubbles under,
     /// per table size, and the NGUI camera (Camera2D). On the web build the UI Root is the menu's, kept through
-    /// every game, so they are made once.</summary>
+    /// every game; these parts go with the game's scene (Scenes.Scene).</summary>
     static void UIRootParts(Transform uiRoot)
     {
-        if (uiRoot.Cast<Transform>().Any(c => c.name == "avaPoses")) return;
         GameObject poses = Node(uiRoot, "avaPoses");
         for (int n = 2; n <= 4; n++)
         {
@@ -187,7 +186,7 @@ public static partial class Scenes
         gui.trAva_04 = WebAva(gui, "ava_4");
 
         gui._countPart = ScorePanel(t);
-        gui._panelCount = gui._countPart.gameObject;
+        gui._panelCount = gui._countPart.trPanelCount.gameObject;
         gui._btnCount = Button(t, "btnCount", gui, "ShowPanelCount");
         gui._btnCount.pressedSprite = "btnCountOn";
         gui._btnCount.disabledSprite = "btnCount";
@@ -291,7 +290,7 @@ public static partial class Scenes
         gui.trAva_04 = MobileAva(gui, "ava_4");
 
         gui._countPart = ScorePanel(t);
-        gui._panelCount = gui._countPart.gameObject;
+        gui._panelCount = gui._countPart.trPanelCount.gameObject;
         gui._panelCount.SetActive(false);
         Button(t, "btnCount", gui, "ShowPanelCount");
         gui._panelGiveUp = GiveUpPanel(t, gui);

@@ -1,6 +1,7 @@
 // The game side of the scenes: the playing scenes with the in-game GUI, and the game prefabs that
 // MainManager starts (the mobile PrebabGames list and the web asset bundles).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -76,14 +77,16 @@ public static partial class Scenes
 
     static GameScene PlayingScene(bool mobile)
     {
+        GameObject kept = GameObject.FindWithTag("UI Root");
         GameScene scene = new GameScene
         {
             Gui = Inactive("GUI", "GUI"),
             PanelGames = Inactive("panelGames", "panelGames"),
             // The web build's menu UI Root stays through the game (the menu comes back after it); the
             // mobile menu's root is not tagged, so the playing scene brings its own.
-            UIRoot = GameObject.FindWithTag("UI Root") ?? Inactive("UI Root", "UI Root"),
+            UIRoot = kept ?? Inactive("UI Root", "UI Root"),
         };
+        List<Transform> menuParts = scene.UIRoot.transform.Cast<Transform>().ToList();
         if (scene.UIRoot.GetComponents<UIRoot>().Length == 0) scene.UIRoot.AddComponent<UIRoot>();
         GameObject gameGui = Node(scene.Gui.transform, "GameGUI", "GameGUI");
         if (mobile)
@@ -96,6 +99,10 @@ public static partial class Scenes
             scene.WebGui = gameGui.AddComponent<GameGUI>();
             WebGameGui(scene);
         }
+        // The game's parts on the menu's kept UI Root go with this scene.
+        if (kept != null)
+            foreach (Transform part in scene.UIRoot.transform)
+                if (!menuParts.Contains(part)) _sceneParts.Add(part.gameObject);
         foreach (GameObject root in new[] { scene.UIRoot, scene.PanelGames, scene.Gui }) root.SetActive(true);
         return scene;
     }

@@ -76,7 +76,8 @@ public static partial class Scenes
             Off(tables.tabNewGame, "btnCansel");
             tables.randomGame = Node(tables.tabNewGame, "randomGame").transform;
             tables.randomGame.gameObject.AddComponent<TweenScale>();
-            foreach (string seat in new[] { "Pl_02", "Pl_03", "Pl_04" }) Node(Node(tables.randomGame, seat).transform, "select");
+            // The seat marks are off until SetNumPlayers turns on those of the game's seats.
+            foreach (string seat in new[] { "Pl_02", "Pl_03", "Pl_04" }) Off(Node(tables.randomGame, seat).transform, "select");
             Off(tables.randomGame, "imageFind");
             Off(tables.randomGame, "txt");
             tables.txtRandomTimer = Add<UILabel>(tables.randomGame, "txtRandomTimer");
@@ -218,9 +219,10 @@ public static partial class Scenes
         settings.trPanel = Lobby.Off(settings.transform, "trPanel").transform;
         Lobby.Tween<TweenPosition>(settings.trPanel.gameObject, settings, "TweenPosFinish");
         UpPage up = scene.Up;
-        up._sprResize = Lobby.Button(up.transform, "btnResize", up, "Resize");
-        up._btnSound = Lobby.Button(up.transform, "btnSound", up, "SoundToggle");
-        up._btnMusic = Lobby.Button(up.transform, "btnMusic", up, "MusicToggle");
+        Transform screen = Node(up.transform, "wSoundMusicScreen").transform;
+        up._sprResize = Lobby.Button(screen, "btnResize", up, "Resize");
+        up._btnSound = Lobby.Button(screen, "btnSound", up, "SoundToggle");
+        up._btnMusic = Lobby.Button(screen, "btnMusic", up, "MusicToggle");
     }
 
     static partial void MobileLobby(MobileScene scene)

@@ -211,7 +211,7 @@ public static partial class Scenes
             WebShop(scene.Gui.transform);
             WebBonus(scene.UIRoot.transform);
             WebQuest(scene.UIRoot.transform);
-            WebTutorial(scene.UIRoot.transform);
+            WebTutorial(scene);
         }
 
         static void WebProfilePage(Transform gui)
@@ -315,12 +315,13 @@ public static partial class Scenes
             shop._txtError = Add<UILabel>(tr, "_txtError");
             shop._txtError.gameObject.SetActive(false);
 
-            // Coins (the web page's votes), chips (btn1 = the free ones) and PRO; the gifts come from GiftsPage.
+            // Coins (the web page's votes), chips (btn1 = the free ones, btn2..6 the five prices) and PRO (btn1..5,
+            // the five prices that OnPressBuy names); the gifts come from GiftsPage.
             Transform[] contents = new Transform[3];
             for (int c = 0; c < 3; c++)
             {
                 contents[c] = Node(tr, "Content_" + (c + 1)).transform;
-                for (int b = 1; b <= 6; b++)
+                for (int b = 1; b <= (c == 2 ? 5 : 6); b++)
                 {
                     // A click selects the button.
                     GameObject go = WebGoods(Node(contents[c], "btn" + b));
@@ -338,6 +339,10 @@ public static partial class Scenes
 
             GiftsPage gifts = shop._pageGift = Add<GiftsPage>(shop._trContent_4, "GiftsPage", "GiftsPage");
             GameObject gift = gifts._itemGiftPrefab = WebGoods(Host.NewAsset("GiftItem"));
+            // A click selects the tile as the other goods (Buy sends a selected tile under Grid through GiftsPage).
+            EventDelegate pick = new EventDelegate(shop, "SelectGoods");
+            pick.parameters[0] = new EventDelegate.Parameter(gift, null);
+            gift.GetComponent<UIButton>().onClick.Add(pick);
             Add<UITexture>(gift.transform, "texture2d");
             Add<UISprite>(gift.transform, "icon");
             Add<UILabel>(gift.transform, "price");
@@ -396,8 +401,9 @@ public static partial class Scenes
             quest._trQ04 = tasks[3];
         }
 
-        static void WebTutorial(Transform ui)
+        static void WebTutorial(WebScene scene)
         {
+            Transform ui = scene.UIRoot.transform;
             // The lobby part may have added the page already (SettingPage opens it).
             TutorialPage tutorial = ui.GetComponentInChildren<TutorialPage>(true) ?? Add<TutorialPage>(ui, "TutorialPage");
             if (tutorial.trPanel == null)
@@ -419,6 +425,38 @@ public static partial class Scenes
             Add<UILabel>(tutorial._trInfo, "txt");
             tutorial.btnCheckHello = HelpToggle(hello.transform, "btnCheckHello", tutorial, "DontShowTipsOnPanelHello");
             tutorial.btnCheckInfo = HelpToggle(tutorial._trInfo, "btnCheckInfo", tutorial, "DontShowTipsOnPanelInfo");
+            // The tour's arrows, one per step that points at a control.
+            for (int i = 1; i <= 17; i++)
+                typeof(TutorialPage).GetField("_trArrow" + i.ToString("00")).SetValue(tutorial, Add<UIWidget>(panel, "arrow" + i.ToString("00")).transform);
+
+            // The controls that the tour lifts into _trShow, in the menu where they are: the games list's tabs, the
+            // up panel's buttons, the profile block (avatar, likes, dolphins, chips, shop), a game's tile (it opens
+            // game 1) and the preload page's buttons.
+            MainMenuPage menu = scene.MainMenu;
+            menu._btnCardGame = Node(menu.transform, "_btnCardGame");
+            menu._btnTableGame = Node(menu.transform, "_btnTableGame");
+            tutorial.btnCards = menu._btnCardGame.transform;
+            tutorial.cardGames = menu._cardGames.transform;
+            tutorial.btnTableGame = menu._btnTableGame.transform;
+            tutorial.tableGames = menu._tableGames.transform;
+            Transform up = scene.Up.transform, profile = Node(scene.Panels.transform, "panelProfile").transform;
+            tutorial.upBtnShop = Node(up, "btnShop").transform;
+            tutorial.upBtnHelp = Node(up, "btnHelp").transform;
+            tutorial.wMailScreenConf = Node(up, "wMailScreenConf").transform;
+            foreach (string button in new[] { "btnScreenShort", "btnMail", "btnConfig" }) Node(tutorial.wMailScreenConf, button);
+            tutorial.wSoundMusicScreen = up.Find("wSoundMusicScreen");
+            tutorial.backAva = Node(profile, "backAva").transform;
+            tutorial.imgHeart = Node(profile, "imgHeart").transform;
+            tutorial.imgDelp = Node(profile, "imgDelp").transform;
+            tutorial.imgEnergy = Node(profile, "imgEnergy").transform;
+            tutorial.btnShop = Node(profile, "btnShop").transform;
+            tutorial.trAnygame = menu._tableGames.transform.Find("1");
+            Transform preload = menu.panelPreload.transform;
+            tutorial.btnRandom = preload.Find("btnRandom");
+            tutorial.btnTables = preload.Find("btnTables");
+            tutorial.btnTurnaments = preload.Find("btnTurnaments");
+            tutorial.btnChampionat = preload.Find("btnChampionat");
+            tutorial.btnToMain = Node(preload, "btnToMain").transform;
         }
 
         /// <summary>The "don't show tips" mark: a change passes its value to the tutorial.</summary>

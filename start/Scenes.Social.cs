@@ -85,7 +85,12 @@ public static partial class Scenes
         GameObject item = friends._itemFriendPrefab = Prefab<UIWidget>("FriendItem").gameObject;
         Add<UILabel>(item.transform, "login");
         Add<UITexture>(item.transform, "ava");
-        Node(item.transform, "btnMsg");
+        // The message button opens the short popup for the row's friend (Events.MsgFromFriend: the row's name, the button).
+        Events msg = Add<Events>(item.transform, "btnMsg");
+        EventDelegate write = new EventDelegate(msg, "MsgFromFriend");
+        write.parameters[0] = new EventDelegate.Parameter(item, "name");
+        write.parameters[1] = new EventDelegate.Parameter(msg.transform, null);
+        msg.gameObject.AddComponent<UIButton>().onClick.Add(write);
         friends.txtNumFriends = Add<UILabel>(friends.modalFriends.transform, "txtNumFriends");
 
         FriendsEnergyPage energy = Add<FriendsEnergyPage>(scene.Gui.transform, "FriendsEnergyPage");

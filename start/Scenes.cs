@@ -14,11 +14,30 @@ public static partial class Scenes
         // Prefabs of an earlier run of the player in this process are gone (Host.Reset).
         _games = null;
         _mainManagerPrefab = _networkManagerPrefab = null;
-        Host.RegisterScene("MainMenu", WebMenu);
-        Host.RegisterScene(MobileMenu, MobileMenuScene);
-        Host.RegisterScene("WebPlaying", () => PlayingScene(false));
-        Host.RegisterScene("MobilePlaying", () => PlayingScene(true));
-        Host.RegisterScene("EmptyScene", () => { });
+        _sceneParts.Clear();
+        Scene("MainMenu", WebMenu);
+        Scene(MobileMenu, MobileMenuScene);
+        Scene("WebPlaying", () => PlayingScene(false));
+        Scene("MobilePlaying", () => PlayingScene(true));
+        Scene("EmptyScene", () => { });
+    }
+
+    /// <summary>What a playing scene put on a kept root (the web menu's UI Root, where the code finds the game's
+    /// parts by tag): it belongs to that scene and goes when the next scene loads.</summary>
+    static readonly System.Collections.Generic.List<GameObject> _sceneParts = new System.Collections.Generic.List<GameObject>();
+
+    static void Scene(string name, Action build)
+    {
+        Host.RegisterScene(name, () =>
+        {
+            foreach (GameObject part in _sceneParts)
+            {
+                part.transform.SetParent(null, false);
+                UnityEngine.Object.Destroy(part);
+            }
+            _sceneParts.Clear();
+            build();
+        });
     }
 
     /// <summary>A new object under parent (a root when null), made inactive until the scene is wired.</summary>
@@ -197,6 +216,14 @@ public static partial class Scenes
         scene.Loader.btnSaveData = Node(scene.Loader.transform, "btnSaveData");
         scene.Loader.btnSaveData.SetActive(false);
         scene.Loader._vkRegit = Add<VkRegistration>(scene.Loader.transform, "vkRegistration");
+        // The sliding button groups; the code names only [5], the VK container (BtnVKClicked, VkCancel).
+        scene.Loader.buttonsTweens = new System.Collections.Generic.List<TweenPosition>();
+        foreach (string name in new[] { "buttons1", "buttons2", "buttons3", "buttons4", "buttons5", "vkContainer" })
+        {
+            TweenPosition tween = Add<TweenPosition>(scene.Loader.transform, name);
+            tween.enabled = false;
+            scene.Loader.buttonsTweens.Add(tween);
+        }
 
         UIScreenMain main = scene.Main = Add<UIScreenMain>(go.transform, "Main");
         main.screenName = "Main";
