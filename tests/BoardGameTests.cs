@@ -22,11 +22,12 @@ public class BoardGameTests : PlayerTest
            "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4");
     }
 
-    /// <summary>The web build: a random game of that type from its tables page, until its first lines are shown.</summary>
+    /// <summary>The web build: a random game of that type from its tables page, until its first lines are shown
+    /// (once the menu has the player's id, at 10 s, and has looked for a game of his to return to).</summary>
     void WebRandomGame(int type)
     {
         Boot(false);
-        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame");
         Do("wait 6");
     }
@@ -112,6 +113,20 @@ public class BoardGameTests : PlayerTest
         Assert.Equal(new[] { 1, 3 }, Taken("ShotDownList2d(Clone)"));
         Assert.Equal(20, Host.Roots().Count(r => r.name == "pawn"));
         Assert.Equal("Победа!", Text(End));
+    }
+
+    [Fact]
+    public void CheckersGameComesBackOnTheWebWithThePlayerOnHisOwnSeat()
+    {
+        // The page hands over Arkady's session; the menu learns his id 10 s after it starts.
+        Boot(false, "hash_arkady");
+        Do("wait 16");
+        Assert.Equal(1, GlobalData.game_u);
+        Press("desc/g2");
+        Press("desc/f3");
+        Do("wait 3");
+        Assert.Contains("games/3/do_hod hash=hash_arkady gid=3003 hod=2-6,3-5 -> ok", Log.ToString());
+        Assert.Equal("White Pawn", Piece("desc/f3"));
     }
 
     [Fact]

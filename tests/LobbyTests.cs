@@ -194,9 +194,9 @@ public class LobbyTests : PlayerTest
     public void AFinishedTournamentShowsItsResultAndEndsTheRegistration()
     {
         Boot(false);
-        Do("wait 5", "call UI Root/TournamentList TournamentList.ShowTournamentDetail 11,9,4,2", "wait 0.5",
+        Do("wait 12", "call UI Root/TournamentList TournamentList.ShowTournamentDetail 11,9,4,2", "wait 0.5",
            "call " + Tournaments + "/11,9,4,2/full/btnRegistration Events.TournGoOn 1", "wait 0.5");
-        // The bracket's header names the winner (12): the player (1) has not won.
+        // The bracket's header names the winner (12): the player (1, known to the menu from 10 s) has not won.
         Assert.False(Shown("UI Root/TournamentPage/modalWinLoss"));
         Do("wait 2");
         Assert.Equal("Поражение!", Text("UI Root/TournamentPage/modalWinLoss/txtOnLogo"));
@@ -241,7 +241,7 @@ public class LobbyTests : PlayerTest
     [Fact]
     public void SettingsAreReadAtStartAndEachChangeIsSaved()
     {
-        const string settings = "UI Root/SettingPage", up = "GuiMenuController/UpPanel";
+        const string settings = "UI Root/SettingPage", up = "GuiMenuController/UpPanel/wSoundMusicScreen";
         Boot(false);
         Do("wait 2", "call " + settings + " SettingPage.OnOpen", "wait 1.5");
         Assert.True(Shown(settings + "/trPanel/tab01"));
@@ -277,9 +277,9 @@ public class LobbyTests : PlayerTest
         Assert.False(Shown("MainMenu/modalRules"));
         Assert.False(Shown("MainMenu/modalHelp"));
 
-        Do("call GuiMenuController/UpPanel UpPage.OnClickScreenShot", "click GuiMenuController/UpPanel/btnResize", "wait 1.5");
+        Do("call GuiMenuController/UpPanel UpPage.OnClickScreenShot", "click GuiMenuController/UpPanel/wSoundMusicScreen/btnResize", "wait 1.5");
         Assert.Contains("ExternalEval document.location.href='data:image/octet-stream;filename=screenshot.png;base64,", Log.ToString());
-        Assert.Equal("btnResizeOn", Commands.Find("GuiMenuController/UpPanel/btnResize").GetComponent<UISprite>().spriteName);
+        Assert.Equal("btnResizeOn", Commands.Find("GuiMenuController/UpPanel/wSoundMusicScreen/btnResize").GetComponent<UISprite>().spriteName);
     }
 
     [Fact]
@@ -475,8 +475,8 @@ public class LobbyTests : PlayerTest
         Boot(false, "hash_anna");
         Do("wait 2");
         Assert.False(GlobalData.stat_music);
-        Do("click GuiMenuController/UpPanel/btnMusic", "wait 1.5");
+        Do("click GuiMenuController/UpPanel/wSoundMusicScreen/btnMusic", "wait 1.5");
         Assert.Contains("value=1;1;1;1 -> ok", Sent("user_params_set").Single());
-        Assert.Equal("btnMusinOn", Commands.Find("GuiMenuController/UpPanel/btnMusic").GetComponent<UISprite>().spriteName);
+        Assert.Equal("btnMusinOn", Commands.Find("GuiMenuController/UpPanel/wSoundMusicScreen/btnMusic").GetComponent<UISprite>().spriteName);
     }
 }

@@ -17,11 +17,12 @@ public class MoreCardGameTests : PlayerTest
            "call UI Root/Loader UIScreenLoader.TryEnter", wait);
     }
 
-    /// <summary>The web build's random game of a type, from the games list.</summary>
+    /// <summary>The web build's random game of a type, from the games list (once the menu has the player's id, at
+    /// 10 s, and has looked for a game of his to return to).</summary>
     void WebRandomGame(int type, string wait)
     {
         Boot(false);
-        Do("wait 2", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "wait 1", "call UI Root/TablesPage TablesPage.RunRandomGame", wait);
     }
 

@@ -632,8 +632,7 @@ public class ProfileShopTests : PlayerTest
         Assert.Equal(new[] { "12", "13", "21", "22", "31", "32" },
             Commands.Find(Goods + "/Content_4/Grid").transform.Cast<Transform>().Select(g => g.name).ToArray());
         Do("type " + Gifts + "/_inputLogin Ivan Petrov");
-        ShopPage.Instance.SelectGoods(Commands.Find(Goods + "/Content_4/Grid/13"));
-        Do("call " + WebShop + " ShopPage.OnPressBuy", "wait 1");
+        Do("click " + Goods + "/Content_4/Grid/13", "call " + WebShop + " ShopPage.OnPressBuy", "wait 1");
         Assert.Equal("Подарок отправлен успешно", Text(Gifts + "/_txtInfo"));
 
         Do("call " + Gifts + " GiftsPage.OnClickOnGift 32", "call " + Gifts + " GiftsPage.OnClickSendGift", "wait 1");
@@ -701,7 +700,7 @@ public class ProfileShopTests : PlayerTest
         string panel = "UI Root/TutorialPage/trPanel";
         Assert.True(Shown(panel + "/panelHello"));
         Do("call UI Root/TutorialPage TutorialPage.NextStep", "wait 1");
-        Assert.Equal("btnCards", Commands.Find(panel + "/_trShow").transform.GetChild(0).name);
+        Assert.Equal("_btnCardGame", Commands.Find(panel + "/_trShow").transform.GetChild(0).name);
         Assert.Equal("Это раздел с Карточными играми", Text(panel + "/_trInfo/txt"));
         for (int step = 2; step <= 18; step++) Do("call UI Root/TutorialPage TutorialPage.NextStep", "wait 1");
         Assert.Equal(0, Commands.Find(panel + "/_trShow").transform.childCount);

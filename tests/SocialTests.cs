@@ -215,8 +215,7 @@ public class SocialTests : PlayerTest
     {
         WebBoot();
         Do("call GuiMenuController/FriendListPage FriendListPage.OnShow", "wait 2");
-        FriendListPage.Instance.MsgFromFriend("4", Commands.Find(Friends + "/_grideFriend/4/btnMsg").transform);
-        Do("wait 2");
+        Do("click " + Friends + "/_grideFriend/4/btnMsg", "wait 2");
         Assert.Equal("Anna", Text(Short + "/back/backUsers/txt"));
         Do("type " + Short + "/back/InputTXT Ещё партию?", "call " + Messager + " MessagerPage.SendShortMessage", "wait 2");
         Assert.False(Shown(Short));
@@ -227,6 +226,17 @@ public class SocialTests : PlayerTest
         Assert.False(Shown(Short));
         Assert.Contains("message/add_item hash=hash_tester uid=4 text=Ещё партию? -> ok", Log.ToString());
         Assert.Contains("message/add_item hash=hash_tester uid=3 text=Сыграем? -> ok", Log.ToString());
+    }
+
+    [Fact]
+    public void CallingTheAdministrationWritesToItsAccount()
+    {
+        WebBoot();
+        Do("call " + Messager + "/btnCallToAdmin Events.SendError", "wait 1");
+        Assert.Equal("Administration", Text(Short + "/back/backUsers/txt"));
+        Do("type " + Short + "/back/InputTXT Игра зависла", "call " + Messager + " MessagerPage.SendShortMessage", "wait 2");
+        Assert.False(Shown(Short));
+        Assert.Contains("message/add_item hash=hash_tester uid=33 text=Игра зависла -> ok", Log.ToString());
     }
 
     [Fact]
