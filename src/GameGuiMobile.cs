@@ -748,8 +748,8 @@ public class GameGuiMobile : GameGuiBase
 	}
 
 	/// <summary>
-	/// Reply format is "seat;uid;nick;avatarPath", separated by ';'. Only 2-player tables are
-	/// placed; seat 1 goes to slot 02 and any other seat to slot 04.
+	/// Reply format is "seat;uid;nick;avatarPath", separated by ';'. Every seat is recorded for the
+	/// score panel; only 2-player tables are placed: seat 1 goes to slot 02 and any other seat to slot 04.
 	/// </summary>
 	private void LoadUserInfo(object sender, AnswerWebParams sendparams)
 	{
@@ -759,6 +759,11 @@ public class GameGuiMobile : GameGuiBase
 		}
 		int posPl = int.Parse(datas[0]);
 		int uid = int.Parse(datas[1]);
+		var info = new PlayerInfo();
+		info.nick = datas[2].Length == 0 ? "AI" : datas[2];
+		info.idPlayer = uid;
+		info.posPl = posPl;
+		_plsInfo.Add(info);
 		Transform trAva = null;
 		if (_numPlayers == 2) {
 			trAva = posPl == 1 ? trAva_02 : trAva_04;
@@ -777,13 +782,6 @@ public class GameGuiMobile : GameGuiBase
 		} else {
 			StartCoroutine(LoadAva(datas[3], uiAva, null, null));
 		}
-
-		var info = new PlayerInfo();
-		info.nick = datas[2].Length == 0 ? "AI" : datas[2];
-		info.idPlayer = uid;
-		// Unlike SetUserInfo, this entry leaves posPl unset, so GetPlayerInfo will not find it by
-		// seat.
-		_plsInfo.Add(info);
 	}
 
 	/// <summary>

@@ -22,12 +22,11 @@ public class BoardGameTests : PlayerTest
            "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4");
     }
 
-    /// <summary>The web build: a random game of that type from its tables page, until its first lines are shown
-    /// (once the menu has the player's id, at 10 s, and has looked for a game of his to return to).</summary>
+    /// <summary>The web build: a random game of that type from its tables page, until its first lines are shown.</summary>
     void WebRandomGame(int type)
     {
         Boot(false);
-        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame");
         Do("wait 6");
     }
@@ -118,9 +117,8 @@ public class BoardGameTests : PlayerTest
     [Fact]
     public void CheckersGameComesBackOnTheWebWithThePlayerOnHisOwnSeat()
     {
-        // The page hands over Arkady's session; the menu learns his id 10 s after it starts.
         Boot(false, "hash_arkady");
-        Do("wait 16");
+        Do("wait 6");
         Assert.Equal(1, GlobalData.game_u);
         Press("desc/g2");
         Press("desc/f3");

@@ -56,11 +56,10 @@ public class CardGameTests : PlayerTest
 
     string[] Sent(string request) { return Log.ToString().Split('\n').Where(l => l.StartsWith("server: ") && l.Contains(request)).ToArray(); }
 
-    /// <summary>Once the menu has the player's id (at 10 s) and has looked for a game of his to return to.</summary>
     void WebRandomGame(int id)
     {
         Boot(false);
-        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + id, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + id, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame", "wait 12");
     }
 

@@ -194,9 +194,9 @@ public class LobbyTests : PlayerTest
     public void AFinishedTournamentShowsItsResultAndEndsTheRegistration()
     {
         Boot(false);
-        Do("wait 12", "call UI Root/TournamentList TournamentList.ShowTournamentDetail 11,9,4,2", "wait 0.5",
+        Do("wait 5", "call UI Root/TournamentList TournamentList.ShowTournamentDetail 11,9,4,2", "wait 0.5",
            "call " + Tournaments + "/11,9,4,2/full/btnRegistration Events.TournGoOn 1", "wait 0.5");
-        // The bracket's header names the winner (12): the player (1, known to the menu from 10 s) has not won.
+        // The bracket's header names the winner (12): the player (1) has not won.
         Assert.False(Shown("UI Root/TournamentPage/modalWinLoss"));
         Do("wait 2");
         Assert.Equal("Поражение!", Text("UI Root/TournamentPage/modalWinLoss/txtOnLogo"));

@@ -17,12 +17,11 @@ public class MoreCardGameTests : PlayerTest
            "call UI Root/Loader UIScreenLoader.TryEnter", wait);
     }
 
-    /// <summary>The web build's random game of a type, from the games list (once the menu has the player's id, at
-    /// 10 s, and has looked for a game of his to return to).</summary>
+    /// <summary>The web build's random game of a type, from the games list.</summary>
     void WebRandomGame(int type, string wait)
     {
         Boot(false);
-        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 2", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "wait 1", "call UI Root/TablesPage TablesPage.RunRandomGame", wait);
     }
 
@@ -271,6 +270,8 @@ public class MoreCardGameTests : PlayerTest
         Assert.All(Commands.Find("pl01/all").GetComponentsInChildren<Card>(), c => Assert.True(c.bShow && !c.bBolvanka));
         Do("wait 8");
         Assert.Equal(new[] { "c_a", "d_10", "d_9" }, Faces("pl01/stake"));
+        // The restored seats count on the end screen.
+        Assert.Equal("12", Text("GUI/GameGUI/panelEnd/prizes/countItem3/chet_1"));
     }
 
     [Fact]

@@ -67,8 +67,7 @@ public class TileGameTests : PlayerTest
     public void MahjongRoundsDrawTakeDiscardAndShowMelds()
     {
         Boot(false);
-        // Once the menu has the player's id (at 10 s) and has looked for a game of his to return to.
-        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame 16", "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame 16", "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame", "wait 12");
         Assert.Equal("b_1,b_2,b_3,b_4,b_5,b_6,b_7,b_8,b_9,c_1,c_1,c_2,c_3", Sorted("pl01"));
         Assert.Equal(136 - 26, Wall());

@@ -372,7 +372,7 @@ public class GameServer : IDisposable
     /// <summary>Rows "rank;id;login;ava;level;exp;expNext" joined by '|': list 1 the top 100, list 2 around me.</summary>
     string Top(int tid, int list, UserRecord me)
     {
-        List<UserRecord> order = _data.Users.OrderByDescending(u => Level(u, tid)[0]).ThenByDescending(u => Level(u, tid)[1])
+        List<UserRecord> order = _data.Users.Where(u => !u.Staff).OrderByDescending(u => Level(u, tid)[0]).ThenByDescending(u => Level(u, tid)[1])
             .ThenBy(u => u.Id).ToList();
         int mine = order.IndexOf(me);
         int from = list == 1 ? 0 : Math.Max(0, mine - 5);

@@ -35,6 +35,8 @@ public class UserRecord
     /// <summary>PRO days left; -1 = no PRO account.</summary>
     public int Pro = -1;
     public bool Admin;
+    /// <summary>A staff account (the administration): not ranked in the tops.</summary>
+    public bool Staff;
     /// <summary>Shown as online even when it sends nothing (the seeded opponents).</summary>
     public bool Online;
     public List<int> Friends = new List<int>();
