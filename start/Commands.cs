@@ -1,6 +1,7 @@
 // The start's commands, as a person or a script acts and looks:
-//   wait S | click PATH | call PATH Component.Method [args] | type PATH TEXT | dump [PATH] | quit
-// (type sets an input's text, or picks a popup list's item by its text)
+//   wait S | click PATH | drag PATH DX DY | key NAME | call PATH Component.Method [args] | type PATH TEXT | dump [PATH] | quit
+// (type sets an input's text, or picks a popup list's item by its text; click and drag reach only objects
+// active in the hierarchy)
 // PATH is a '/'-separated path of object names from a scene root, e.g. "UI Root/PreloadGame/btnRandom";
 // "name[N]" picks the Nth (from 0) of several siblings of one name. A call's argument may be "quoted".
 using System;
@@ -28,7 +29,15 @@ public static class Commands
                     Host.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                     break;
                 case "click":
-                    Click(Find(rest));
+                    Click(Shown(rest));
+                    Host.Frame();
+                    break;
+                case "drag":
+                    Drag(rest);
+                    Host.Frame();
+                    break;
+                case "key":
+                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest));
                     Host.Frame();
                     break;
                 case "call":
@@ -49,7 +58,7 @@ public static class Commands
                     break;
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException || e is InvalidCastException)
         {
             output.WriteLine("error: " + e.Message);
         }
@@ -78,12 +87,20 @@ public static class Commands
         throw new ArgumentException("no object at " + path);
     }
 
+    /// <summary>The object at a path, if a person can reach it: active in the hierarchy.</summary>
+    static GameObject Shown(string path)
+    {
+        GameObject go = Find(path);
+        if (!go.activeInHierarchy) throw new ArgumentException(path + " is not shown");
+        return go;
+    }
+
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
     /// <summary>What a click delivers: NGUI's OnClick to the object, or for a 3D object with a collider,
-    /// the pointer over it for one press of the button. In a game the pointer rests there first as the game's
-    /// camera shows it (the games read the button at most every 0.15 s), and the press lands on whatever
-    /// lies on top, as a piece on a board's cell.</summary>
+    /// the pointer over it for one press of the button, held 0.14 s as a person holds a click. In a game the
+    /// pointer rests there first as the game's camera shows it (the games read the button at most every
+    /// 0.15 s), and the press lands on whatever lies on top, as a piece on a board's cell.</summary>
     public static void Click(GameObject go)
     {
         Collider col = go.GetComponents<Collider>().FirstOrDefault();
@@ -99,14 +116,31 @@ public static class Commands
                 if (game != null) Host.Run(0.25f);
                 Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 1000f);
                 GameObject top = hit.collider == null ? null : hit.transform.IsChildOf(go.transform) ? go : hit.collider.gameObject;
-                Input.Press("Fire1");
+                Input.Press("Fire1", 7);
                 if (top != null) top.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
-                Host.Frame();
+                Host.Run(0.14f);
                 if (top != null) top.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
                 return;
             }
         }
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>A swipe as NGUI delivers it: the press on the object, the move as one drag between two frames
+    /// (the whole move, as NGUI's first drag past its threshold carries it), and the release.</summary>
+    static void Drag(string rest)
+    {
+        // PATH may hold spaces: DX and DY are the last two words.
+        string[] words = rest.Split(' ');
+        if (words.Length < 3) throw new ArgumentException("drag PATH DX DY");
+        GameObject go = Shown(string.Join(" ", words.Take(words.Length - 2)));
+        Vector2 delta = new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture),
+                                    float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Host.Frame();
+        go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+        Host.Frame();
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>Whether the camera's ray through the object first meets the object or a child of it.</summary>

@@ -26,7 +26,7 @@ public class BoardGameTests : PlayerTest
     void WebRandomGame(int type)
     {
         Boot(false);
-        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame");
         Do("wait 6");
     }

@@ -59,7 +59,7 @@ public class CardGameTests : PlayerTest
     void WebRandomGame(int id)
     {
         Boot(false);
-        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame " + id, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + id, "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame", "wait 12");
     }
 

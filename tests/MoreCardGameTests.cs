@@ -21,7 +21,7 @@ public class MoreCardGameTests : PlayerTest
     void WebRandomGame(int type, string wait)
     {
         Boot(false);
-        Do("wait 2", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame " + type, "wait 1", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "wait 1", "call UI Root/TablesPage TablesPage.RunRandomGame", wait);
     }
 

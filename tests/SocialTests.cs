@@ -130,12 +130,9 @@ public class SocialTests : PlayerTest
         Assert.Equal(new[] { "Ivan Petrov", "Anna" }, Lines(WebChat + "/_tableGride", "login"));
         Assert.Equal(new[] { "12:30", "12:31" }, Lines(WebChat + "/_tableGride", "time"));
 
-        Do("type " + WebChat + "/InputStandart Всем привет из веба");
-        Input.PressKey(KeyCode.Return);
-        Do("wait 0.1");
+        Do("type " + WebChat + "/InputStandart Всем привет из веба", "key Return", "wait 0.1");
         Assert.Equal(2, Names(WebChat + "/_tableGride").Length);
-        Input.PressKey(KeyCode.Return);
-        Do("wait 2");
+        Do("key Return", "wait 2");
         Assert.Equal(new[] { "3", "4", "1" }, Names(WebChat + "/_tableGride"));
         Assert.Equal("Всем привет из веба", Lines(WebChat + "/_tableGride", "text")[2]);
         Assert.Equal("", Commands.Find(WebChat + "/input").GetComponent<UIInput>().value);
@@ -194,11 +191,8 @@ public class SocialTests : PlayerTest
         Assert.Equal(new[] { "Давай", "Спасибо за игру" }, Lines(list, "text"));
         Assert.Equal(new[] { "1", "1" }, Lines(list, "txtNum"));
 
-        Do("call " + Messager + " MessagerPage.GoToChar 4,Anna,2", "wait 2", "type " + Messager + "/InputStandart Спасибо, Анна");
-        Input.PressKey(KeyCode.Return);
-        Do("wait 0.1");
-        Input.PressKey(KeyCode.Return);
-        Do("wait 2");
+        Do("call " + Messager + " MessagerPage.GoToChar 4,Anna,2", "wait 2", "type " + Messager + "/InputStandart Спасибо, Анна",
+           "key Return", "wait 0.1", "key Return", "wait 2");
         string talk = Messager + "/_modalMessages/sendMessage";
         Assert.False(Shown(Messager + "/_modalMessages/allMessages"));
         Assert.Equal("Anna", Text(talk + "/txtLogin"));
@@ -389,10 +383,9 @@ public class SocialTests : PlayerTest
         Assert.Equal(new[] { "Ivan Petrov", "Hello", "1" }, new[] { Text(row + "/lbl_name"), Text(row + "/lbl_message"), Text(row + "/msgCount/lbl_msgCount") });
         Assert.Equal("Всего 2 сообщения    [66D42D]+1 новых[FFFFFF]", Text(Messages + "/lbl_top_friendsCount"));
 
-        Commands.Find(row).SendMessage("OnDrag", new Vector2(10, 0));
+        Do("drag " + row + " 10 0");
         Assert.True(Shown(row + "/msgCount"));
-        Commands.Find(row).SendMessage("OnDrag", new Vector2(40, 5));
-        Do("wait 11");
+        Do("drag " + row + " 40 5", "wait 11");
         Assert.False(Shown(row + "/msgCount"));
         Assert.False(Shown(Messages + "/newMessages"));
         Assert.Equal("Всего 0 сообщения", Text(Messages + "/lbl_top_friendsCount"));
@@ -416,8 +409,7 @@ public class SocialTests : PlayerTest
         Assert.Equal(new[] { "3", "1" }, Names(Contacts + "/friendsItems_grid"));
         Assert.Equal("Tester", Text(Contacts + "/friendsItems_grid/1/content/lbl_name"));
 
-        Commands.Find(Contacts + "/friendsItems_grid/3").SendMessage("OnDrag", new Vector2(-30, 0));
-        Do("wait 1");
+        Do("drag " + Contacts + "/friendsItems_grid/3 -30 0", "wait 1");
         Assert.True(Shown(Contacts + "/friendsItems_grid/3/panel_deleteBtn"));
         Do("call " + Contacts + "/friendsItems_grid/3 FriendsTableItem.BtnDeleteClicked", "wait 1");
         Assert.Equal(new[] { "1" }, Names(Contacts + "/friendsItems_grid"));

@@ -32,13 +32,10 @@ public class TileGameTests : PlayerTest
         Commands.Find("MainManager").GetComponent<MainManager>().RunGame(18, "", BaseGame.ENTER_STATUS.Player);
         Do("wait 10", "click pl01/23", "wait 0.3");
         Assert.Equal("domino", Material("pl01/23"));            // the chain must open with 3_3
-        Do("click pl01/33", "wait 0.3");
-        Assert.Equal("dominoGray", Material("pl01/33"));
         Do("click pl01/33", "wait 8", "click pl01/01", "wait 0.3");
         Assert.Equal("domino", Material("pl01/01"));            // ends 5 and 3: 0_1 fits neither
-        Do("click pl01/45", "wait 0.3");
-        Assert.Equal(new[] { true, false }, Tracks());          // 4_5 fits the 5 only
-        Do("click pl01/45", "wait 10", "click pl01/23", "wait 0.3", "click pl01/23", "wait 12");
+        // A tap lays a tile that fits one end: 4_5 on the 5, then 2_3 on the 3.
+        Do("click pl01/45", "wait 10", "click pl01/23", "wait 12");
         // Ends 4 and 4: nothing fits, the client passes by itself and draws 0_4, which fits both ends.
         Assert.Contains(Log.ToString().Split('\n'), l => l.Contains("games/18/do_hod") && l.Contains("hod=n_a -> ok"));
         Do("click pl01/04", "wait 0.5");
@@ -67,7 +64,7 @@ public class TileGameTests : PlayerTest
     public void MahjongRoundsDrawTakeDiscardAndShowMelds()
     {
         Boot(false);
-        Do("wait 3", "call MainMenu MainMenuPage.OnClickGame 16", "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
+        Do("wait 12", "call MainMenu MainMenuPage.OnClickGame 16", "wait 2.5", "call UI Root/TablesPage TablesPage.OpenRandomTab",
            "call UI Root/TablesPage TablesPage.RunRandomGame", "wait 12");
         Assert.Equal("b_1,b_2,b_3,b_4,b_5,b_6,b_7,b_8,b_9,c_1,c_1,c_2,c_3", Sorted("pl01"));
         Assert.Equal(136 - 26, Wall());

@@ -86,11 +86,11 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
         public static bool anyKeyDown { get { return _keysDown.Count > 0 || _buttons.Count > 0; } }
 
-        /// <summary>Holds a button for one frame, releasing it on the next.</summary>
-        public static void Press(string button)
+        /// <summary>Holds a button for the given frames, releasing it on the next.</summary>
+        public static void Press(string button, int frames)
         {
             _next.Add(() => _buttons.Add(button));
-            _next.Add(null);
+            for (int i = 0; i < frames; i++) _next.Add(null);
             _next.Add(() => { _buttons.Remove(button); _buttonsUp.Add(button); });
         }
         /// <summary>Presses a key for one frame.</summary>
