@@ -201,7 +201,17 @@ public static partial class Scenes
         UIScreenMain main = scene.Main = Add<UIScreenMain>(go.transform, "Main");
         main.screenName = "Main";
         main.roulette = Add<GameRoulette>(main.transform, "roulette");
-        main.roulette.prefab_RouletteItem = Prefab<GameRouletteItem>("RouletteItem").gameObject;
+        // The wheel's items lie on a circle of radius 500 round its centre (0, 0), the chosen one at 144 degrees,
+        // where GameRoulette draws it full size; its panel clips all but the five round it (two on each side), so
+        // that items leave at either end as it turns.
+        float chosen = 144f * Mathf.Deg2Rad;
+        main.roulette.circle_selectedItem = Node(main.roulette.transform, "circle_selectedItem").transform;
+        main.roulette.circle_selectedItem.localPosition = new Vector3(Mathf.Cos(chosen), Mathf.Sin(chosen)) * 500f;
+        main.roulette.gameObject.AddComponent<UIPanel>().baseClipRegion = new Vector4(-400f, 320f, 600f, 760f);
+        GameRouletteItem rouletteItem = Prefab<GameRouletteItem>("RouletteItem");
+        // An item takes the pointer's press and drag itself and hands them to the wheel.
+        rouletteItem.eventForwarder_drag = rouletteItem.gameObject.AddComponent<UIForwardEvents>();
+        main.roulette.prefab_RouletteItem = rouletteItem.gameObject;
         main.gameTypesBtns = new System.Collections.Generic.List<GameRow_TypeButton>();
         foreach (GameRow_TypeButton.GameType type in new[] { GameRow_TypeButton.GameType.Card, GameRow_TypeButton.GameType.Table })
         {

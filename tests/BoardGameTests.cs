@@ -31,13 +31,13 @@ public class BoardGameTests : PlayerTest
         Do("wait 6");
     }
 
-    /// <summary>The mobile build: a random game of the table game at that place of the roulette.</summary>
-    void MobileRandomGame(int game)
+    /// <summary>The mobile build: a random game of the table game that the roulette shows.</summary>
+    void MobileRandomGame(string game)
     {
         Boot(true);
         SignIn("tester@example.com", "tester123");
-        Do("click UI Root/Main/btnTable", "wait 1", "click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)[" + game + "]", "wait 2",
-           "call " + Info + " UIScreenGameInfo.Btn_RandomGamePlayClicked");
+        Do("click UI Root/Main/btnTable", "wait 1");
+        Do("click " + Roulette(game), "wait 2", "call " + Info + " UIScreenGameInfo.Btn_RandomGamePlayClicked");
         Do("wait 6");
     }
 
@@ -117,7 +117,7 @@ public class BoardGameTests : PlayerTest
     [Fact]
     public void GiveawayMatchPlaysItsSecondGameOnAFreshBoardOnMobile()
     {
-        MobileRandomGame(3);
+        MobileRandomGame("Шашки\nподдавки");
         Press("desc/c2");
         Press("desc/d3");
         Do("wait 5");
@@ -224,7 +224,7 @@ public class BoardGameTests : PlayerTest
         // Saved on an earlier visit: dice thrown by themselves, and drawn flat.
         PlayerPrefs.SetInt(PlayerConf.SaveConf.ZarAuto.ToString(), 1);
         PlayerPrefs.SetInt(PlayerConf.SaveConf.Zar2D3D.ToString(), 1);
-        MobileRandomGame(6);
+        MobileRandomGame("Нарды\nкороткие");
         const string P = "Desc2d/Colliders/";
         Assert.Equal("1b2 6w5 8w3 12b5 13w5 17b3 19b5 24w2", Points());
         Do("wait 5");
@@ -276,8 +276,8 @@ public class BoardGameTests : PlayerTest
         Boot(true);
         SignIn("oleg@example.com", "olegpass1");
         const string Grid = Info + "/middlePanel/GameTable/GamesTableWrapper/grid";
-        Do("click UI Root/Main/btnTable", "wait 1", "click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)[6]", "wait 2",
-           "call " + Info + " UIScreenGameInfo.SlideToLeft", "wait 1");
+        Do("click UI Root/Main/btnTable", "wait 1");
+        Do("click " + Roulette("Нарды\nкороткие"), "wait 2", "call " + Info + " UIScreenGameInfo.SlideToLeft", "wait 1");
         // From the player on the bar: he enters, and hits Ivan's blot on 5.
         Do("click " + Row(Grid, "63") + "/btn_play", "wait 16");
         Assert.Equal(BaseGame.ENTER_STATUS.Guest, Manager._baseGame.enterStatus);

@@ -146,7 +146,7 @@ public class CardGameTests : PlayerTest
     public void MobileFoolShowsTurnsAndTheOpponentsCardsAndGivingUpLeavesForTheLobby()
     {
         MobileSignIn("tester@example.com", "tester123");
-        Do("click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)", "wait 2",
+        Do("click " + Roulette("Дурак\nклассический"), "wait 2",
            "call UI Root/GameInfo UIScreenGameInfo.Btn_RandomGamePlayClicked", "wait 14");
         Assert.Equal("c_6,c_8,d_k,h_a,s_10,s_9", Sorted(Hand));
         Assert.Equal(new[] { "Ivan Petrov", "6" }, new[] { Text(Opponent + "/3/txtLogin"), Text(Opponent + "/3/bonesCount/txtNum") });
@@ -234,7 +234,7 @@ public class CardGameTests : PlayerTest
     public void DeberchRedealsFourSevensExchangesTheSevenAndAnnouncesBella()
     {
         MobileSignIn("tester@example.com", "tester123");
-        Do("click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)[2]", "wait 2",
+        Do("click " + Roulette("Деберц"), "wait 2",
            "call UI Root/GameInfo UIScreenGameInfo.Btn_RandomGamePlayClicked", "wait 12");
         Do("click " + Panel + "/PasOrPlayMob/btnPlay", "wait 10");
         Assert.Equal("c_7,c_a,d_7,h_7,h_8,h_q,s_7,s_8,s_k", Sorted(Hand));

@@ -42,7 +42,7 @@ public class LobbyTests : PlayerTest
         Do("call UI Root/Loader UIScreenLoader.EnterMail " + mail, "call UI Root/Loader UIScreenLoader.EnterPass " + password,
            "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4");
         if (tableGames) Do("click UI Root/Main/btnTable", "wait 1");
-        Do("click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)", "wait 2");
+        Do("click " + Roulette(tableGames ? "Шахматы" : "Дурак\nклассический"), "wait 2");
     }
 
     void AssertGameStarted(GlobalData.GAME_TYPE type, BaseGame.ENTER_STATUS status)
@@ -407,8 +407,8 @@ public class LobbyTests : PlayerTest
     public void MobileBetOverTheChipsShowsTheFreeChipsCountdown()
     {
         Boot(true);
-        Do("call UI Root/Loader UIScreenLoader.BtnGuestClicked", "wait 4", "call UI Root/Bonus UIScreenBonus.Hide true",
-           "click UI Root/Main/roulette/itemsParent/RouletteItem(Clone)", "wait 2",
+        Do("call UI Root/Loader UIScreenLoader.BtnGuestClicked", "wait 4", "call UI Root/Bonus UIScreenBonus.Hide true");
+        Do("click " + Roulette("Дурак\nклассический"), "wait 2",
            "call " + Info + "/_BetScrollBar UIScrollBar.set_value 0.3", "call " + Info + " UIScreenGameInfo.Btn_RandomGamePlayClicked", "wait 1.5");
         Assert.Equal("2.5k", Text(Info + "/_betTxt"));
         Assert.Matches(new Regex(@"^01:0\d:\d\d$"), Text(Info + "/panelNoEnergy/txt"));

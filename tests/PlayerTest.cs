@@ -52,6 +52,20 @@ public abstract class PlayerTest : IDisposable
         return output.ToString();
     }
 
+    /// <summary>The mobile roulette's item that shows the game, once drags have turned it into sight.</summary>
+    protected string Roulette(string game)
+    {
+        const string items = "UI Root/Main/roulette/itemsParent";
+        for (int turn = 0; turn < 30; turn++)
+        {
+            GameRouletteItem[] all = Commands.Find(items).GetComponentsInChildren<GameRouletteItem>();
+            int at = Array.FindIndex(all, i => i.gameName == game && i.sprite_icon.isVisible);
+            if (at >= 0) return items + "/RouletteItem(Clone)[" + at + "]";
+            Do("drag " + items + "/RouletteItem(Clone)[" + Array.FindIndex(all, i => i.sprite_icon.isVisible) + "] 10 10", "wait 2");
+        }
+        throw new InvalidOperationException(game + " never shows on the roulette");
+    }
+
     protected static string Text(string path) { return Commands.Find(path).GetComponent<UILabel>().text; }
     protected static bool Shown(string path) { return Commands.Find(path).activeInHierarchy; }
 

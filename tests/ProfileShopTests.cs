@@ -395,11 +395,9 @@ public class ProfileShopTests : PlayerTest
     public void MobileRouletteOpensTheChosenGamesInfo()
     {
         SignIn("tester@example.com", "tester123");
-        string items = "UI Root/Main/roulette/itemsParent";
-        Tap(items, 4);
+        Do("click " + Roulette("Бридж"));
         Assert.False(Shown("UI Root/GameInfo"));
-        Tap(items, 0);
-        Do("wait 1");
+        Do("click " + Roulette("Дурак\nклассический"), "wait 1");
         Assert.Equal(9, GlobalData.game_ss_type);
         Assert.True(Shown("UI Root/GameInfo"));
         Assert.Equal("Дурак\nклассический", Text("UI Root/GameInfo/lbl_gameName"));

@@ -28,9 +28,14 @@ public class TileGameTests : PlayerTest
         Boot(true);
         Do("call UI Root/Loader UIScreenLoader.EnterMail tester@example.com", "call UI Root/Loader UIScreenLoader.EnterPass tester123",
            "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4");
-        // The mobile roulette does not turn headless, so Domino is started as the random game's search starts it.
-        Commands.Find("MainManager").GetComponent<MainManager>().RunGame(18, "", BaseGame.ENTER_STATUS.Player);
-        Do("wait 10", "click pl01/23", "wait 0.3");
+        // A drag stops the turning roulette where it settles; Domino, past its first eight games, is turned into sight.
+        Do("click UI Root/Main/btnTable", "wait 1", "drag UI Root/Main/roulette/itemsParent/RouletteItem(Clone) 10 10", "wait 1");
+        string domino = Roulette("Домино");
+        Vector3 at = Commands.Find(domino).transform.localPosition;
+        Do("wait 1");
+        Assert.Equal(at, Commands.Find(domino).transform.localPosition);
+        Do("click " + domino, "wait 2", "call UI Root/GameInfo UIScreenGameInfo.Btn_RandomGamePlayClicked",
+           "wait 10", "click pl01/23", "wait 0.3");
         Assert.Equal("domino", Material("pl01/23"));            // the chain must open with 3_3
         Do("click pl01/33", "wait 8", "click pl01/01", "wait 0.3");
         Assert.Equal("domino", Material("pl01/01"));            // ends 5 and 3: 0_1 fits neither

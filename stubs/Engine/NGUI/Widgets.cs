@@ -178,10 +178,21 @@ public class UIWidget : UIRect
         }
     }
 
-    /// <summary>Drawn if enabled, in an active hierarchy and not fully transparent.</summary>
+    /// <summary>Drawn if enabled, in an active hierarchy, not fully transparent and not clipped away by its panel.</summary>
     public bool isVisible
     {
-        get { return enabled && gameObject.activeInHierarchy && _color.a > 0.001f; }
+        get { return enabled && gameObject.activeInHierarchy && _color.a > 0.001f && (panel == null || panel.IsVisible(this)); }
+    }
+
+    /// <summary>The panel that draws the widget: the nearest one up its hierarchy.</summary>
+    public UIPanel panel
+    {
+        get
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (UIPanel p in t.gameObject.GetComponents<UIPanel>()) return p;
+            return null;
+        }
     }
 
     /// <summary>The widget's own rect in its local space.</summary>
@@ -321,10 +332,36 @@ public class UIPanel : UIRect
 
     public override float alpha { get { return _alpha; } set { _alpha = Mathf.Clamp01(value); } }
 
-    /// <summary>Panels are not clipped here, so the view is the screen.</summary>
+    /// <summary>The clip region (centre x, y and size z, w in the panel's space); a panel without one
+    /// (size zero) clips nothing.</summary>
+    public Vector4 baseClipRegion;
+
+    bool clipped { get { return baseClipRegion.z > 0f && baseClipRegion.w > 0f; } }
+
+    /// <summary>The clip region's size, or the screen's for a panel that does not clip.</summary>
     public Vector2 GetViewSize()
     {
-        return new Vector2(Screen.width, Screen.height);
+        return clipped ? new Vector2(baseClipRegion.z, baseClipRegion.w) : new Vector2(Screen.width, Screen.height);
+    }
+
+    /// <summary>Whether some of the widget's rect lies inside the clip region, as NGUI tests its four
+    /// corners in the panel's space.</summary>
+    public bool IsVisible(UIWidget w)
+    {
+        if (!clipped) return true;
+        Rect d = w.drawingRect;
+        float left = float.MaxValue, right = float.MinValue, bottom = float.MaxValue, top = float.MinValue;
+        foreach (Vector3 c in new[] { new Vector3(d.x, d.y, 0f), new Vector3(d.x, d.y + d.height, 0f),
+                                      new Vector3(d.x + d.width, d.y + d.height, 0f), new Vector3(d.x + d.width, d.y, 0f) })
+        {
+            Vector3 p = transform.InverseTransformPoint(w.transform.TransformPoint(c));
+            left = Mathf.Min(left, p.x);
+            right = Mathf.Max(right, p.x);
+            bottom = Mathf.Min(bottom, p.y);
+            top = Mathf.Max(top, p.y);
+        }
+        return right >= baseClipRegion.x - baseClipRegion.z * 0.5f && left <= baseClipRegion.x + baseClipRegion.z * 0.5f
+            && top >= baseClipRegion.y - baseClipRegion.w * 0.5f && bottom <= baseClipRegion.y + baseClipRegion.w * 0.5f;
     }
 
     public float width { get { return GetViewSize().x; } }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Bounds, Rect, Mathf, Random):
+// Stand-in for Unity's math types (Vector2, Vector3, Vector4, Quaternion, Color, Bounds, Rect, Mathf, Random):
 // only the members the scripts and the other stand-ins call.
 using System;
 
@@ -220,6 +220,12 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
+    }
+
+    public struct Vector4
+    {
+        public float x, y, z, w;
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
     }
 
     public struct Rect
