@@ -28,17 +28,19 @@ public class TileGameTests : PlayerTest
         Boot(true);
         Do("call UI Root/Loader UIScreenLoader.EnterMail tester@example.com", "call UI Root/Loader UIScreenLoader.EnterPass tester123",
            "call UI Root/Loader UIScreenLoader.TryEnter", "wait 4");
-        // The mobile roulette does not turn headless, so Domino is started as the random game's search starts it.
-        Commands.Find("MainManager").GetComponent<MainManager>().RunGame(18, "", BaseGame.ENTER_STATUS.Player);
-        Do("wait 10", "click pl01/23", "wait 0.3");
+        // A drag stops the turning roulette where it settles; Domino, past its first eight games, is turned into sight.
+        Do("click UI Root/Main/btnTable", "wait 1", "drag UI Root/Main/roulette/itemsParent/RouletteItem(Clone) 10 10", "wait 1");
+        string domino = Roulette("Домино");
+        Vector3 at = Commands.Find(domino).transform.localPosition;
+        Do("wait 1");
+        Assert.Equal(at, Commands.Find(domino).transform.localPosition);
+        Do("click " + domino, "wait 2", "call UI Root/GameInfo UIScreenGameInfo.Btn_RandomGamePlayClicked",
+           "wait 10", "click pl01/23", "wait 0.3");
         Assert.Equal("domino", Material("pl01/23"));            // the chain must open with 3_3
-        Do("click pl01/33", "wait 0.3");
-        Assert.Equal("dominoGray", Material("pl01/33"));
         Do("click pl01/33", "wait 8", "click pl01/01", "wait 0.3");
         Assert.Equal("domino", Material("pl01/01"));            // ends 5 and 3: 0_1 fits neither
-        Do("click pl01/45", "wait 0.3");
-        Assert.Equal(new[] { true, false }, Tracks());          // 4_5 fits the 5 only
-        Do("click pl01/45", "wait 10", "click pl01/23", "wait 0.3", "click pl01/23", "wait 12");
+        // A tap lays a tile that fits one end: 4_5 on the 5, then 2_3 on the 3.
+        Do("click pl01/45", "wait 10", "click pl01/23", "wait 12");
         // Ends 4 and 4: nothing fits, the client passes by itself and draws 0_4, which fits both ends.
         Assert.Contains(Log.ToString().Split('\n'), l => l.Contains("games/18/do_hod") && l.Contains("hod=n_a -> ok"));
         Do("click pl01/04", "wait 0.5");
