@@ -172,6 +172,7 @@ public static partial class Scenes
         friend.lbl_name = Add<UILabel>(content, "lbl_name");
         friend.texture_ava = Add<UITexture>(content, "texture_ava");
         friend.panel_deleteBtn = Add<UIPanel>(friend.transform, "panel_deleteBtn");
+        Button(friend.panel_deleteBtn.transform, "btnDelete", friend, "BtnDeleteClicked");
         contacts.prefab_FriendsItem = friend.gameObject;
     }
 

@@ -421,7 +421,7 @@ public class SocialTests : PlayerTest
 
         Do("drag " + Contacts + "/friendsItems_grid/3 -30 0", "wait 1");
         Assert.True(Shown(Contacts + "/friendsItems_grid/3/panel_deleteBtn"));
-        Do("call " + Contacts + "/friendsItems_grid/3 FriendsTableItem.BtnDeleteClicked", "wait 1");
+        Do("click " + Contacts + "/friendsItems_grid/3/panel_deleteBtn/btnDelete", "wait 1");
         Assert.Equal(new[] { "1" }, Names(Contacts + "/friendsItems_grid"));
         Assert.Equal("Всего друзей: 1", Text(Contacts + "/lbl_top_friendsCount"));
 
