@@ -212,7 +212,7 @@ public static class Commands
         sb.Append(' ', depth * 2).Append(t.name);
         foreach (Component c in t.gameObject.GetComponents<Component>())
         {
-            if (c is UIWidget w && w.panel != null && !w.panel.IsVisible(w)) continue;   // clipped away by its panel
+            if (c is UIWidget w && w.panel is UIPanel p && !p.IsVisible(w)) continue;   // clipped away by its panel
             if (c is UILabel l && l.enabled) sb.Append(" \"").Append(l.text.Replace("\n", "\\n")).Append('"');
             else if (c is UISprite s && s.enabled && !string.IsNullOrEmpty(s.spriteName)) sb.Append(" [").Append(s.spriteName).Append(']');
             else if (c is UITexture tx && tx.enabled && tx.mainTexture != null) sb.Append(" <").Append(tx.mainTexture.width).Append('x').Append(tx.mainTexture.height).Append('>');

@@ -181,7 +181,7 @@ public class UIWidget : UIRect
     /// <summary>Drawn if enabled, in an active hierarchy, not fully transparent and not clipped away by its panel.</summary>
     public bool isVisible
     {
-        get { return enabled && gameObject.activeInHierarchy && _color.a > 0.001f && (panel == null || panel.IsVisible(this)); }
+        get { return enabled && gameObject.activeInHierarchy && _color.a > 0.001f && !(panel is UIPanel p && !p.IsVisible(this)); }
     }
 
     /// <summary>The panel that draws the widget: the nearest one up its hierarchy.</summary>
