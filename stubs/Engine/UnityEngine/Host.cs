@@ -45,6 +45,7 @@ namespace UnityEngine
             _coroutines.Clear();
             _pendingScene = null;
             Application.loadedLevelName = "";
+            Time.time = 0f;
         }
 
         /// <summary>A root object kept out of the scene, as a prefab or an asset bundle's object is.</summary>
