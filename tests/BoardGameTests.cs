@@ -303,7 +303,7 @@ public class BoardGameTests : PlayerTest
     {
         Boot(false, "hash_ivan");
         const string Page = "GuiMenuController/ProfilePage";
-        Do("wait 16", "call " + Page + " ProfilePage.onClickMyAva", "wait 2", "type " + Page + "/_modalProfile/_popupGameType Нарды длинные",
+        Do("wait 6", "call " + Page + " ProfilePage.onClickMyAva", "wait 2", "type " + Page + "/_modalProfile/_popupGameType Нарды длинные",
            "wait 1", "call " + Page + " ProfilePage.OnClickTab Tab_4", "wait 1", "call " + Page + " ProfilePage.OnSelectGameFromHistory 3008",
            "wait 1", "call " + Page + " ProfilePage.OnLookGameFromHistory");
         Do("wait 12");

@@ -438,7 +438,7 @@ public class ProfileShopTests : PlayerTest
     void Web(string hash = "hash_tester")
     {
         Boot(false, hash);
-        Do("wait 16");
+        Do("wait 6");
     }
 
     /// <summary>The web page's side of ExternalCall, recorded.</summary>

@@ -9,7 +9,7 @@ public class SignInTests : PlayerTest
     public void WebMenuShowsThePlayerFromThePageHash()
     {
         Boot(false);
-        Do("wait 16");
+        Do("wait 6");
         Assert.True(GlobalData.isOnLine);
         Assert.Equal(new[] { "1500", "3", "250", "1500" },
             new[] { Text("MainMenu/_rateTXT"), Text("MainMenu/_heatTXT"), Text("MainMenu/_dolphinNumTXT"), Text("MainMenu/_energyNumTXT") });

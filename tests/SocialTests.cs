@@ -22,7 +22,7 @@ public class SocialTests : PlayerTest
     void WebBoot(string hash = "hash_tester")
     {
         Boot(false, hash);
-        Do("wait 16");
+        Do("wait 6");
     }
 
     /// <summary>The active children's names.</summary>
