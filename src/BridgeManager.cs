@@ -1726,6 +1726,7 @@ public class BridgeManager :  BaseGame
 		if(!trStake.gameObject.activeSelf)
 		{
 			trStake.gameObject.GetComponent<Renderer>().enabled = false;
+			trStake.gameObject.SetActive(true);
 		}
 		
 		Card[] cards = _posCenter.GetComponentsInChildren<Card>();
@@ -1758,6 +1759,7 @@ public class BridgeManager :  BaseGame
 		if(!trStake.gameObject.activeSelf)
 		{
 			trStake.gameObject.GetComponent<Renderer>().enabled = false;
+			trStake.gameObject.SetActive(true);
 		}
 		
 		Card[] cards = goFrom.GetComponentsInChildren<Card>();

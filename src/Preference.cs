@@ -2127,7 +2127,10 @@ public class Preference : BaseGame
 
         Transform trStake = trPos.FindChild("stake");
         if (!trStake.gameObject.activeSelf)
+        {
             trStake.gameObject.GetComponent<Renderer>().enabled = false;
+            trStake.gameObject.SetActive(true);
+        }
 
         Card[] childCards = _posCenter.GetComponentsInChildren<Card>();
 
@@ -2154,7 +2157,10 @@ public class Preference : BaseGame
 
         Transform trStake = trPos.FindChild("stake");
         if (!trStake.gameObject.activeSelf)
+        {
             trStake.gameObject.GetComponent<Renderer>().enabled = false;
+            trStake.gameObject.SetActive(true);
+        }
 
         Card[] childCards = goFrom.GetComponentsInChildren<Card>();
 

@@ -152,9 +152,8 @@ public class MoreCardGameTests : PlayerTest
     public void BridgeRestoredAfterATrickKeepsItsPileAndPlaysOn()
     {
         SignIn("maria@example.com", "mariapass1", "wait 8");
-        // The restored pile stays hidden until the seat takes a trick live, so its cards are read hidden too.
-        Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k" },
-            Commands.Find("pl01/stake").GetComponentsInChildren<Card>(true).Select(c => c._type.ToString()).OrderBy(s => s));
+        // The restored trick is shown on its seat's pile.
+        Assert.Equal(new[] { "h_2", "h_5", "h_a", "h_k" }, Faces("pl01/stake"));
         PlayCard("s_a");
         Do("wait 4");
         Assert.Equal(new[] { "s_7", "s_a" }, Faces("posCenter"));
@@ -269,6 +268,7 @@ public class MoreCardGameTests : PlayerTest
         Assert.Equal(new[] { "c_10", "c_7", "c_8", "c_9", "c_j", "c_k", "c_q", "d_7", "d_8" }, Faces("pl01/all"));
         Assert.All(Commands.Find("pl01/all").GetComponentsInChildren<Card>(), c => Assert.True(c.bShow && !c.bBolvanka));
         Do("wait 8");
+        // The trick taken after the restore is shown on the seat's pile.
         Assert.Equal(new[] { "c_a", "d_10", "d_9" }, Faces("pl01/stake"));
         // The restored seats count on the end screen.
         Assert.Equal("12", Text("GUI/GameGUI/panelEnd/prizes/countItem3/chet_1"));
