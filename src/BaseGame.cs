@@ -1021,23 +1021,23 @@ public class BaseGame : MonoBehaviour {
 		}
 		else if(numPls==3 && myPos==3)
 		{
-			if(pos==3)
+			if(pos==1)
 			{
-				_avaPos[pos]				= 1;
+				_avaPos[pos]				= 2;
 				trThinks[0].parent 			= _gGUI.trAva_03;
 				trThinks[0].localPosition	= new Vector3(62.0f, -112.0f, 0);
 				trThinks[0].localEulerAngles= new Vector3(0.0f, 0.0f, -150.0f);
 			}
-			else if(pos==1)
+			else if(pos==2)
 			{
-				_avaPos[pos]				= 2;
+				_avaPos[pos]				= 3;
 				trThinks[1].parent 			= _gGUI.trAva_04;
 				trThinks[1].localPosition	= new Vector3(-49.0f, -112.0f, 0);
 				trThinks[1].localEulerAngles= new Vector3(0.0f, 0.0f, 150.0f);
 			}
-			else if(pos==2)
+			else if(pos==3)
 			{
-				_avaPos[pos]				= 3;
+				_avaPos[pos]				= 1;
 				trThinks[2].parent 			= _gGUI.trAva_01;
 				trThinks[2].localPosition	= new Vector3(0, 223.0f, 0);
 				trThinks[2].localEulerAngles= vOne;
