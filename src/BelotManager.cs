@@ -780,17 +780,17 @@ public class BelotManager : BaseGame {
 					
 				} else if (data[0] == "combo") {
 					// "combo,seq1,...,types". Each sequence is a '-'-joined card list, and the
-					// second field holds the '-'-joined type codes. Cards beyond the number of
+					// last field holds the '-'-joined type codes. Cards beyond the number of
 					// type codes are dropped.
 					while (!_bEndChain) {
 						yield return new WaitForSeconds(0.2f);
 					}
 					_waitingStep = true;
 					Debug.Log ("combos:"+data[0]);
-					string[] sum = data[2].Split(new char[]{'-'});
+					string[] sum = data[data.Length-1].Split(new char[]{'-'});
+					int j = 0;
 					for (int i=1; i<data.Length-1;i++) {
 						string[] combo = data[i].Split(new char[]{','});
-						int j = 0;
 						foreach (string d in combo) {
 							string[] us = d.Split(new char[]{'-'});
 							GlobalData.CARD[] card = new GlobalData.CARD[us.Length];
@@ -915,8 +915,7 @@ public class BelotManager : BaseGame {
 				card.tr.DOLocalRotate(vRotZ180, 0.25f);
 				card.tr.DOLocalMove(_v9, 0.3f);
 			}
-		}
-		if (numPlayers == 2 && posPl == 2) {
+		} else if (numPlayers == 2 && posPl == 2) {
 			if (toPl == posPl) {
 				card.tr.DOScale(vOne, 0.2f);
 				card.tr.DOLocalRotate(new Vector3(0, -180f, 180f), 0.25f);
@@ -2565,14 +2564,14 @@ public class BelotManager : BaseGame {
 						tr.position = new Vector3(vec2.x, tr.position.y, vec2.z);
 						tr.FindChild("stake").localPosition = new Vector3(-3.79f, -10f, 3.63f);
 						_txtCount[1].transform.position = GlobalData.Get2dPos(_camera, tr.FindChild("stake").TransformPoint(vZero), _cameraGui2D);
-					} else if (i == 3) {
+					} else if (i == 4) {
 						Transform trPoss = trPosses4.FindChild("2");
 						Vector3 vec = _cameraGui2D.WorldToScreenPoint(trPoss.position);
 						Vector3 vec2 = _camera.ScreenToWorldPoint(new Vector3(vec.x-10f, vec.y-50f, 3f));
 						tr.position = new Vector3(vec2.x, tr.position.y, vec2.z);
 						tr.FindChild("stake").localPosition = new Vector3(3f, -10f, 3.59f);
 						_txtCount[3].transform.position = GlobalData.Get2dPos(_camera, tr.FindChild("stake").TransformPoint(vZero), _cameraGui2D);
-					} else if (i == 4) {
+					} else if (i == 3) {
 						tr.FindChild("stake").localPosition = new Vector3(-7.21f, -10f, 4.37f);
 						_txtCount[2].transform.position = GlobalData.Get2dPos(_camera, tr.FindChild("stake").TransformPoint(vZero), _cameraGui2D);
 					}
