@@ -283,6 +283,8 @@ public class ChatPage : MonoBehaviour
                     form.AddField("gt", (main_chat ? gid : _chatType));
                     form.AddField("gid", (main_chat ? _chatType : gid));
 
+                    int reqType = _chatType;
+                    int reqLid = _lid;
                     WWW www = new WWW(GlobalData.URL, form);
                     yield return www;
                     if (www.error != null)
@@ -290,7 +292,7 @@ public class ChatPage : MonoBehaviour
                     else
                     {
                         // insert items
-                        if (www.text != "not" && www.text != string.Empty)
+                        if (www.text != "not" && www.text != string.Empty && reqType == _chatType && reqLid == _lid)
                         {
                             InsertItem(www.text);
                         }
