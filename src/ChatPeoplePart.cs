@@ -116,6 +116,8 @@ public class ChatPeoplePart : MonoBehaviour
 		ChatPage.OnResizeAction += OnResize;
 		// read online users
 		_bReadPeople = true;
+		if (_mManager != null)
+			StartCoroutine(ReadPeople(3.1f));
 	}
 
 	void OnDisable()

@@ -41,6 +41,8 @@ public GameObject btnDown04_01, btnDown04_02;
 	{
 	ChatPage.OnResizeAction += OnResize;
 	_bReadPeople = true;	
+	if(_mManager != null)
+	StartCoroutine(ReadPeople(5f));
 	}
 
 	void OnDisable() 
@@ -75,7 +77,7 @@ public GameObject btnDown04_01, btnDown04_02;
 
 	/// <summary>
 	/// Polls every delayTime seconds while the component is enabled. OnDisable ends the loop;
-	/// OnEnable sets the flag again but does not restart this coroutine.
+	/// OnEnable starts it again.
 	/// </summary>
 	IEnumerator ReadPeople(float delayTime)
 	{
