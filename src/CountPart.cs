@@ -40,7 +40,7 @@ public class CountPart : MonoBehaviour
 		bufTxt = trPanelCount.FindChild("4_4").GetComponent<UITexture>();
 		bufTxt.mainTexture = null;
 		// clear grid
-		_tableGride.GetAllChildList().Clear();
+		_tableGride.transform.Clear();
 	}
 
 	// get panel pla
