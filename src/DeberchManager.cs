@@ -586,11 +586,11 @@ public class DeberchManager : BaseGame {
             }
             waitingStep = true;
             Debug.Log("combos:" + useParams[0]);
-            string[] sTypes = useParams[2].Split('-');
+            string[] sTypes = useParams[useParams.Length - 1].Split('-');
             GlobalData.CARD[] cTypes = null;
+            int k = 0;
             for (int i = 1; i < useParams.Length - 1; i++) {
                 string[] resCombs = useParams[i].Split(',');
-                int k = 0;
                 foreach (string rCmb in resCombs) {
                     string[] allResCards = rCmb.Split('-');
                     cTypes = new GlobalData.CARD[allResCards.Length];
@@ -700,7 +700,7 @@ public class DeberchManager : BaseGame {
                 card.tr.DOLocalMove(v9, 0.3f);
             }
         }
-        if ((numPlayers == 2) && (myPl == 2)) {
+        else if ((numPlayers == 2) && (myPl == 2)) {
             if (toPl == myPl) {
                 card.tr.DOScale(vOne, 0.2f);
                 card.tr.DOLocalRotate(new Vector3(0, -180, 180), 0.25f);
