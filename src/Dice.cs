@@ -149,7 +149,9 @@ public class Dice : MonoBehaviour
         {
             if (Time.time > timerSave)
             {
+                int keepResult = needResult;
                 StartFly(_DropPoint, _numPl);
+                needResult = keepResult;
             }
         }
         // 0.65 s into a flight the die is turned once to the wanted face, so it lands near it;
