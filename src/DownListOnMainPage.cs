@@ -147,6 +147,8 @@ public GameObject btnDown04_01, btnDown04_02;
 		// The request is disposed only on the online path; when offline nothing was created.
 		www.Dispose();
 	}
+	else if(isHide)
+	_tableGride.gameObject.SetActive(true);
 	}
 	
 	/// <summary>
