@@ -88,7 +88,7 @@ public class Events : MonoBehaviour
 	{
 		// Runs script in the hosting page, so it has an effect only when the build runs in a
 		// browser.
-		Application.ExternalEval("window.open('www.vk.com/examplegroup', '_blank')");		
+		Application.ExternalEval("window.open('https://www.vk.com/examplegroup', '_blank')");		
 		SoundManager.Instance.ClickOn();
 	}
 
