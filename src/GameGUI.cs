@@ -484,7 +484,7 @@ public class GameGUI : GameGuiBase
 
         // ShowInfoPanel toggles. It is called only while closed so that a score update never hides
         // an open panel.
-        if (!panelInfoState)
+        if (!bPanelCount)
         {
             ShowInfoPanel();
         }

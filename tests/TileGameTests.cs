@@ -94,6 +94,8 @@ public class TileGameTests : PlayerTest
         Assert.Equal("r_1,b_9", Names("posCenter(Clone)/reset"));
         Assert.Equal(136 - 28, Wall());
         Assert.Equal("Tester|Ivan 10|0 0|5", Rows());
+        // The second round's score keeps the score panel open.
+        Assert.Equal(Vector3.one, Commands.Find("GUI/GameGUI/panelCount").transform.localScale);
         Assert.Equal("Победа!", Text("GUI/GameGUI/panelEnd/gs_stat/txt"));
     }
 
