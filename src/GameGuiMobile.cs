@@ -116,10 +116,10 @@ public class GameGuiMobile : GameGuiBase
 				_mManager._game == GlobalData.GAME_TYPE.Belot ||
 				_mManager._game == GlobalData.GAME_TYPE.Deberch
 				) {
-				// With 2 players in a card game the local player uses slot 02, and slot 01 is
+				// With 2 players in a card game the local player uses slot 01, which is
 				// named "my" for non-guests.
 				trAva_01.name = isGuest ? "1" : "my";
-				mySelf = trAva_02;
+				mySelf = trAva_01;
 				trAva_02.FindChild("bonesCount").gameObject.SetActive(false);
 				trAva_02.FindChild("timer").FindChild("bg").GetComponent<UISprite>().fillAmount = 0f;
 				trAva_01.gameObject.SetActive(true);
@@ -145,6 +145,7 @@ public class GameGuiMobile : GameGuiBase
 				trAva_04.gameObject.SetActive(true);
 			}
 		} else if (numPls == 3) {
+			mySelf = trAva_01;
 			trAva_02.gameObject.SetActive(false);
 			trAva_03.FindChild("timer").FindChild("bg").GetComponent<UISprite>().fillAmount = 0f;
 			trAva_03.FindChild("txtLogin").GetComponent<UILabel>().text = string.Empty;
@@ -158,6 +159,7 @@ public class GameGuiMobile : GameGuiBase
 			trAva_03.FindChild("bonesCount").gameObject.SetActive(isDomino);
 			trAva_04.FindChild("bonesCount").gameObject.SetActive(isDomino);
 		} else if (numPls == 4) {
+			mySelf = trAva_01;
 			trAva_02.gameObject.SetActive(true);
 			trAva_03.gameObject.SetActive(true);
 			trAva_04.gameObject.SetActive(true);

@@ -175,6 +175,8 @@ public class MoreCardGameTests : PlayerTest
         Assert.Equal("iconHearts", bridge._gGUI.trAva_04.Find("trump/icon").GetComponent<UISprite>().spriteName);
         Assert.False(ButtonOn(BridgeBids + "5_n"));
         Assert.True(ButtonOn(BridgeBids + "6_c") && ButtonOn(BridgeBids + "k"));
+        // The player's own avatar fills slot 01.
+        Assert.NotNull(bridge._gGUI.trAva_01.Find("timer/avatar/MaskedPanel/avatar").GetComponent<UITexture>().mainTexture);
     }
 
     // ------------------------------------------------------------------ King
