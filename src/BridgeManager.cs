@@ -871,8 +871,7 @@ public class BridgeManager :  BaseGame
                 card.tr.DOLocalMove(v9, 0.3f, false);
             }
         }
-
-        if (numPlayers == 2 && currPl == 2)
+        else if (numPlayers == 2 && currPl == 2)
         {
             if (toPl == currPl)
             {

@@ -672,7 +672,7 @@ public class KingManager : BaseGame
             }
         }
 
-        if (numPlayers == 2 && curPl == 2)
+        else if (numPlayers == 2 && curPl == 2)
         {
             if (toPl == curPl)
             {
