@@ -6,8 +6,8 @@ public class LocalAnimation : MonoBehaviour {
     private bool wasPlaying;
     
     private void Awake () {
-        // Captured once in world space but added to localPosition each late update.
-        localPos = transform.position;
+        // Captured once in local space and added to localPosition each late update.
+        localPos = transform.localPosition;
         wasPlaying = false;
     }
     
