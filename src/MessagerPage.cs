@@ -111,6 +111,7 @@ public class MessagerPage : MonoBehaviour
         InputStandart.text = string.Empty;
 
         _bUpdateMessages = false;
+        _bOpenChat = false;
         _idUser = -1;
     }
 
@@ -285,7 +286,7 @@ public class MessagerPage : MonoBehaviour
                         newMes.login = part[2];
                         newMes.pathToAva = part[3];
                         newMes.date = part[4];
-                        newMes.countMsg = part.Length > 6 ? int.Parse(part[7]) : 0;
+                        newMes.countMsg = part.Length > 7 ? int.Parse(part[7]) : 0;
                         newMes.bNew = true;
                         _messages.Add(newMes);
 
@@ -401,7 +402,9 @@ public class MessagerPage : MonoBehaviour
                 {
                     string[] part = mess.Split(new string[]{"<!>"}, System.StringSplitOptions.None);
 
-                    int id = int.Parse(part[0]);
+                    int id;
+                    if (!int.TryParse(part[0], out id))
+                        continue;
                     int idFrom = int.Parse(part[1]);
 
                     if (!IsMessageInPrivate(id))
@@ -483,7 +486,7 @@ public class MessagerPage : MonoBehaviour
         Texture2D text2D = _mManager.GetAva(msg.idFrom);
         if (text2D == null)
         {
-            StartCoroutine(loadAva(GlobalData.pathAva, msg.idFrom, msg.login, goItem));
+            StartCoroutine(loadAva(msg.pathToAva, msg.idFrom, msg.login, goItem));
         }
         else
         {
@@ -725,7 +728,7 @@ public class MessagerPage : MonoBehaviour
             }
         }
         
-        if (idUser != -1)
+        if (idUser == -1)
         {
             TryFindLogin(_selName);
             idUser = (_selId != -1) ? _selId : -1;
