@@ -874,12 +874,9 @@ public class NetworkManager : MonoBehaviour
 
         if (_typeRandomGame != -1)
         {
-            StartCoroutine(CancelGameRandom(null));
-            while (_typeRandomGame != -1)
-            {
-                yield return new WaitForSeconds(1);
-                Debug.Log("waiting: CancelGameRandom");
-            }
+            yield return StartCoroutine(CancelGameRandom(null));
+            if (_typeRandomGame != -1)
+                yield break;
         }
 
         var form = new WWWForm();
@@ -928,16 +925,13 @@ public class NetworkManager : MonoBehaviour
         if (_mManager == null)
             yield break;
 
-        // A pending random search must be exited before joining, and this waits until
-        // _typeRandomGame is -1.
+        // A pending random search must be exited before joining. This waits for the exit and
+        // stops if _typeRandomGame is still not -1 after it.
         if (_typeRandomGame != -1)
         {
-            StartCoroutine(CancelGameRandom(null));
-            while (_typeRandomGame != -1)
-            {
-                yield return new WaitForSeconds(1);
-                Debug.Log("waiting: CancelGameRandom");
-            }
+            yield return StartCoroutine(CancelGameRandom(null));
+            if (_typeRandomGame != -1)
+                yield break;
         }
 
         var form = new WWWForm();
