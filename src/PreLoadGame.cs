@@ -771,7 +771,9 @@ public class PreLoadGame : MonoBehaviour {
 			} else {
 				pl2.FindChild("select").gameObject.SetActive(true);
 
+				pl3.gameObject.SetActive(true);
 				pl3.FindChild("select").gameObject.SetActive(false);
+				pl4.gameObject.SetActive(true);
 				pl4.FindChild("select").gameObject.SetActive(false);
 
 				_numPlRandom = 2;
@@ -1133,8 +1135,10 @@ public class PreLoadGame : MonoBehaviour {
 			Debug.Log("ExitTableToNew: exit=" + www.error);
 		} else if (www.text == "ok") {
 			// Polling for the old table stops before joining the new one. If the join fails, the
-			// player is left at no table, but _idMyTable still holds the old id.
+			// player is left at no table and the button returns to creating a table.
 			bCheckGame = false;
+			_idMyTable = -1;
+			_btnNewTableTXT.text = "Создать стол";
 
 
 			// пробуем вступить в IdNewTable
