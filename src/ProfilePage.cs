@@ -1742,11 +1742,11 @@ public class ProfilePage : MonoBehaviour
     {
         // The popup index is used as the game type id: index 0 is the "choose a game" entry and
         // means no game, and indices 1 to 20 match the types in RunGameAsPlayer. A value not in
-        // the list gives -1.
+        // the list, such as the placeholder text, also means no game.
         int curInd = _popupGameType.items.IndexOf(value);
 
         int idGame = -1;
-        if (curInd == 0)
+        if (curInd <= 0)
         {
             idGame = 0;
         }
