@@ -82,7 +82,7 @@ public class QuestPage : MonoBehaviour
 		// panel has just opened, so the badge is cleared as seen.
 		if( _bOpenClose ) {
 			_trQuest.gameObject.SetActive(false);
-			_bOpenClose = false;
+			_bOpenClose = true;
 			_tweenPos.ResetToBeginning();
 		}
 		else
@@ -96,7 +96,7 @@ public class QuestPage : MonoBehaviour
 	public void GetPrize()
 	{
 		// Cleared before the request so a second tap cannot send a second prize claim; the flag
-		// comes back only if a later info reply reports a finished task.
+		// comes back if the claim request fails or a later info reply reports a finished task.
 		if( _bGetTask ) {
 			_bGetTask = false;
 			StartCoroutine (GettingPrize());
@@ -120,6 +120,7 @@ public class QuestPage : MonoBehaviour
 		yield return wwwRequest;
 		if( wwwRequest.error != null ) {
 			Debug.Log("quest, prize:" + wwwRequest.error);
+			_bGetTask = true;
 		} else {
 			Debug.Log("quest, prize:" + wwwRequest.text);
 			// Re-reads the state right after the claim so the page moves on without waiting for
