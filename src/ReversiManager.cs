@@ -908,7 +908,7 @@ public class ReversiManager : BaseGame
 			// задержка обработки
 			_nextTimerHit = Time.time + 0.3f;
 		}
-		else if ((_line == 1) && _bCanHod && (Time.time > _nextTimerHit))
+		else if ((_line == 1) && _bCanHod && ((Time.time > _nextTimerHit) || Input.GetButtonUp("Fire1")))
 		{
 			Ray ray = _camera.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit;
@@ -978,10 +978,12 @@ public class ReversiManager : BaseGame
 		_cellToon = cell;
 		_bShowToon = true;
 
-		// Mobile has no hover, so one tap both shows the preview and sends the move immediately.
+		// Mobile has no hover, so lifting the finger from a free cell sends the move immediately.
 		if (GlobalData.IsMobile)
 		{
             HideTempChip();
+			if (!Input.GetButtonUp("Fire1"))
+				return;
 			if (_mManager == null) // играем вдвоем
 				AddChipAtPos(_myColor, cell.name);
             // задержка обработки
