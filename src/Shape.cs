@@ -62,8 +62,7 @@ public class Shape : MonoBehaviour {
 		if(_tr==null){
 			_tr=transform;
 		}		
-		// X of 180 puts the face down; Show uses -180, so this pair of angles is what tells the
-		// two states apart.
+		// X of 180 puts the face down; Show uses 0 to put the face up.
 		_tr.eulerAngles = new Vector3(180,0,0);
 		bShow = false;
 		
@@ -79,7 +78,7 @@ public class Shape : MonoBehaviour {
 		if(bShow){
 			return ;
 		}
-		_tr.eulerAngles = new Vector3(-180,0,0);
+		_tr.eulerAngles = new Vector3(0,0,0);
 		bShow = true;
 	}
 	public	void ShowSlowly(){
@@ -162,7 +161,7 @@ public class Shape : MonoBehaviour {
 		else if(ang>179 && ang<181){
 			iResult = int.Parse(sType[1].ToString());
 		}
-		else if((ang>0 && ang<2) || (ang>359)){
+		else if((ang>=0 && ang<2) || (ang>359)){
 			iResult = int.Parse(sType[2].ToString());
 			} 
 		
@@ -182,7 +181,7 @@ public class Shape : MonoBehaviour {
 		else if(ang>179 && ang<181){
 			iResult = int.Parse(sType[2].ToString());
 		}
-		else if((ang>0 && ang<2) || (ang>359)){
+		else if((ang>=0 && ang<2) || (ang>359)){
 			iResult = int.Parse(sType[1].ToString());
 		} 
 		
