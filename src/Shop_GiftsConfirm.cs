@@ -241,7 +241,7 @@ public class Shop_GiftsConfirm : MonoBehaviour {
 
 	void LateUpdate () {
 		// Backspace in an empty search field removes the most recently added receiver.
-		if (Input.GetKeyDown(KeyCode.Backspace) && string.IsNullOrEmpty(input_adduser.value) && itemsRecievers.Count > 0) {
+		if (Input.GetKeyDown(KeyCode.Backspace) && input_adduser.isSelected && string.IsNullOrEmpty(input_adduser.value) && itemsRecievers.Count > 0) {
 			RemoveReceiver(itemsRecievers[itemsRecievers.Count - 1]);
 		}
 	}
