@@ -785,6 +785,12 @@ public class TablesPage : MonoBehaviour {
                     tr.FindChild("icoBet").gameObject.SetActive(true);
                     tr.FindChild("numBet").GetComponent<UILabel>().text = item[8];
                 }
+                else
+                {
+                    tr.FindChild("txtBet").gameObject.SetActive(true);
+                    tr.FindChild("icoBet").gameObject.SetActive(false);
+                    tr.FindChild("numBet").GetComponent<UILabel>().text = string.Empty;
+                }
 
                 // Last valid seat index. Example: 3 seats gives 2, so empty slot 3 is hidden.
                 int numPl = int.Parse(item[1]) - 1;
@@ -793,6 +799,7 @@ public class TablesPage : MonoBehaviour {
                 {
                     if (item[3 + j] != "0")
                     {
+                        tr.FindChild(j.ToString()).gameObject.SetActive(true);
                         int idUser = int.Parse(item[3 + j]);
                         UserData ud = _mManager.GetUser(idUser);
                         // An unknown user (id -1) triggers a request for their info; ReadUsedInfo
@@ -1477,6 +1484,10 @@ public class TablesPage : MonoBehaviour {
         else if (www.text == "ok")
         {
             bCheckGame = false;
+            _idMyTable = -1;
+            tab02.transform.FindChild("btnCancel").gameObject.SetActive(false);
+            tab02.transform.FindChild("btnNewTable").gameObject.SetActive(true);
+            _bet.SetActive(true);
 
             WWWForm formNew = new WWWForm();
 
