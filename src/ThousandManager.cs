@@ -1498,8 +1498,9 @@ public class ThousandManager : BaseGame
                 card.tr.DOLocalMove(v9, 0.3f);
             }
         }
-        // Not an else-if: with two players this second check runs after the first, and both are
-        // skipped for 3 or 4 players.
+        // With two players only one of these two checks applies, and both are skipped for 3 or 4
+        // players.
+        else
         if (numPlayers == 2 && myPos == 2)
         {
             if (toPl == myPos)
@@ -2018,7 +2019,7 @@ public class ThousandManager : BaseGame
         _dropCard02 = null;
         _dropCard03 = null;
         _bCanCheckTrump = _bCheckStake = false;
-        _startStake = 100;
+        _startStake = _newStake = 100;
         bFinishTables = bNextMeAgain = false;
         trThousandStakes.gameObject.SetActive(false);
         strTrump = string.Empty;
