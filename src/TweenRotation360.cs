@@ -57,6 +57,7 @@ public class TweenRotation360 : UITweener
 	{
 		TweenRotation360 comp = UITweener.Begin<TweenRotation360>(go, duration);
 		comp.axis = axis;
+		comp.to = Vector3.zero;
 		// With no duration, jump straight to the end value and stop updating.
 		if (duration <= 0)
 		{
