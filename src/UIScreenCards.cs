@@ -222,11 +222,8 @@ public class UIScreenCards : UIScreen
 	{
 		for (int i = 0; i < opponents.Count; i++)
 		{
-			// Every other opponent loses the green sprite; with bPlayer set, all of them do.
-			if (i != pl || bPlayer)
-			{
-				opponents[i].timer_sprite.spriteName = "timer";
-			}
+			// Every opponent loses the green sprite; the new green slot gets it back below.
+			opponents[i].timer_sprite.spriteName = "timer";
 		}
 		if (bPlayer)
 		{
@@ -330,7 +327,7 @@ public class UIScreenCards : UIScreen
 		}
 		// The green timer is drawn after the normal one and so wins when both refer to the same
 		// widget.
-		if (opponentGreen != -1)
+		if (opponentGreen != -1 || turnStateGreen == TurnState.Player)
 		{
 			turnTimeGreen += Time.deltaTime;
 			UILabel timer = plTimerLabel;
