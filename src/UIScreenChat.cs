@@ -271,9 +271,9 @@ public class UIScreenChat : UIScreen
         input.label.supportEncoding = true;
         input.selectAllTextOnFocus = false;
         input.value = string.Format(private_msg_template, _privateMsgTo) + input.value;
-        // The caret goes one before the end of the text.
-        input.selectionStart = input.value.Length - 1;
-        input.selectionEnd = input.value.Length - 1;
+        // The caret goes to the end of the text.
+        input.selectionStart = input.value.Length;
+        input.selectionEnd = input.value.Length;
 
         HidePopup();
 
