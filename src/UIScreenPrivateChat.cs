@@ -127,7 +127,7 @@ public class UIScreenPrivateChat : UIScreen
                 sprite_ico_online.gameObject.SetActive(false);
             }
         }
-        StartCoroutine(ReadPrivateMsgs());
+        StartCoroutine("ReadPrivateMsgs");
     }
 
     public void Show(bool immediate, string playerNick)

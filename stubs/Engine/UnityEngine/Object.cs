@@ -109,6 +109,7 @@ namespace UnityEngine
         internal int _frame;
         internal bool _done;
         internal IEnumerator _root;
+        internal string _name;
     }
 
     public class MonoBehaviour : Behaviour
@@ -119,8 +120,14 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in _coroutines) if (c._root == routine) c._done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine._done = true; }
-        // As in Unity, a name stops only coroutines started by name, and the scripts start none that way.
-        public void StopCoroutine(string methodName) { }
+        public Coroutine StartCoroutine(string methodName)
+        {
+            Coroutine co = StartCoroutine(Host.Call(this, methodName) as IEnumerator);
+            if (co != null) co._name = methodName;
+            return co;
+        }
+        // As in Unity, a name stops only coroutines started by name.
+        public void StopCoroutine(string methodName) { foreach (Coroutine c in _coroutines) if (c._name == methodName) c._done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in _coroutines) c._done = true; }
     }
 
