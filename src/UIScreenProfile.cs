@@ -826,6 +826,7 @@ public class UIScreenProfile : UIScreen
         }
 
         StatisticClear();
+        _isShowStatistic = false;
 
         // _idCurrGame 0 means all games combined, the "Non" entry. Changing it invalidates all
         // three cached page flags so the next page view refetches.

@@ -65,6 +65,10 @@ public class ProfileShopTests : PlayerTest
         Assert.Equal("Дурак\nклассический", Text(Profile + "/lbl_selectedGameName"));
         Assert.Equal("40 / 100", Text(Pages + "/stats/statsProgressBar/bar/lbl"));
         Assert.Equal(0.4f, Commands.Find(Profile + "/slider_stats_playerExp").GetComponent<UISlider>().value, 3);
+        // Picking the same game again shows its statistics again.
+        Tap(Profile + "/gamesListGrid", 1);
+        Do("wait 1");
+        Assert.True(Shown(Pages + "/stats/statsProgressBar"));
 
         Do("call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1", "call " + Profile + " UIScreenProfile.SlideToLeft", "wait 1");
         Assert.Equal(new[] { "1071", "1070" }, Commands.Find(History).transform.Cast<Transform>().Select(r => r.name).ToArray());
