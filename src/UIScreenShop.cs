@@ -107,7 +107,7 @@ public class UIScreenShop : UIScreen
 		energyItem5.price = "400";
 		energyItem5.name = "5";
 		
-		coinsGrid.Reposition();
+		energyGrid.Reposition();
 		energyScroll.SetDragAmount(0f,0f,true);
 
 		Shop_ProAccGridItem proAccItem1 = AddProAccGridItem();
@@ -384,7 +384,7 @@ public class UIScreenShop : UIScreen
 		yield return new WaitForSeconds (0.15f);
 		
 		for (int i =0; i<sliderPage.items.Count; i++) {
-			if(i==3){
+			if(i==1){
 				sliderPage.items[i].FullSlide(VerticalSliderItem.SlideDirection.RightToLeft,false,true);
 			}else{
 				sliderPage.items[i].HalfSlide(VerticalSliderItem.SlideDirection.RightToLeft,true,true); // для смены
@@ -410,7 +410,7 @@ public class UIScreenShop : UIScreen
 		yield return new WaitForSeconds (0.15f);
 		
 		for (int i =0; i<sliderPage.items.Count; i++) {
-			if(i==3){
+			if(i==2){
 				sliderPage.items[i].FullSlide(VerticalSliderItem.SlideDirection.RightToLeft,false,true);
 			}else{
 				sliderPage.items[i].HalfSlide(VerticalSliderItem.SlideDirection.RightToLeft,true,true);//для смены
