@@ -57,6 +57,11 @@ public sealed class UISmartGrid : UIWidget
         // Only active children are placed, whatever ConsiderInactive is set to.
         List<Transform> children = GetChildren(transform);
 
+        // Fixed sizes are applied before anything is measured.
+        if (ItemSize == ItemSizeType.Fixed)
+            for (int i = 0; i < children.Count; i++)
+                ResizeItem(children[i]);
+
         // Center needs the length of the whole run, so it measures the children first. The other
         // alignments start from an edge.
         if (Alignement == AlignementType.Center)
@@ -261,7 +266,7 @@ public sealed class UISmartGrid : UIWidget
     }
 
     /// <summary>
-    /// The edge start is measured from the local origin at ±extents, not from bounds.center. Center
+    /// The edge start is measured from bounds.center at ±extents. Center
     /// gets 0 here.
     /// </summary>
     private float CalcStartPosition(Bounds bounds)
@@ -287,10 +292,10 @@ public sealed class UISmartGrid : UIWidget
             switch (Alignement)
             {
                 case AlignementType.LeftOrTop:
-                    localOffest = -bounds.extents.x + firstPad;
+                    localOffest = bounds.center.x - bounds.extents.x + firstPad;
                     break;
                 case AlignementType.RightOrBottom:
-                    localOffest = bounds.extents.x - firstPad;
+                    localOffest = bounds.center.x + bounds.extents.x - firstPad;
                     break;
                 default:
                     break;
@@ -301,10 +306,10 @@ public sealed class UISmartGrid : UIWidget
             switch (Alignement)
             {
                 case AlignementType.LeftOrTop:
-                    localOffest = bounds.extents.y - firstPad;
+                    localOffest = bounds.center.y + bounds.extents.y - firstPad;
                     break;
                 case AlignementType.RightOrBottom:
-                    localOffest = -bounds.extents.y + firstPad;
+                    localOffest = bounds.center.y - bounds.extents.y + firstPad;
                     break;
             }
         }
