@@ -133,13 +133,14 @@ public class newsTournament : MonoBehaviour {
 					// This cleanup runs after every game id, not once per cycle, and compares
 					// against the current children of the grid.
 					trsBefore = _tableGride.GetChildList();
-					if (ListInUse.Count != trsBefore.Count) {
-						for(int i = 0; i < ListInUse.Count; i++) {
+					if (wwwGet.error == null && ListInUse.Count != trsBefore.Count) {
+						for(int i = 0; i < trsBefore.Count; i++) {
 							bool bFound = false;
-							Transform tr = ListInUse[i];
+							Transform tr = trsBefore[i];
 							
 							if (tr != null) {
-								if (trsBefore.Any(trServ => tr.name == trServ.name)) {
+								string[] infTr = tr.name.Split(',');//id, tid, cre, st
+								if (infTr.Length < 2 || infTr[1] != tourn_id.ToString() || ListInUse.Contains(tr)) {
 									bFound = true;
 								}
 					
@@ -148,12 +149,6 @@ public class newsTournament : MonoBehaviour {
 								
 								TournamentList.Instance.RemoveTournament(tr.name);
 								Destroy(tr.gameObject);
-								
-								// Stepping i back after a destroy does not remove anything from
-								// ListInUse, and the destroyed item stays in the list until
-								// Destroy completes at the end of the frame.
-								i--;
-								if(i<0) i = 0;
 								
 								bChanged = true;
 							}
