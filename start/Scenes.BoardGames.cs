@@ -1,4 +1,4 @@
-// The board games' prefabs (issue 9): Checkers with its giveaway and two-step variants (one CheckersManager,
+// The board games' prefabs: Checkers with its giveaway and two-step variants (one CheckersManager,
 // told apart by its game id), Reversi, and Backgammon long and short. Each manager has its inspector settings
 // and the boards (3D and 2D), cells, pieces, captured-piece trays and dice that the code reads.
 // A cell's collider lies just under the cell, so that a ray cast up from the cell meets only the piece on it.

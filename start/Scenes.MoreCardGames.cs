@@ -1,4 +1,4 @@
-// The prefabs of Bridge (13), King (15), Preference (19) and Pineapple (20) (issue 8): each manager with
+// The prefabs of Bridge (13), King (15), Preference (19) and Pineapple (20): each manager with
 // its inspector settings and the seat, centre, deck and board prefabs it instantiates; and the panels of
 // these games that the playing scenes hold (bid panels, the round's rule, the send buttons).
 // The seats of BaseGame.GetPlayerPosOnCards stand round a table at about (694, 123, -917). Each prefab

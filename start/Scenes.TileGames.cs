@@ -1,4 +1,4 @@
-// The tile games' prefabs (issue 10): Domino (18) and Mahjong (16), each manager with its inspector
+// The tile games' prefabs: Domino (18) and Mahjong (16), each manager with its inspector
 // settings and the tile, seat, centre, stock and track prefabs that it instantiates, as the missing
 // bundles and the mobile PrebabGames list would hold them. Positions put the seats round the table
 // that the managers' cameras look down on.
