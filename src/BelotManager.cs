@@ -1256,15 +1256,15 @@ public class BelotManager : BaseGame {
 			// offsets inside them use the 3–4 player value.
 			_posKoloda.position = new Vector3(_posKoloda.position.x, _posKoloda.position.y, -924.5f);
 			if (GlobalData.IsMobile) {
-				float strankge = 0f;
+				float posZ = 0f;
 				if (numPlayers == 2 && currPlayer == 1) {
-					strankge = -883.96f;
+					posZ = -883.96f;
 				} else if (numPlayers == 2 && currPlayer == 2) {
-					strankge = -889f;
+					posZ = -889f;
 				} else {
-					strankge = -914f;
+					posZ = -914f;
 				}
-				_posCenter.position = new Vector3(692.63f, _posCenter.position.y, strankge);
+				_posCenter.position = new Vector3(692.63f, _posCenter.position.y, posZ);
 				_posCenter.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.3f);
 			}
 		} else {

@@ -309,10 +309,10 @@ public class ChatPage : MonoBehaviour
         // Records are separated by '|', and the loop skips the first and last pieces, so the reply
         // is expected to start and end with '|'. Fields split by ';' are 0 message id, 1 time, 2
         // login, 3 text, 4 avatar path and 5 user id.
-        string[] kilknesses = items.Split('|');
-        for (int i = 1; i < kilknesses.Length - 1; i++)
+        string[] records = items.Split('|');
+        for (int i = 1; i < records.Length - 1; i++)
         {
-            string[] parameters = kilknesses[i].Split(';');
+            string[] parameters = records[i].Split(';');
 
             GameObject item = NGUITools.AddChild(_tableGride.gameObject, _ItemPrefab);
             item.name = parameters[5];

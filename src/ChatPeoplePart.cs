@@ -182,12 +182,12 @@ public class ChatPeoplePart : MonoBehaviour
 	private void ParsingString(string strAnswer, bool bAdd)
 	{
 		// create new items
-		string[] kilknesses = strAnswer.Split(';');
+		string[] records = strAnswer.Split(';');
 		// shift index
 		int shiftIndex = 0;
 		// flag reding
 		bool bFlag = false;
-		foreach (string line in kilknesses)
+		foreach (string line in records)
 		{
 			string[] parameters = line.Split(',');
 			int idUser = int.Parse(parameters[0]); // id
@@ -225,9 +225,9 @@ public class ChatPeoplePart : MonoBehaviour
 
 
 			// remove old transforms? 
-			if (_items.Count > kilknesses.Length)
+			if (_items.Count > records.Length)
 			{
-				int amountFor = _items.Count - kilknesses.Length;
+				int amountFor = _items.Count - records.Length;
 				for (int i = 0; i < amountFor; i++)
 				{
 					_tableGride.RemoveChild(_items[_items.Count - 1].transform);
