@@ -235,7 +235,7 @@ public class GameGuiMobile : GameGuiBase
 		// The entry is stored before the early return below. This keeps the local player's own
 		// seat counted in _plsInfo even though its avatar is not touched here.
 		_plsInfo.Add(info);
-		// A non-guest who is not a player, i.e. a spectator, gets no avatar for their own seat.
+		// A non-guest at the table, not watching a replay (isPlayer), gets no avatar for their own seat.
 		if (posPl == _myPos && _currGame.isGuest == false && _currGame.isPlayer == false) {
 			return;
 		}
