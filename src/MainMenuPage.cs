@@ -118,9 +118,9 @@ public class MainMenuPage : MonoBehaviour {
 			
 		}
 
-        // The current URL is passed back in as the second field, so GlobalData.URL is written
-        // again and URL2 is derived from it before the online check begins.
-        set_hash("test_android_2;" + GlobalData.URL);
+        // The session's own hash and the current URL are passed back in, so GlobalData.URL is
+        // written again and URL2 is derived from it before the online check begins.
+        set_hash(_mManager.GetHash() + ";" + GlobalData.URL);
         
 		
 		StartCoroutine( NumPlayersInGames( 2.0f ) );

@@ -16,6 +16,8 @@ public class SignInTests : PlayerTest
         Assert.Equal("3", Text("GuiMenuController/UpPanel/_txtCommonPlayers"));
         Assert.True(Shown("GuiMenuController/UpPanel/trMessNotif"));
         Assert.Equal("2", Text("GuiMenuController/UpPanel/trMessNotif/txt"));
+        // Every request goes out under the page's session.
+        Assert.DoesNotContain("auth_error", Log.ToString());
     }
 
     void SignIn(string mail, string password)
