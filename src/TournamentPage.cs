@@ -114,10 +114,11 @@ public class TournamentPage : MonoBehaviour{
 	void ClearAllTournaments(){
 		List<Transform> trTmn = tourGrid.GetChildList(); 
 		for(int i=0; i<trTmn.Count; i++){
+			trTmn[i].parent = null;
 			Destroy(trTmn[i].gameObject);
 		}
-		// Clears only the local list. The objects are destroyed at the end of the frame, so
-		// Reposition may still count them.
+		// The rows are taken off the grid first, as Destroy waits for the end of the frame, so a
+		// list refilled in the same frame does not count them.
 		trTmn.Clear();
 		tourGrid.Reposition();
 		tourScrollView.ResetPosition();
@@ -203,7 +204,8 @@ public class TournamentPage : MonoBehaviour{
 			Debug.Log("tournaments check Error: "+wwwWait.error);
 		}else{
 			if(wwwWait.text == "ok"){
-				tour.FindChild("btnRegistration").FindChild("txt").GetComponent<UILabel>().text = "Регистрация";	
+				if(tour != null)
+					tour.FindChild("btnRegistration").FindChild("txt").GetComponent<UILabel>().text = "Регистрация";	
 				TournamentList.Instance.CheckTournament(_mManager._tournGameType);			
 				// The state resets only after the refresh request has been started. That request
 				// already holds the type, because it is read before the reset.

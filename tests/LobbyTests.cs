@@ -181,6 +181,28 @@ public class LobbyTests : PlayerTest
     }
 
     [Fact]
+    public void RegisteringInAnotherTournamentWithdrawsFromTheFirst()
+    {
+        Boot(false);
+        Do("wait 5", "call UI Root/TournamentList TournamentList.ShowTournamentDetail 8,9,8,1", "wait 0.5",
+           "call " + Tournaments + "/8,9,8,1/full/btnRegistration Events.TournGoOn 1", "wait 1",
+           "call UI Root/TournamentList TournamentList.ShowTournamentDetail 7,9,4,3", "wait 0.5",
+           "call " + Tournaments + "/7,9,4,3/full/btnRegistration Events.TournGoOn 1", "wait 2");
+        Assert.Contains("tid=8 -> ok", Sent("tournaments/exit").Single());
+        Assert.Contains("go tid=7 hash=hash_tester -> ok", Sent("tournaments/go").Last());
+    }
+
+    [Fact]
+    public void OpeningTheTournamentTabAgainListsItsTournamentsFromTheTop()
+    {
+        WebGame(9);
+        Do("wait 3", "call " + TablesPage + " TablesPage.OpenTab ico01", "wait 0.5", "call " + TablesPage + " TablesPage.OpenTab ico01", "wait 0.5");
+        Transform grid = Commands.Find("UI Root/TournamentPage/tourGrid").transform;
+        Assert.Equal(new[] { "7,9,4,3", "8,9,8,1", "11,9,4,2" }, grid.Cast<Transform>().Select(r => r.name).ToArray());
+        Assert.Equal(0f, grid.GetChild(0).localPosition.y);
+    }
+
+    [Fact]
     public void ATournamentThatFillsStartsItsGame()
     {
         Boot(false);
