@@ -167,11 +167,11 @@ public partial class CheckersManager : BaseGame {
 			Destroy(go);
 
 		StartGame();
-		SetViewCamera();
 
 		string[] hod = strHod.Split(new char[]{','});
 		
 		_myColor = hod[1] == "1" ? GlobalData.FIGURE_COLOR.White : GlobalData.FIGURE_COLOR.Black;
+		SetViewCamera();
 		_line = currPlayer == nextPl ? 1 : 2;
 
 		bPlayingAnim = false;

@@ -141,6 +141,8 @@ public class BoardGameTests : PlayerTest
         Assert.Single(Host.Roots(), r => r.name == "desc");
         Assert.Equal(24, Host.Roots().Count(r => r.name == "pawn"));
         Assert.Equal(new[] { "White Pawn", "", "Black Pawn" }, new[] { "desc/d3", "desc/c2", "desc/b5" }.Select(Piece));
+        // The player, black now, sees the board from his own side.
+        Assert.Equal(180f, GameObject.FindGameObjectWithTag("GameCamera2D").transform.eulerAngles.y, 1);
         Press("desc/b5");
         Press("desc/c4");
         Do("wait 8");
