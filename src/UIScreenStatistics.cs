@@ -364,12 +364,12 @@ public class UIScreenStatistics : UIScreen {
 
     IEnumerator Waiting1Sec()
     {
-        // Keeps a single timer; _waiting is cleared only in OnEnable, so after one run repeated
-        // presses stay blocked until the screen reopens.
+        // Keeps a single timer; _waiting is cleared when it has run, and in OnEnable.
         if (_waiting)
             yield break;
         _waiting = true;
         yield return new WaitForSeconds(0.5f);
         _bClickBackOnes = true;
+        _waiting = false;
     }
 }

@@ -205,6 +205,25 @@ public class ProfileShopTests : PlayerTest
     }
 
     [Fact]
+    public void MobileTopsCloseAProfileOpenedFromThemAtTheSecondPressEachTime()
+    {
+        SignIn("tester@example.com", "tester123");
+        Do("call UI Root/Main UIScreenMain.BtnGear_Clicked", "wait 2");
+        Tap(Tops + "/gamesListGrid", 0);
+        string row = Tops + "/_backTop100/scrollTop100/gridTop100/3";
+        Do("wait 1", "click " + row, "wait 2", "call UI Root/Main UIScreenMain.BtnGear_Clicked", "wait 2");
+        Assert.False(Shown(Profile));
+        for (int time = 0; time < 2; time++)
+        {
+            Do("click " + row, "wait 2", "call UI Root/Main UIScreenMain.BtnGear_Clicked", "wait 2");
+            Assert.True(Shown(Profile));
+            Do("call UI Root/Main UIScreenMain.BtnGear_Clicked", "wait 2");
+            Assert.False(Shown(Profile));
+        }
+        Assert.True(Shown(Tops));
+    }
+
+    [Fact]
     public void MobileTopsOfAnotherGameShowOnlyTheRowsOfItsReply()
     {
         SignIn("guest@example.com", "guest1234");
