@@ -2634,7 +2634,7 @@ public class BackgammonManager : BaseGame
         GlobalData.game_3d_click = false;
         float waitDices = 0f;
         // While the opponent's dice still have to be shown, the roll is shown first and the move
-        // is not animated.
+        // is animated after it.
         if (bNeedDropDices)
         {
             // Если ход делает соперник, то сначала устанавливаем зар, проигрываем его анимацию и только потом начинаем переносить фишку
@@ -2642,8 +2642,6 @@ public class BackgammonManager : BaseGame
             {
                 waitDices = 1.5f;
                 SetDices(dice01WillRes, dice02WillRes, toPl);
-                ClearSteps();
-                return true;
             }
         }
 
