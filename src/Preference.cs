@@ -1262,7 +1262,7 @@ public class Preference : BaseGame
             {
                 if (tr.name != "9_s" && tr.name != "9_c" && tr.name != "9_d" && tr.name != "9_h" && tr.name != "9_n" &&
                     tr.name != "10_s" && tr.name != "10_c" && tr.name != "10_d" && tr.name != "10_h" && tr.name != "10_n" &&
-                    tr.name != "m_m" && tr.name != "txt")
+                    tr.name != "m_m" && tr.name != "n_a" && tr.name != "txt")
                 {
                     disabled.Add(tr);
                 }
@@ -1631,13 +1631,13 @@ public class Preference : BaseGame
         string[] cards = new string[strCards.Length - 1];
         for (int i = 0; i < cards.Length; i++) cards[i] = strCards[i + 1];
 
-        // With 4 players one seat sits out each deal, seat numGames, then numGames - 4 after the
-        // fourth deal. For example deal 6 skips seat 2. With 3 players nobody sits out.
+        // With 4 players one seat sits out each deal, seats 1 to 4 in turn. For example deal 6
+        // skips seat 2. With 3 players nobody sits out.
         int exceptPl = 0;
         if (numPlayers == 4)
         {
             if (numGames > 4)
-                exceptPl = numGames - 4;
+                exceptPl = (numGames - 1) % 4 + 1;
             else
                 exceptPl = numGames;
         }
@@ -1827,7 +1827,7 @@ public class Preference : BaseGame
             for (int pl = 0; pl < trs.Length; pl++)
             {
                 Transform tr = trs[pl];
-                bool isMy = (currPlayer == pl + 1 ? true : false);
+                bool isMy = (currPlayer == (pl + 1 < plExept ? pl + 1 : pl + 2) ? true : false);
                 bool bLast = ((last) && (length == trs.Length) && (index == numCards) ? true : false);
                 if (cards[numCard].bShow)
                 {
