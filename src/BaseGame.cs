@@ -409,11 +409,9 @@ public class BaseGame : MonoBehaviour {
 
 		/// <summary>
 		/// Adds to mParam's lists rather than replacing them, so they must already exist.
-		/// damkaPlace is not copied. mParam is passed by value, but the lists it holds are shared,
-		/// so the added entries are visible to the caller while the id and shDamka set here are
-		/// not.
+		/// damkaPlace is not copied.
 		/// </summary>
-		public void CopyTo(MovingParams mParam)
+		public void CopyTo(ref MovingParams mParam)
 		{
 			mParam.id				= this.id;
 			mParam.shDamka			= this.shDamka;

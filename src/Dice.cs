@@ -180,7 +180,7 @@ public class Dice : MonoBehaviour
     {
         yield return new WaitForSeconds(waitTime);
         if (needResult == -1)
-            WhichIsUp();
+            _result = WhichIsUp();
         else
         {
             RotateOn(needResult);

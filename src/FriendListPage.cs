@@ -263,9 +263,8 @@ public class FriendListPage : MonoBehaviour
 			
 		}
 		else
-		if(www.text == string.Empty)
 		{
-			// No friends left: the old rows and count go.
+			// No friends left ("not" or an empty reply): the old rows and count go.
 			foreach(Transform tr in _grideFriend.GetChildList())
 				Destroy(tr.gameObject);
 			txtNumFriends.text = "0";

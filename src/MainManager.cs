@@ -221,19 +221,20 @@ public class MainManager : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            // Each server record is separated by ';' and its fields by ','. A record needs at
-            // least three fields; a shorter record, including the empty one left by a trailing
-            // ';', throws here and ends the coroutine with the list already cleared.
             Debug.Log("users_list: " + www.error);
         } else
         {
             // The list is cleared only after a successful response, so a failed request keeps the
             // previous users.
             _users.Clear();
-            var lines = www.text.Split(new [] {';'});
+            // Each server record is separated by ';' and its fields by ','. The empty record left
+            // by a trailing ';' and a record with fewer than three fields are skipped.
+            var lines = www.text.Split(new [] {';'}, StringSplitOptions.RemoveEmptyEntries);
             foreach(var line in lines)
             {
                 var elements = line.Split(new [] {','});
+                if (elements.Length < 3)
+                    continue;
                 var newData = new UserData
                 {
                     id = int.Parse(elements[0]),

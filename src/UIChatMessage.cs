@@ -26,8 +26,8 @@ public class UIChatMessage : MonoBehaviour {
     public void SetMessage(string text)
     {
         lbl_message.text = text;
-        checkSizes();
         msgResizer.Update();
+        checkSizes();
     }
 
     public void SetIsPrivate(bool bPrivate, string nick)
